@@ -1,0 +1,9 @@
+namespace FipMobile.Ui.Utilities
+{
+    class InverseBoolConverter : BoolToObjectConverter<bool>
+    {
+        public InverseBoolConverter() : base(false, true)
+        {
+        }
+    }
+}

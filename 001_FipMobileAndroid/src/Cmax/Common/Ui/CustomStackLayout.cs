@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace FipMobile.Ui
+{
+    internal class CustomStackLayout : AbsoluteLayout
+    {
+        public CustomStackLayout() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System.ComponentModel;
+
+using Xamarin.Forms;
+
+using Ralsanex.Mvvm;
+using Ralsanex.Mvvm.Modal;
+using Ralsanex.Mvvm.Collections;
+using Ralsanex.Mvvm.Commanding;
+
+using Ralsanex.Fip.Models;
+using Ralsanex.Fip.Models.Tests;
+using Ralsanex.Fip.Models.UserPreferences;
+using Ralsanex.Fip.Models.Measures;
+using Ralsanex.Fip.Models.Analytics;
+using Ralsanex.Fip.Models.Notifications;
+
+using Ralsanex.Fip.Api;
+using Ralsanex.Fip.Api.Files;
+
+using Ralsanex.Fip.Resources.Properties.Fip;
+
+using Ralsanex.Fip.ViewModels.Models;
+using Ralsanex.Fip.ViewModels.ViewModels;
+using Ralsanex.Fip.ViewModels.ViewModels.Archive;
+using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
+using Ralsanex.Fip.ViewModels.ViewModels.Measurements;
+using Ralsanex.Fip.ViewModels.ViewModels.DisplayMeasures;
+using Ralsanex.Fip.ViewModels.ViewModels.Resources;
+using Ralsanex.Fip.ViewModels.ViewModels.TileView;
+using Ralsanex.Fip.ViewModels.ViewModels.ApplicationMenu;
+using Ralsanex.Fip.ViewModels.ViewModels.ApplicationSettings;
+using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
+using Ralsanex.Fip.ViewModels.Ui;
+
+using Ralsanex.Fip2;
+using Ralsanex.Fip2.Formatters;
+
+using FipMobile.Ui.Pages;
+
+using FipMobile.UiNew.Pages;
+
+namespace FipMobile
+{
+	abstract class CmaxMobileApp : Application
+	{
+	    readonly FipApplicationMobile _fipApplication;
+
+	    protected IIoc Container => _fipApplication.Container;
+
+	    protected CmaxMobileApp(FipApplicationMobile fipApplication)
+	    {
+	        _fipApplication = fipApplication;
+	        //Configure must called before getting test subject since we subscribe to its measure received
+	        var analyticsTracker = _fipApplication.Container.Get<IAnalyticsTracker>();
+	        analyticsTracker.Configure();//Initial call to configure before migration
+		}
+
+	    protected override void OnStart()
+	    {
+	        base.OnStart();
+
+	        _fipApplication.Initialize();
+
+            //Refresh the configure, but doing it now only will access the user preferences once
+            //after the migration has been done on the device
+	        var analyticsTracker = _fipApplication.Container.Get<IAnalyticsTracker>();
+	        var preferences = _fipApplication.Container.Get<UserPreferencesModel>();
+	        analyticsTracker.UpdateAnalyticsState(preferences.Analytics);
+
+	        MainPage = _fipApplication.Container.Get<SpaPage>();
+	    }
+
+		public virtual void Destroy()
+		{
+			_fipApplication.Destroy();
+		}
+
+		protected override void OnResume()
+		{
+			_fipApplication.Start();
+
+		    base.OnResume();
+		}
+
+		protected override void OnSleep()
+		{
+			_fipApplication.Pause();
+		    base.OnSleep();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace FipMobile.UiNew.Pages
+{
+    class FirmwareUpdateInProgressView : RatioContentView
+    {
+        public FirmwareUpdateInProgressView() : base(new ProgressView(), 1, null, null)
+        {}
+    }
+}

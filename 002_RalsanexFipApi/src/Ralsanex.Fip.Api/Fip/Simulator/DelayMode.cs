@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Api.Fip.Simulator
+{
+    public enum DelayMode
+    {
+        Normal,
+        Fast,
+        UnitTesting
+    }
+}

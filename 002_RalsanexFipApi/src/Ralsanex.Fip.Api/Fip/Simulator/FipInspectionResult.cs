@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Api.Fip.Simulator
+{
+    internal enum FipInspectionResult
+    {
+        Pass,
+        Fail,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Api.Fip.WiFi.Probe.Analysis
+{
+    enum SourceStatus
+    {
+        NoProblem,
+        AlwaysOff,
+        AlwaysOn,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ralsanex.Fip.WiFi
+{
+    public interface IWiFiPermission
+    {
+        bool Validate();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ralsanex.Fip.WiFi
+{
+    internal class NullWiFiPermission : IWiFiPermission
+    {
+        public bool Validate()
+        {
+            return true;
+        }
+    }
+}

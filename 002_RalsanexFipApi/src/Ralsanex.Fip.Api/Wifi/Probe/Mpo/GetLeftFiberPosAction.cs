@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.WiFi.Probe.Mpo
+{
+    internal class GetLeftFiberPosAction : GetFiberPosAction
+    {
+	    public GetLeftFiberPosAction() : base("GetFibersPosL")
+		{
+		}
+    }
+}

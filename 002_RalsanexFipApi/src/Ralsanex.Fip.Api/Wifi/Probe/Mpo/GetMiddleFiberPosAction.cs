@@ -1,0 +1,10 @@
+namespace Ralsanex.Fip.WiFi.Probe.Mpo
+{
+    internal class GetMiddleFiberPosAction : GetFiberPosAction
+    {
+	    public GetMiddleFiberPosAction()
+			: base("GetFibersPosM")
+		{
+		}
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.WiFi.Probe.Mpo
+{
+    internal class GetRightFiberPosAction : GetFiberPosAction
+    {
+        public GetRightFiberPosAction() : base("GetFibersPosR")
+        {
+        }
+    }
+}

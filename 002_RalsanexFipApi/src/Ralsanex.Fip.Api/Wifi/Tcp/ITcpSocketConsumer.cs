@@ -1,0 +1,7 @@
+namespace Ralsanex.Fip.WiFi.Tcp
+{
+    internal interface ITcpSocketConsumer
+    {
+        object SocketLock { get; set; }
+    }
+}

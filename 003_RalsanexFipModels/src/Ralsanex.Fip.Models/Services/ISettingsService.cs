@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.Services
+{
+    public interface ISettingsService
+    {
+        bool CanSwitchToSettings { get; }
+
+        void GotoSettings();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.Services
+{
+    public enum MicrometricProcessSteps
+    {
+        NewMeasure,
+        HasMeasureToProcess,
+        Completed
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Ralsanex.Fip.Models.Tests
+{
+    public interface ICmaxDrawable : IDisposable
+    {
+        void Preload();
+    }
+}

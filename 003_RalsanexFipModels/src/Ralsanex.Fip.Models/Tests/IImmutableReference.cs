@@ -1,0 +1,7 @@
+namespace Ralsanex.Fip.Models.Tests
+{
+    public interface IImmutableReference
+    {
+        object Reference { get; }
+    }
+}

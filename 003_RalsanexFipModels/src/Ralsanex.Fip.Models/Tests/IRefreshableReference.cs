@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.Tests
+{
+    public interface IRefreshableReference
+    {
+        object Reference { get; }
+
+        bool Refresh(int timeout);
+    }
+}

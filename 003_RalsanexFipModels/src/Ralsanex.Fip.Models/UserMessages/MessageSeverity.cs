@@ -1,0 +1,13 @@
+namespace Ralsanex.Fip.Models.UserMessages
+{
+    public enum MessageSeverity
+    {
+        Information,
+
+        Error,
+
+        Question,
+
+        Warning
+    }
+}

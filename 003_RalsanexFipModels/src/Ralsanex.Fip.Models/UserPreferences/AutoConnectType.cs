@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.UserPreferences
+{
+    public enum AutoConnectType
+    {
+        Never,
+        FirstDetectedUsb,
+        LastUsed
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.UserPreferences
+{
+    public enum AutoNavigateType
+    {
+        Never = 0,
+        Always,
+        OnlyOnPass
+    }
+}

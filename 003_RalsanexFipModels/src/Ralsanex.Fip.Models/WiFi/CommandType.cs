@@ -1,0 +1,42 @@
+namespace Ralsanex.Fip.Models.WiFi
+{
+    public enum CommandType
+    {
+        Connect,
+        Disconnect,
+        AskFirmwareVersion,
+        AskEepromVersion,
+        LiveVideo,
+        Sampling,
+        Heartbeat,
+        GetSerial,
+        GetModel,
+        StartStream,
+        StopStream,
+        SetBrightness,
+        SetAutoCenter,
+        SetAutoFocus,
+        SetAutoCapture,
+        SetMagnification,
+        UpdateFirmware,
+        SetPolarityAnalysis,
+        SetTestConfig,
+        SetTip,
+        Capture,
+        SetLed,
+        ResetAutoFocus,
+        SetConnector,
+        CaptureMfLeft,
+        CaptureMfMiddle,
+        CaptureMfRight,
+        PowerSaveMode,
+        ResetCaptureButton,
+        AutonomousProbe,
+        SetMfOverlay,
+        CapturePolarityContinuity,
+        SetARCoating,
+        GetOptions,
+        SetOptions,
+        SetCladdingSize
+    }
+}

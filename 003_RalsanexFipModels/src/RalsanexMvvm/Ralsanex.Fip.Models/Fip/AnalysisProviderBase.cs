@@ -1,0 +1,10 @@
+namespace Ralsanex.Fip.Models.Fip
+{
+    public abstract class AnalysisProviderBase
+    {
+        protected AnalysisProviderBase()
+        {
+
+        }
+    }
+}

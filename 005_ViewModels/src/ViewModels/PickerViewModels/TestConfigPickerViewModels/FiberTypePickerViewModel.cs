@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ralsanex.Fip.Models.Tests;
+using Ralsanex.Fip.Resources.Properties.TestConfigurations;
+
+namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
+{
+    /// <summary>
+    /// View model for the Fiber Type picker
+    /// </summary>
+    public class FiberTypePickerViewModel : PickerViewModel<FiberTypeViewModel>
+    {
+        public FiberTypePickerViewModel()
+            : base(CreateViewModels())
+        {
+        }
+
+        public override void Refresh(TestConfigurationsBase testConfigurations)
+        {
+            var selectedTestConfig = testConfigurations.SelectedTestConfig;
+
+            if (selectedTestConfig == null)
+            {
+                IsEnabled = false;
+                return;
+            }
+
+            Filter(
+                x => x.FiberType switch
+                {
+                    Extensions.UiFiberType.SingleMode => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.SingleMode && y.Connector == selectedTestConfig.Connector),
+                    Extensions.UiFiberType.SingleModeAPC => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.SingleModeAPC && y.Connector == selectedTestConfig.Connector),
+                    Extensions.UiFiberType.MultiModeAPC => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.MultiModeAPC && y.Connector == selectedTestConfig.Connector),
+                    Extensions.UiFiberType.MultiMode => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.MultiMode && y.Connector == selectedTestConfig.Connector),
+                    _ => throw new Exception("FiberType"),
+                },
+                list =>
+                {
+                    var itemToSelect = list.FirstOrDefault(x => x.FiberType == selectedTestConfig.Mode.ToUiFiberType(selectedTestConfig.Polish));
+                    return list.IndexOf(itemToSelect);
+                });
+        }
+
+        private static List<FiberTypeViewModel> CreateViewModels()
+        {
+            return new List<FiberTypeViewModel>
+            {
+                new FiberTypeViewModel(Extensions.UiFiberType.SingleMode),
+                new FiberTypeViewModel(Extensions.UiFiberType.SingleModeAPC),
+                new FiberTypeViewModel(Extensions.UiFiberType.MultiMode),
+                new FiberTypeViewModel(Extensions.UiFiberType.MultiModeAPC)
+            };
+        }
+    }
+}

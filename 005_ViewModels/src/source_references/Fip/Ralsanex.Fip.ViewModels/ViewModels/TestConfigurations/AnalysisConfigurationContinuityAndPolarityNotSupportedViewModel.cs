@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using Ralsanex.Fip.Resources.Properties.Fip;
+
+namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
+{
+    public class AnalysisConfigurationContinuityAndPolarityNotSupportedViewModel :
+        AnalysisConfigurationItem<NoContinuityAndPolarityError>
+    {
+        public AnalysisConfigurationContinuityAndPolarityNotSupportedViewModel() : base("", NoContinuityAndPolarityError.None)
+        {
+            Choices = new Dictionary<string, NoContinuityAndPolarityError>
+            {
+                {"", NoContinuityAndPolarityError.None},
+                {Resources.NoContinuityAndPolarityFiberArrangement, NoContinuityAndPolarityError.BadFiberArrangement},
+                {Resources.NoContinuityAndPolarityProbeNotSupported, NoContinuityAndPolarityError.ProbeNotSupported},
+            };
+        }
+    }
+}

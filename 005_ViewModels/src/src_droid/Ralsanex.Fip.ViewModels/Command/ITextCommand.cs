@@ -1,0 +1,7 @@
+namespace Ralsanex.Fip.ViewModels.Commands
+{
+    public interface ITextCommand
+    {
+        string Text { get; }
+    }
+}

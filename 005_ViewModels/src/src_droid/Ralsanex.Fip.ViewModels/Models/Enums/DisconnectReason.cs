@@ -1,0 +1,11 @@
+namespace Ralsanex.Fip.ViewModels.Models
+{
+    public enum DisconnectReason
+    {
+        Irresponsive,
+        RequestByUser,
+        FirmwareUpdateCompleted,
+        ApplicationSleeping,
+        ApplicationClosed
+    }
+}

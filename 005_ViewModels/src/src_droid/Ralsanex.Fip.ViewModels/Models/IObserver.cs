@@ -1,0 +1,7 @@
+namespace Ralsanex.Fip.ViewModels
+{
+    public interface IObserver<TModifications>
+    {
+        void SubjectChange(TModifications modifications);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ralsanex.Fip.ViewModels.ViewModels.Firmware
+{
+    public interface IFirmwareUpdateObserver
+    {
+        void UpdateProgress(int progress);
+        void Complete(bool failed);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Mvvm {
+    public enum PlatformManufacturer {
+        Apple,
+        Samsung,
+        Rugged,
+        Dell,
+        Other
+    }
+}

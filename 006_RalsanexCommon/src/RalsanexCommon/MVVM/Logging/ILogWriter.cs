@@ -1,0 +1,5 @@
+namespace Ralsanex.Mvvm {
+    public interface ILogWriter {
+        void Write(LogLevel logLevel, string category, string tag, string message);
+    }
+}

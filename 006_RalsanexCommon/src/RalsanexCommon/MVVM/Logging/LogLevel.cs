@@ -1,0 +1,12 @@
+namespace Ralsanex.Mvvm {
+    /// <summary>
+    /// Public enumeration of log levels.
+    /// </summary>
+    public enum LogLevel {
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Fatal
+    }
+}

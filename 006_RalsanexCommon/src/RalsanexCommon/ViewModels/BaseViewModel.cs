@@ -1,0 +1,4 @@
+namespace Ralsanex.Mvvm {
+    public abstract class BaseViewModel : NotifierObject {
+    }
+}
