@@ -16,6 +16,11 @@ namespace Ralsanex.Mvvm
         iOS,
         LTB1,
         LTB8,
+        Win7,
+        Win10,
+        Win7Vm,
+        Win10Vm,
+        Ios = iOS,
     }
 
     public enum PlatformManufacturer
