@@ -25,7 +25,6 @@ using Ralsanex.Fip.ViewModels.ViewModels.Archive;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
 using Ralsanex.Fip.ViewModels.ViewModels.Measurements;
 using Ralsanex.Fip.ViewModels.ViewModels.DisplayMeasures;
-using Ralsanex.Fip.ViewModels.ViewModels.Resources;
 using Ralsanex.Fip.ViewModels.ViewModels.TileView;
 using Ralsanex.Fip.ViewModels.ViewModels.ApplicationMenu;
 using Ralsanex.Fip.ViewModels.ViewModels.ApplicationSettings;

@@ -14,7 +14,6 @@ using Ralsanex.Fip.Models.UserPreferences;
 using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
 using Ralsanex.Fip.ViewModels.ViewModels.DisplayMeasures;
 using Ralsanex.Fip.ViewModels.ViewModels.Dialog;
-using Ralsanex.Fip.ViewModels.ViewModels.Resources;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications.Dialogs;
 using Ralsanex.Fip.ViewModels.Models;

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using FipMobile.Files.UserPrefs;
-using FipMobile.Resources.Properties;
 using FipMobile.ViewModels;
 
 namespace FipMobile.Ui.Views

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using Ralsanex.Fip.ReportInterface.Models;
 
 using FipMobile.Files.UserPrefs;
-using FipMobile.Resources.Properties;
 using FipMobile.ViewModels;
 
 namespace FipMobile.Ui.Views

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using FipMobile.Files.UserPrefs;
-using FipMobile.Resources.Properties;
 using FipMobile.ViewModels;
 
 namespace FipMobile.Ui.Views

@@ -56,7 +56,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             {
                 Visible = true;
                 Active = true;
-                Text = Properties.Fip.Resources.AutoBrightness;
+                Text = Resources.Properties.Fip.Resources.AutoBrightness;
                 InError = false;
                 if (fipHandle.Controls.BrightnessAutoPriority)
                     Enabled = CmaxApi.Current.Fip.CanChangeBrightness(fipHandle) && fipHandle.Controls.AutoBrightness;

@@ -27,7 +27,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
 
         public CancelAnalysisCommand(IMeasureInfo measureInfo, IUserMessageHandler userMessageViewModel)
         {
-            Text = Properties.Fip.Resources.Cancel;
+            Text = Resources.Properties.Fip.Resources.Cancel;
             
             _measureInfo = measureInfo;
             _userMessageViewModel = userMessageViewModel;

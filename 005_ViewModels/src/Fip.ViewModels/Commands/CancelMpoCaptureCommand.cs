@@ -30,7 +30,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             _connectionInfo = connectionInfo;
             _userMessageViewModel = userMessageViewModel;
             _captureProcessViewModel = captureProcessViewModel;
-            Text = Properties.Fip.Resources.Cancel;
+            Text = Resources.Properties.Fip.Resources.Cancel;
             _measureInfo.PropertyChanged += MeasureInfoOnPropertyChanged;
         }
 

@@ -64,7 +64,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             {
                 Visible = true;
                 Active = true;
-                Text = Properties.Fip.Resources.Brightness;
+                Text = Resources.Properties.Fip.Resources.Brightness;
                 InError = false;
                 Enabled = CmaxApi.Current.Fip.CanChangeBrightness(fipHandle) && !fipHandle.Controls.AutoBrightness;
             }

@@ -17,7 +17,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             _connectionInfo = connectionInfo;
             _connectionViewModel = connectionViewModel;
             
-            Text = Properties.Fip.Resources.Connect;
+            Text = Resources.Properties.Fip.Resources.Connect;
             _connectionInfo.PropertyChanged += ConnectionInfoOnPropertyChanged;
         }
 

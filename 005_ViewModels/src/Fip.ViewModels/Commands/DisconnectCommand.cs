@@ -12,7 +12,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
         public DisconnectCommand(IConnectionService connectionService)
         {
             _connectionService = connectionService;
-            Text = Properties.Fip.Resources.Disconnect;
+            Text = Resources.Properties.Fip.Resources.Disconnect;
         }
 
         public override void Execute(object parameter)

@@ -59,7 +59,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
                                  && fipHandle.Sample.FocusQuality != FocusLikeliness.Bad 
                                  && !fipHandle.Controls.PowerSaveMode && Value;
                 Visible = !AnalysisConfigurationCanBeEnable(ConnectionInfo, _measureInfo);
-                Text = Properties.Fip.Resources.AutoAnalysis;
+                Text = Resources.Properties.Fip.Resources.AutoAnalysis;
                 InError = false;
             }
             else

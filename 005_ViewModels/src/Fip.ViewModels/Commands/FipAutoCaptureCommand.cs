@@ -41,7 +41,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
                 Enabled = CmaxApi.Current.Fip.CanChangeAutoCapture(fipHandle);
                 Active = Enabled && Magnification == Magnification.X1
                                  && !fipHandle.Controls.PowerSaveMode && Value;
-                Text = Properties.Fip.Resources.AutoCapture;
+                Text = Resources.Properties.Fip.Resources.AutoCapture;
                 InError = false;
                 Visible = true;
             }

@@ -41,7 +41,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
                 Enabled = CmaxApi.Current.Fip.CanChangeAutoCenter(fipHandle);
                 Active = Enabled && Magnification == Magnification.X1
                                  && !fipHandle.Controls.PowerSaveMode && Value;
-                Text = Properties.Fip.Resources.AutoCenter;
+                Text = Resources.Properties.Fip.Resources.AutoCenter;
                 InError = false;
                 Visible = true;
             }

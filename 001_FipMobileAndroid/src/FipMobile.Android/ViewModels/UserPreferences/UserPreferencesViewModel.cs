@@ -15,6 +15,8 @@ using DeviceInfo = FipMobile.Utilities.DeviceInfo;
 
 namespace FipMobile.ViewModels
 {
+    using Fip = Ralsanex.Fip.Resources.Properties.Fip;
+
     public abstract class UserPreferencesFieldViewModel : BindableObject
     {
         #region Attached Properties

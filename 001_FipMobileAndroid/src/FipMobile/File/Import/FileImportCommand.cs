@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using Ralsanex.Fip.Api.FipKey.Models;
-using Ralsanex.Fip.Models.Resources;
 using Ralsanex.Fip.Resources.Properties.Fip;
 using Ralsanex.Mvvm;
 using Xamarin.Forms;

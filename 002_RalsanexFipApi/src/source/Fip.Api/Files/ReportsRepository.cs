@@ -79,7 +79,7 @@ namespace Ralsanex.Fip.Api.Files
 					FileName = reportFile,
 					FilePath = reportFilePath,
 					CreationDate = creationDate,
-					Description = Fip.Resources.Properties.Fip.Resources.General_Report_Pdf,
+					Description = Resources.Properties.Fip.Resources.General_Report_Pdf,
 				});
 			}
 

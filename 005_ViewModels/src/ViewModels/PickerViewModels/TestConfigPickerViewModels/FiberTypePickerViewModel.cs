@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ralsanex.Fip.Models.Tests;
-using Ralsanex.Fip.Resources.Properties.TestConfigurations;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 {

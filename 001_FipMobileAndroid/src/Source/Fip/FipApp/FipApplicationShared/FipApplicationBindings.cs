@@ -6,7 +6,6 @@ using FipApp.TestFlow;
 using FipApp.TestFlow.TestFlow;
 using FipApp.ViewModels;
 using Ralsanex.Fip.Models.TestParameters;
-using Ralsanex.Fip.Resources.Properties.Common;
 using Ralsanex.Fip.ViewModels;
 using Ralsanex.Fip.ViewModels.Commands;
 using Ralsanex.Fip.ViewModels.Controllers;

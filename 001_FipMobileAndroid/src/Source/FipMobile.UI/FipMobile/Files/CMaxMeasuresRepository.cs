@@ -14,7 +14,6 @@ using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Models.UserMessages;
 using Ralsanex.Fip.Resources.Properties.Fip;
-using Ralsanex.Fip.Resources.Properties.FipApp;
 using Ralsanex.Fip.Serialization;
 using Ralsanex.Kernos.Optical;
 using Ralsanex.Mvvm;
@@ -123,7 +122,7 @@ namespace FipMobile.Files
 
             if (measure.FileName.Length <= 0)
             {
-                NotifyCrudError(FipResources.Get("InvalidFileName"));
+                NotifyCrudError(FipResources.Get("InvalidFilename"));
                 return false;
             }
 

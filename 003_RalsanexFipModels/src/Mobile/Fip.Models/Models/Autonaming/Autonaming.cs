@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Ralsanex.Fip.Models.Services;
-using Ralsanex.Fip.Resources.Properties;
 using Ralsanex.Mvvm;
 
 namespace Ralsanex.Fip.Models.Identifications
 {
+	using Optical = Ralsanex.Fip.Resources.Properties.Optical;
+
 	/// <summary>
 	/// Manages the filename using the identification data.
 	/// </summary>

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models;
-using Ralsanex.Fip.Resources.Properties.Fip;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 {
+    using Ralsanex.Fip.Resources.Properties.Fip;
+
     public class AnalysisConfigurationConnectorSubViewModel : AnalysisConfigurationItem<ConnectorSubType>
     {
         public AnalysisConfigurationConnectorSubViewModel(ConnectorSubType connectorSub) : 

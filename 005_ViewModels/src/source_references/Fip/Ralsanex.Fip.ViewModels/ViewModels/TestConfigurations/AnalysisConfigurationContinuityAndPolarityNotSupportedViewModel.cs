@@ -1,8 +1,9 @@
 using System.Collections.Generic;
-using Ralsanex.Fip.Resources.Properties.Fip;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 {
+    using Ralsanex.Fip.Resources.Properties.Fip;
+
     public class AnalysisConfigurationContinuityAndPolarityNotSupportedViewModel :
         AnalysisConfigurationItem<NoContinuityAndPolarityError>
     {

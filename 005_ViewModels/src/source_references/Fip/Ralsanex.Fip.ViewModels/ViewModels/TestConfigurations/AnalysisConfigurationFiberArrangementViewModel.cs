@@ -2,11 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Resources.Properties.Fip;
 using Ralsanex.Mvvm;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 {
+    using Ralsanex.Fip.Resources.Properties.Fip;
+
     public class AnalysisConfigurationFiberArrangementViewModel : AnalysisConfigurationItem<FiberArrangement>
     {
         public static Dictionary<string, FiberArrangement> MpoMtpChoices { private set; get; }

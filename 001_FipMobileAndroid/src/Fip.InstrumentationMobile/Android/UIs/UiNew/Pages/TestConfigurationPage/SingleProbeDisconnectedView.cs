@@ -7,10 +7,11 @@ using Ralsanex.Fip.ViewModels;
 using Ralsanex.Fip.ViewModels.ViewModels.Connection;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
-using Fip = Ralsanex.Fip.Resources.Properties.Fip.Resources;
 
 namespace FipMobile.UiNew.Pages
 {
+    using Fip = Ralsanex.Fip.Resources.Properties.Fip.Resources;
+
     class SingleProbeDisconnectedView : DisconnectedView
     {
         private const int ButtonWidthRequest = 300;
