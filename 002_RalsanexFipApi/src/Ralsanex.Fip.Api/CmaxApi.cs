@@ -13,6 +13,7 @@ using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Mvvm.Serialization.Storage;
 using Ralsanex.Fip.Api.Analyzer;
 using Ralsanex.Fip.Api.Measures;
+using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Api.Serialization.TestConfigs;
 using Ralsanex.Fip.Models.Tests;
@@ -135,7 +136,7 @@ namespace Ralsanex.Fip.Api
 				UserPrefsStorage.Initialize(Ioc.Get<IPreferencesRepository>(), "");
 			});
 
-            Ioc.BindAsSingleton<IFileManagementComponent, WiFi.FileManagementComponent>();
+            Ioc.BindAsSingleton<IFileManagementComponent, FileManagementComponent>();
 
 			Ioc.BindToMethodToSelfAsSingleton<IDrawingService>(DrawingServiceBase.Current);
 			Ioc.BindToSelfAsSingleton<WiFiMeasureAndImageAccessor>();

@@ -39,7 +39,7 @@ namespace FipMobile.Ui.Utilities
                     return;
                 }
 
-                if (!File.Exists(measure.FilePath))
+                if (!System.IO.File.Exists(measure.FilePath))
                 {
                     return;
                 }

@@ -43,7 +43,7 @@ namespace FipMobile.Ui.Commands
 
         public bool CanDisplay()
         {
-            return File.Exists(_pdfHandler.PdfFilePath);
+            return System.IO.File.Exists(_pdfHandler.PdfFilePath);
         }
 
         public void Display()
@@ -86,7 +86,7 @@ namespace FipMobile.Ui.Commands
         {
             try
             {
-                File.Delete(filePath);
+                System.IO.File.Delete(filePath);
             }
             catch (Exception ex)
             {

@@ -18,7 +18,7 @@ namespace FipMobile.Ui.TestConfiguration
             }
         }
 
-        private class SimpleCloseAndSaveCmd : Commands.SimpleCloseCmd
+        private class SimpleCloseAndSaveCmd : FipMobile.Commands.SimpleCloseCmd
         {
             private readonly AnalysisConfigurationItem _item;
             private readonly AnalysisConfigurationItemViewModel _viewModel;

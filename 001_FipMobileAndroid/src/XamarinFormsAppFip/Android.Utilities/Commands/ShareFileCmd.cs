@@ -218,7 +218,7 @@ namespace FipMobile.Ui.Utilities
                 {
                     foreach (string fileToDelete in fileToDeleteIfNotSharable)
                     {
-                        File.Delete(fileToDelete);
+                        System.IO.File.Delete(fileToDelete);
                     }
                 }
                 else // hide progress bar.

@@ -8,6 +8,7 @@ using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Identifications;
 using Ralsanex.Fip.Models.Measures;
+using Ralsanex.Fip.Api.Measures;
 
 namespace Ralsanex.Fip.Api.Measure
 {

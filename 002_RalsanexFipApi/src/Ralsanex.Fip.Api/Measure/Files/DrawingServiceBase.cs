@@ -1,5 +1,6 @@
 using System;
 
+using Ralsanex.Fip.Api.Measures;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Images;
 using Ralsanex.Fip.Models.Fip;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Ralsanex.Fip.Api.Measures;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Images;
 using Ralsanex.Fip.Images.Overlay;

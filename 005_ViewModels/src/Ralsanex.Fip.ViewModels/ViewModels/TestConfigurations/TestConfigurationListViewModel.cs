@@ -163,9 +163,9 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 
             viewModel.IsSelected = true;
 
-            if (viewModel.Connector == Models.ConnectorType.SingleFiber)
+            if (viewModel.Connector == Ralsanex.Fip.Models.ConnectorType.SingleFiber)
                 _selectedtestConfigSf = viewModel.Key;
-            else if (viewModel.Connector == Models.ConnectorType.Transceiver)
+            else if (viewModel.Connector == Ralsanex.Fip.Models.ConnectorType.Transceiver)
                 _selectedtestConfigTrans = viewModel.Key;
             else
                 _selectedtestConfigMf = viewModel.Key;

@@ -12,7 +12,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
         {
         }
 
-        public override void Refresh(Models.Tests.TestConfigurationsBase testConfigurations)
+        public override void Refresh(Ralsanex.Fip.Models.Tests.TestConfigurationsBase testConfigurations)
         {
             IsEnabled = testConfigurations.SelectedTestConfig != null &&
                         Ralsanex.Fip.Extensions.MeasureExtensions.IsMf(testConfigurations.SelectedTestConfig.Connector);

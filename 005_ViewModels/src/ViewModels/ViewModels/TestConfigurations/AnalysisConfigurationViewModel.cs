@@ -62,7 +62,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
             var enableAnalysisChanges =  IsFlagSet(Flags.CanChangeConnector) && !IsFlagSet(Flags.ReadOnly);
             ConnectorType = new AnalysisConfigurationConnectorViewModel(mfConnecotr, IsFlagSet(Flags.MfSupported), IsFlagSet(Flags.UseMfAsOneType)) { Visible = true, Enabled = enableAnalysisChanges };
             _enableInspectionChange = mfConnecotr.IsMf();
-            _enableContinuityAndPolarityChange = mfConnecotr.IsMf() && mfConnecotr != Models.ConnectorType.MTPndMM;
+            _enableContinuityAndPolarityChange = mfConnecotr.IsMf() && mfConnecotr != Ralsanex.Fip.Models.ConnectorType.MTPndMM;
 
             ConnectorFiberType = new AnalysisConfigurationUiFiberTypeViewModel(model.Connector, testConfigs, model.Mode.ToUiFiberType(model.Polish)) { Visible = true, Enabled = enableAnalysisChanges };
             ConnectorTip = new AnalysisConfigurationTipViewModel(model.Tip);
@@ -95,7 +95,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 
         public AnalysisConfigurationModel GetSavedModel()
         {
-            var isMfType = ConnectorType.TypedValue == Models.ConnectorType.MTPndMM;
+            var isMfType = ConnectorType.TypedValue == Ralsanex.Fip.Models.ConnectorType.MTPndMM;
             return new AnalysisConfigurationModel
                        {
                            Connector = ConnectorType.TypedValue, 
@@ -249,7 +249,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 
             UpdateExpectedPolarityVisibility();
 
-            EnableContinuityAndPolarityChange = !isSF && IsFlagSet(Flags.CanEditAnalysis) && !(ConnectorType.TypedValue == Models.ConnectorType.MTPndMM);
+            EnableContinuityAndPolarityChange = !isSF && IsFlagSet(Flags.CanEditAnalysis) && !(ConnectorType.TypedValue == Ralsanex.Fip.Models.ConnectorType.MTPndMM);
 
             EnableInspectionChange = !isSF && IsFlagSet(Flags.CanEditAnalysis);
 

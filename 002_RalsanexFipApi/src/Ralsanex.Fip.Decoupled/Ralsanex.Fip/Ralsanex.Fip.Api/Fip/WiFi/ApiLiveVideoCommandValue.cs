@@ -1,4 +1,5 @@
 using System;
+using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.Measures;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.WiFi;

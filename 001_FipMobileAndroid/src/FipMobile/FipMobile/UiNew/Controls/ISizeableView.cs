@@ -1,0 +1,9 @@
+namespace FipMobile.Ui.Controls
+{
+    /// <summary>
+    /// Marks a view that can be sized.
+    /// </summary>
+    public interface ISizeableView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FipMobile.Ui.DragAndDrop
+{
+    /// <summary>
+    /// Marks a view that can be dragged.
+    /// </summary>
+    public interface IDragObjectView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.Measures
+{
+    /// <summary>
+    /// Marks a multi-fiber (MPO) measure.
+    /// </summary>
+    public interface ICmaxMpoMeasure
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.Fip
+{
+    /// <summary>
+    /// Marks a micrometric measure.
+    /// </summary>
+    public interface ICmaxMicrometricMeasure
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models.Services
+{
+    /// <summary>
+    /// Marks the builder of the measures.
+    /// </summary>
+    public interface IMeasureBuilder
+    {
+    }
+}
