@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ralsanex.Fip.Api.Files;
 
 namespace Ralsanex.Fip.Models.Files
 {
