@@ -1,8 +1,6 @@
 using System;
 using Android.Content;
 using Android.Content.Res;
-using Android.Hardware;
-using Android.Media;
 using Android.Net;
 using Android.OS;
 using Android.Provider;

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 
-using Android.Bluetooth;
 
 namespace Ralsanex.Fip.Api.Fip.Simulator
 {
