@@ -94,6 +94,17 @@ namespace Android.Widget
         public override string ToString() => Text;
     }
 
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context)
+        {
+        }
+
+        public void SetSelection(int index) => Selection = index;
+
+        public int Selection { get; private set; }
+    }
+
     public class Button : TextView
     {
         public Button(Context context) : base(context)

@@ -8,6 +8,7 @@ using FipMobile.Droid.Ui.Touch;
 using FipMobile.Ui.Controls;
 using Ralsanex.Fip.Images;
 using Xamarin.Forms;
+using View = Android.Views.View;
 
 namespace FipMobile.Droid.Ui.Controls
 {
