@@ -29,6 +29,16 @@ namespace Ralsanex.Fip.Models.UserMessages
 
         YesNoCancel = Yes | No | Cancel,
 
-        AbortRetryIgnore = Abort | Retry | Ignore
+        AbortRetryIgnore = Abort | Retry | Ignore,
+        ReportError = 256,
+        Aux1 = 512,
+        Empty = None,
+        Unknown = None,
+        Success = Ok,
+        Confirmation = Yes,
+        YES = Yes,
+        CANCEL = Cancel,
+        Right = Cancel,
+        REDO = Retry
     }
 }

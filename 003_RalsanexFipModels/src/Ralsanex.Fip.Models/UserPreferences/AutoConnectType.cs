@@ -4,6 +4,10 @@ namespace Ralsanex.Fip.Models.UserPreferences
     {
         Never,
         FirstDetectedUsb,
-        LastUsed
+        LastUsed,
+        OFF = Never,
+        LAST_USED = LastUsed,
+        LAN = FirstDetectedUsb,
+        All = FirstDetectedUsb
     }
 }

@@ -4,6 +4,9 @@ namespace Ralsanex.Fip.Models.UserPreferences
     {
         MicrometricTip = 0,
         ThreeStepTriggerTip = 1,
-        ThreeStepTransceiverTip = 2
+        ThreeStepTransceiverTip = 2,
+        Facing = ThreeStepTriggerTip,
+        ThreeStep = ThreeStepTriggerTip,
+        TwoStep = MicrometricTip
     }
 }

@@ -6,6 +6,11 @@ namespace Ralsanex.Fip.Models.UserPreferences
         PDF,
         XML,
         MHTML,
-        HTML
+        HTML,
+        Pdf = PDF,
+        Xml = XML,
+        Html = HTML,
+        Mhtml = MHTML,
+        Mht = MHTML
     }
 }

@@ -12,6 +12,16 @@ namespace Ralsanex.Fip.Models.UserPreferences
         OpmResults = 1 << 4,
         Graphic = 1 << 5,
         TestParameters = 1 << 6,
-        All = GeneralInformation | Locations | Identifiers | Results | OpmResults | Graphic | TestParameters
+        All = GeneralInformation | Locations | Identifiers | Results | OpmResults | Graphic | TestParameters,
+        None = 0,
+        General = GeneralInformation,
+        GeneralInfo = GeneralInformation,
+        Location = Locations,
+        Parameters = TestParameters,
+        Graphics = Graphic,
+        CoreImage = Graphic,
+        Zones1 = Results,
+        Zones2 = OpmResults,
+        PmResults = OpmResults
     }
 }

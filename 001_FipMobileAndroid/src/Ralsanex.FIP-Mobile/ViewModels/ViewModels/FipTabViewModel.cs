@@ -25,7 +25,8 @@ namespace FipApp.ViewModels
             Capture,
             CaptureMpo,
             Measure,
-            MeasureMpo
+            MeasureMpo,
+            Undefined = None
         }
 
         public FipTabViewModel.Views SelectedView

@@ -4,6 +4,7 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
     {
         Normal,
         Fast,
-        UnitTesting
+        UnitTesting,
+        NoDelay = Fast
     }
 }

@@ -22,7 +22,10 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
         SingleMode,
         SingleModeAPC,
         MultiMode,
-        MultiModeAPC
+        MultiModeAPC,
+        SmUpc = SingleMode,
+        UpcMultimode = MultiMode,
+        ApcMultiMode = MultiModeAPC
     }
 
 }

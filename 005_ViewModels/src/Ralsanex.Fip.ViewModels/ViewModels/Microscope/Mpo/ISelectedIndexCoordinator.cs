@@ -15,7 +15,9 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.Mpo
     {
         Disabled,
         Enabled,
-        Active
+        Active,
+        Todo = Enabled,
+        Done = Disabled
     }
 
 }

@@ -6,6 +6,9 @@ namespace Ralsanex.Fip.ViewModels.Models
         RequestByUser,
         FirmwareUpdateCompleted,
         ApplicationSleeping,
-        ApplicationClosed
+        ApplicationClosed,
+        Unknown,
+        Closing = ApplicationClosed,
+        GoToSleep = ApplicationSleeping
     }
 }

@@ -5,5 +5,6 @@ namespace Ralsanex.Fip.Api.Fip.WiFi.Probe.Analysis
         NoProblem,
         AlwaysOff,
         AlwaysOn,
+        NoError = NoProblem
     }
 }

@@ -1,0 +1,8 @@
+namespace FipApp.TestFlow
+{
+    public enum CompletionStatus
+    {
+        NotCompleted = 0,
+        Completed = 1
+    }
+}

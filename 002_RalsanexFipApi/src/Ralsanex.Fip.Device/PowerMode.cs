@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Device
+{
+    public enum PowerMode
+    {
+        Active = 0,
+        PowerSave = 1,
+        FocusingAndIlluminationOn = 2
+    }
+}

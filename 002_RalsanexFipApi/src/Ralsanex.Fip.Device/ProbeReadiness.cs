@@ -1,0 +1,8 @@
+namespace Ralsanex.Fip.Device
+{
+    public enum ProbeReadiness
+    {
+        NotAssembled = 0,
+        FullyAssembled = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ralsanex.Fip.Models
+{
+    public enum AnalysisSensitivityMode
+    {
+        Normal = 0,
+        High = 1,
+        Low = 2
+    }
+}

@@ -1,0 +1,17 @@
+namespace Ralsanex.Fip.Models
+{
+    public enum ConnectorSubType
+    {
+        Fixed = 0,
+        MPO = 1,
+        MTP = 2,
+        UX = 3,
+        Mdc = 4,
+        UK = Fixed,
+        X = MPO,
+        Y1 = MTP,
+        Y2 = UX,
+        Compliance = MPO,
+        NonCompliance = MTP
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ralsanex.Fip.Models.Measures
+{
+    public enum FiberInspectionResult
+    {
+        NotConfigured = 0,
+        Configured = 1
+    }
+}

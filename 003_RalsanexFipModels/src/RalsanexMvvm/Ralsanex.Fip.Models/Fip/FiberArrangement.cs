@@ -1,0 +1,43 @@
+namespace Ralsanex.Fip.Models.Fip
+{
+    public enum FiberArrangement
+    {
+        Mf1x8_8y = 0,
+        Mf1x12_1n10y1n = 1,
+        Mf1x12_2n8y2n = 2,
+        Mf1x12_4y4n4y = 3,
+        Mf1x12_12y = 4,
+        Mf1x16_16y = 5,
+        Mf2x12_2n20y2n = 6,
+        Mf2x12_8y8n8y = 7,
+        Mf2x12_4n16y4n = 8,
+        Mf2x12_24y = 9,
+        Mf2x16_32y = 10,
+        Mf4x12_48y = 11,
+        SingleFiber = 12,
+        Simplex = 13,
+        Zipcord = 14,
+        LCDuplex = 15,
+        MTRJ = 16,
+        Array1x8 = Mf1x8_8y,
+        Arrangement12FiberMPO = Mf1x12_12y,
+        Arr_2_2_4_2 = Mf2x12_4n16y4n,
+        Flat = Mf1x12_12y,
+        Staggered = Mf2x12_24y,
+        Interlocked = Mf4x12_48y,
+        FlatCsk = Mf1x8_8y,
+        FlatAcsk = Mf1x16_16y,
+        StaggeredCsk = Mf2x12_2n20y2n,
+        StaggeredAcsk = Mf2x16_32y,
+        InterlockedCsk = Mf2x12_8y8n8y,
+        StaggeredCskOldFlat = Mf1x12_1n10y1n,
+        StaggeredCskOldStaggered = Mf1x12_2n8y2n,
+        StaggeredCskOldInterlocked = Mf1x12_4y4n4y,
+        MPO = Mf1x12_12y,
+        MPO12 = Mf1x12_12y,
+        MTP = Mf1x12_12y,
+        MTPUPC = Mf1x12_12y,
+        MDCUPC = Mf1x16_16y,
+        CustomPolyMtp = Mf2x12_24y
+    }
+}

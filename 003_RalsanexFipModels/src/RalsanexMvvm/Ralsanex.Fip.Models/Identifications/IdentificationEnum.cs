@@ -1,0 +1,39 @@
+namespace Ralsanex.Fip.Models.Identifications
+{
+    public enum IdentificationEnum
+    {
+        JobId = 0,
+        Company = 1,
+        Customer = 2,
+        OperatorA = 3,
+        OperatorB = 4,
+        Comment = 5,
+        CableId = 6,
+        FiberId = 7,
+        LocationA = 8,
+        LocationB = 9,
+        Direction = 10,
+        ConnectorId = 11,
+        Frame = 12,
+        CustomFileName = 13,
+        FipModel = 14,
+        FipSerialNumber = 15,
+        InspectionDate = 16,
+        AnalysisDate = 17,
+        Geolocation = 18,
+        AnalysisSoftwareVersion = 19,
+        FipFirmwareversion = 20,
+        PowerMeterModel = 21,
+        PowerMeterSerialNumber = 22,
+        HostSerialNumber = 23,
+        ConnectorType = 24,
+        Address1 = 25,
+        Address2 = 26,
+        City = 27,
+        ZipCode = 28,
+        Ground = 29,
+        Comments = Comment,
+        Custom = CustomFileName,
+        CustomID = CustomFileName
+    }
+}
