@@ -29,7 +29,7 @@ namespace FipMobile.Utilities
             {
                 foreach (var identificationField in measure.Identification.GetAllFields())
                 {
-                    if (identificationField.IsNoneOrEmpty() || identificationField.Id == (int)IdentificationFieldId.FileName)
+                    if (identificationField.IsNoneOrEmpty() || identificationField.Id == (int)IdentificationEnum.CustomFileName)
                         continue;
 
                     var identificationFieldTitle = identificationField.Name;

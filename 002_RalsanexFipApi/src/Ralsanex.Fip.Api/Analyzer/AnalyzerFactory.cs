@@ -37,6 +37,7 @@ namespace Ralsanex.Fip.Api.Analyzer
 
                 case ConnectorType.MPO12:
                 case ConnectorType.MPO12Straight:
+                case ConnectorType.MultiFiberTransceiver:
                     return GetMfAnalyzerBase(analysisProvider);
             }
             return null;
@@ -71,6 +72,7 @@ namespace Ralsanex.Fip.Api.Analyzer
                     return CommandType.SfCommand;
                 case ConnectorType.MPO12:
                 case ConnectorType.MPO12Straight:
+                case ConnectorType.MultiFiberTransceiver:
                     if (parameters.Index == 0)
                         return CommandType.LeftMpoCommand;
                     if (parameters.Index == 1)

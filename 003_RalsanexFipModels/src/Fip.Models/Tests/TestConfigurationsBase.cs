@@ -1,3 +1,4 @@
+using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Mvvm;
 using System;

@@ -30,34 +30,34 @@ namespace Ralsanex.Fip.Models.Identifications
         private FipIdentification(bool supportIncrement, string separator) : base(supportIncrement, separator)
         {
             List<IdentificationField> currentFields = GetAllFields();
-            if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.InspectionDate) == null)
+            if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.InspectionDate) == null)
                 AddField(new DateTimeIdentificationField(IdentificationEnum.InspectionDate));
 
-            if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.AnalysisDate) == null)
+            if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.AnalysisDate) == null)
                 AddField(new DateTimeIdentificationField(IdentificationEnum.AnalysisDate));
 
-            if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.Geolocation) == null)
+            if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.Geolocation) == null)
                 AddField(new GeolocationIdentificationField(IdentificationEnum.Geolocation));
 
-            if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.FipModel) == null)
+            if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.FipModel) == null)
                 AddField(new IdentificationField(IdentificationEnum.FipModel));
 
-            if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.FipSerialNumber) == null)
+            if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.FipSerialNumber) == null)
                 AddField(new IdentificationField(IdentificationEnum.FipSerialNumber));
 
-            if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.FipFirmwareversion) == null)
+            if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.FipFirmwareversion) == null)
                 AddField(new IdentificationField(IdentificationEnum.FipFirmwareversion));
 
-            if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.AnalysisSoftwareVersion) == null)
+            if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.AnalysisSoftwareVersion) == null)
                 AddField(new IdentificationField(IdentificationEnum.AnalysisSoftwareVersion));
 
             if (!Mvvm.RunningDevice.Current.PlatformType.IsMobile())
             {
-                if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.PowerMeterSerialNumber) == null)
+                if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.PowerMeterSerialNumber) == null)
                     AddField(new IdentificationField(IdentificationEnum.PowerMeterSerialNumber));
-                if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.PowerMeterModel) == null)
+                if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.PowerMeterModel) == null)
                     AddField(new IdentificationField(IdentificationEnum.PowerMeterModel));
-                if (currentFields.FirstOrDefault(x => x.Id == IdentificationEnum.HostSerialNumber) == null)
+                if (currentFields.FirstOrDefault(x => x.Id == (int) IdentificationEnum.HostSerialNumber) == null)
                     AddField(new IdentificationField(IdentificationEnum.HostSerialNumber));
             }
         }
@@ -66,14 +66,14 @@ namespace Ralsanex.Fip.Models.Identifications
         {
             foreach (IIdentificationField field in idFields)
             {
-                if (field.Id == IdentificationEnum.Direction)
+                if (field.Id == (int) IdentificationEnum.Direction)
                     AddField(new EnumIdentificationField(field, LocationDirectionMappings)
                     {
                         Order = field.Order
                     });
-                else if (field.Id == IdentificationEnum.Geolocation)
+                else if (field.Id == (int) IdentificationEnum.Geolocation)
                     AddField(new GeolocationIdentificationField(field.Id) { IncludeInFilename = field.IncludeInFilename, Order = field.Order });
-                else if (field.Id == IdentificationEnum.InspectionDate || field.Id == IdentificationEnum.AnalysisDate)
+                else if (field.Id == (int) IdentificationEnum.InspectionDate || field.Id == (int) IdentificationEnum.AnalysisDate)
                     AddField(new DateTimeIdentificationField(field.Id) { IncludeInFilename = field.IncludeInFilename, Order = field.Order });
                 else
                     AddField(new IdentificationField(field)

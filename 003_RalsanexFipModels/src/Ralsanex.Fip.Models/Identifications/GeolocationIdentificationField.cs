@@ -12,6 +12,10 @@ namespace Ralsanex.Fip.Models.Identifications
         {
         }
 
+        public GeolocationIdentificationField(IdentificationEnum id) : base(id)
+        {
+        }
+
         public GeoLocationModel Geolocation
         {
             get { return _geolocation; }

@@ -23,6 +23,10 @@ namespace Ralsanex.Fip.Models.Identifications
         {
         }
 
+        public IdentificationField(IdentificationEnum id) : this((int) id)
+        {
+        }
+
         private IdentificationField(int id, bool useDefaultInfo)
         {
             Id = id;

@@ -151,7 +151,7 @@ namespace Ralsanex.Fip.Models.Measures
                         {
                             if (!deactivateFiberInspection)
                             {
-                                if (fiber.InspectionResult == FiberInspectionResult.NotConfigured
+                                if (fiber.InspectionResult == InspectionResult.NotConfigured
                                     && fiber.State != FiberState.Final)
                                 {
                                     fiber.State = FiberState.Detected;

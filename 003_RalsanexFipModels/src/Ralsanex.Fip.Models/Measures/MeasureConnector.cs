@@ -248,7 +248,7 @@ namespace Ralsanex.Fip.Models.Measures
             for (var index = 0; index < Fibers.Count(); index++)
             {
                 var fiber = Fibers.GetFiber(index);
-                if (fiber.State == FiberState.Detected && fiber.InspectionResult == FiberInspectionResult.NotConfigured)
+                if (fiber.State == FiberState.Detected && fiber.InspectionResult == InspectionResult.NotConfigured)
                 {
                     SelectedFiberIndex = index;
                     return;

@@ -44,7 +44,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.Connection
             }
             else
             {
-                CanAutoConnect = _userPreferencesViewModel.AutoConnectType != Ralsanex.Fip.Models.UserPreferences.AutoConnectType.OFF;
+                CanAutoConnect = _userPreferencesViewModel.AutoConnectType != (int)Ralsanex.Fip.Models.UserPreferences.AutoConnectType.OFF;
             }
         }
     }

@@ -92,7 +92,7 @@ namespace FipApp.ViewModels
 
             var isMpo = _measureInfo.Connector.TestConfig != null &&
                         _measureInfo.Connector.TestConfig.Connector.IsMf();
-            var hasValidMeasureResults = _measureInfo.MeasureState != MeasureState.NoResults;
+            var hasValidMeasureResults = _measureInfo.MeasureState != FipMeasureState.NoResults;
             switch (newStates.ApplicationState)
             {
                 case ApplicationState.Disconnected:

@@ -8,6 +8,7 @@ namespace Ralsanex.Fip.Models.Fip
         Error = 3,
         Warning = 4,
         Unknown = 5,
-        NotInspected = None
+        NotInspected = None,
+        NotConfigured = None
     }
 }

@@ -1,3 +1,4 @@
+using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Measures;

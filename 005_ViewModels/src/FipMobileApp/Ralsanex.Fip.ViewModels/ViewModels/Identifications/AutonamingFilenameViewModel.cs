@@ -34,7 +34,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.Identifications
 
         public bool CanClose
         {
-            get { return Id != (int)IdentificationId.CaptureCode;}
+            get { return Id != (int)IdentificationEnum.CustomFileName;}
         }
 
         public bool IsActive

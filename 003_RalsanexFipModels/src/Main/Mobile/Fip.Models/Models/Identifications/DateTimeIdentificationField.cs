@@ -12,6 +12,11 @@ namespace Ralsanex.Fip.Models.Identifications
 		{
 		}
 
+		public DateTimeIdentificationField(IdentificationEnum id)
+            : base(id)
+		{
+		}
+
 		public DateTime DateTime
 		{
 			get => _dateTime;

@@ -14,6 +14,11 @@ namespace Ralsanex.Fip.Models.Identifications
             _mapping = mapping;
         }
 
+        public EnumIdentificationField(IdentificationEnum id, Dictionary<int, string> mapping)
+            : this((int) id, mapping)
+        {
+        }
+
         public EnumIdentificationField(IIdentificationField field, Dictionary<int, string> mapping)
             : base(field)
         {

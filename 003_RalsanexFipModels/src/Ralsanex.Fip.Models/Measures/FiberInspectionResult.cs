@@ -1,8 +1,0 @@
-namespace Ralsanex.Fip.Models.Measures
-{
-    public enum FiberInspectionResult
-    {
-        NotConfigured = 0,
-        Configured = 1
-    }
-}
