@@ -1,9 +1,12 @@
 namespace Ralsanex.Fip.Models.Monitoring.Port
 {
-    public enum PortPictureSharingFileFormat
+    /// <summary>
+    /// File formats a measure can be shared in (the preferred one is kept in the user preferences).
+    /// </summary>
+    public static class PortPictureSharingFileFormat
     {
-        CMax2FileFormat = 0,
-        PngFileFormat = 1,
-        FullMfPngFileFormat = 2
+        public const string CMax2FileFormat = "application/cmax2";
+        public const string PngFileFormat = "image/png";
+        public const string FullMfPngFileFormat = "full_mf_image/png";
     }
 }

@@ -46,10 +46,10 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
         {
             return new List<FiberTypeViewModel>
             {
-                new FiberTypeViewModel(Extensions.UiFiberType.SingleMode),
-                new FiberTypeViewModel(Extensions.UiFiberType.SingleModeAPC),
-                new FiberTypeViewModel(Extensions.UiFiberType.MultiMode),
-                new FiberTypeViewModel(Extensions.UiFiberType.MultiModeAPC)
+                new FiberTypeViewModel(UiFiberType.SingleMode),
+                new FiberTypeViewModel(UiFiberType.SingleModeAPC),
+                new FiberTypeViewModel(UiFiberType.MultiMode),
+                new FiberTypeViewModel(UiFiberType.MultiModeAPC)
             };
         }
     }

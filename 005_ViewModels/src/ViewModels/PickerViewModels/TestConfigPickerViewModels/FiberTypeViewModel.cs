@@ -1,5 +1,5 @@
 using Ralsanex.Mvvm;
-using static Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations.Extensions;
+using static Ralsanex.Fip.ViewModels.ViewModels.Extensions;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 {
