@@ -138,7 +138,7 @@ namespace Ralsanex.Fip.Api.Fip
             HardwareVersion = _connectCommandValue.HardwareVersion;
             IsChinaLock = _connectCommandValue.IsChinaLock && RunningDevice.Current.PlatformType.IsMobile();
             CompatibilityStatus = _firmwareValidator.GetCompatibilityStatus(FirmwareVersion);
-            if (connectParameters.Flags.HasFlag(ConnectFlags.SkipFirmwareCheck) && 
+            if (connectParameters.Flags.HasFlag(ConnectParameters.ConnectFlags.SkipFirmwareCheck) && 
                 CompatibilityStatus == FipCompatibilityStatus.TooOld)
             {
                 CompatibilityStatus = FipCompatibilityStatus.Compatible;

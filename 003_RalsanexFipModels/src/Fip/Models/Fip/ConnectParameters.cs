@@ -19,7 +19,8 @@ namespace Ralsanex.Fip.Models.Fip
     [Flags]
     public enum ConnectFlags
     {
-      SkipMinorSoftwareUpdate = 1
+      SkipMinorSoftwareUpdate = 1,
+      SkipFirmwareCheck = 2
     }
   }
 }
