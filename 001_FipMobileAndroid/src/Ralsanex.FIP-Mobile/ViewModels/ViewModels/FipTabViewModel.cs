@@ -25,7 +25,8 @@ namespace FipApp.ViewModels
             Capture,
             CaptureMpo,
             Measure,
-            MeasureMpo
+            MeasureMpo,
+            Undefined = None
         }
 
         public FipTabViewModel.Views SelectedView
@@ -91,7 +92,7 @@ namespace FipApp.ViewModels
 
             var isMpo = _measureInfo.Connector.TestConfig != null &&
                         _measureInfo.Connector.TestConfig.Connector.IsMf();
-            var hasValidMeasureResults = _measureInfo.MeasureState != MeasureState.NoResults;
+            var hasValidMeasureResults = _measureInfo.MeasureState != FipMeasureState.NoResults;
             switch (newStates.ApplicationState)
             {
                 case ApplicationState.Disconnected:
