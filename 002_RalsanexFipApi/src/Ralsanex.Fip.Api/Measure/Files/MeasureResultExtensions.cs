@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Images;
-using Ralsanex.Fip.Images.Overlay;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.Results;
