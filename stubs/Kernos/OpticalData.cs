@@ -11,5 +11,15 @@ namespace Ralsanex.Kernos.Optical
         public List<Measure> Measures { get; set; } = new List<Measure>();
 
         public PMMeasureCollection PMMeasures { get; set; } = new PMMeasureCollection();
+
+        /// <summary>
+        /// The data as an XML measurement document.
+        /// </summary>
+        /// <param name="includeImages">True to embed the images (base64).</param>
+        /// <param name="compact">True for XML without indentation.</param>
+        public OpticalMeasurement ToDataContractMeasurement(bool includeImages, bool compact)
+        {
+            return new OpticalMeasurement(OpticalDataDocument.ToXml(this, includeImages, compact), compact);
+        }
     }
 }

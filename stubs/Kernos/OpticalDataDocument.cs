@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Runtime.Serialization;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -86,6 +86,28 @@ namespace Ralsanex.Kernos.Optical
         }
 
         /// <summary>
+        /// The measure data as an XML document (root "OpticalMeasurement"); images as base64 when asked.
+        /// </summary>
+        public static XDocument ToXml(OpticalData data, bool includeImages, bool compact)
+        {
+            var settings = new JsonSerializerSettings
+            {
+                ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                Formatting = compact ? Formatting.None : Formatting.Indented,
+            };
+            settings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
+            if (!includeImages)
+            {
+                settings.Converters.Add(new NoByteArrayConverter());
+            }
+
+            var json = JsonConvert.SerializeObject(data, data.GetType(), settings);
+            var document = JsonConvert.DeserializeXNode(json, "OpticalMeasurement");
+            document.Root.SetAttributeValue("Type", data.GetType().Name);
+            return document;
+        }
+
+        /// <summary>
         /// Tells whether a stream starts as this format does (a zip archive).
         /// </summary>
         public static bool IsDocument(Stream stream)
@@ -103,8 +125,7 @@ namespace Ralsanex.Kernos.Optical
         }
 
         /// <summary>
-        /// The attachments of the document being written or read; a converter reaches it through
-        /// <c>serializer.Context.Context</c>.
+        /// The binary entries of the document being written or read.
         /// </summary>
         public class Attachments
         {
@@ -149,9 +170,8 @@ namespace Ralsanex.Kernos.Optical
                 SerializationBinder = new AssemblyBinder(),
                 ObjectCreationHandling = ObjectCreationHandling.Replace,
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-                Context = new StreamingContext(StreamingContextStates.File, attachments),
             };
-            settings.Converters.Add(new ByteArrayConverter());
+            settings.Converters.Add(new ByteArrayConverter(attachments));
             if (converters != null)
             {
                 foreach (var converter in converters)
@@ -168,26 +188,58 @@ namespace Ralsanex.Kernos.Optical
         /// </summary>
         private class ByteArrayConverter : JsonConverter<byte[]>
         {
+            private readonly Attachments _attachments;
+
+            public ByteArrayConverter(Attachments attachments)
+            {
+                _attachments = attachments;
+            }
+
             public override void WriteJson(JsonWriter writer, byte[] value, JsonSerializer serializer)
             {
-                writer.WriteValue(((Attachments)serializer.Context.Context).Add(value));
+                writer.WriteValue(_attachments.Add(value));
             }
 
             public override byte[] ReadJson(JsonReader reader, Type objectType, byte[] existingValue, bool hasExistingValue, JsonSerializer serializer)
             {
-                return reader.TokenType == JsonToken.Null ? null : ((Attachments)serializer.Context.Context).Get((string)reader.Value);
+                return reader.TokenType == JsonToken.Null ? null : _attachments.Get((string)reader.Value);
             }
         }
 
         /// <summary>
-        /// Only types of the program and of the base library are named in a document.
+        /// Binary values are left out.
+        /// </summary>
+        private class NoByteArrayConverter : JsonConverter<byte[]>
+        {
+            public override void WriteJson(JsonWriter writer, byte[] value, JsonSerializer serializer)
+            {
+                writer.WriteNull();
+            }
+
+            public override byte[] ReadJson(JsonReader reader, Type objectType, byte[] existingValue, bool hasExistingValue, JsonSerializer serializer)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Types of the program are named without their assembly; only they and types of the base library are read.
         /// </summary>
         private class AssemblyBinder : DefaultSerializationBinder
         {
+            public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
+            {
+                base.BindToName(serializedType, out assemblyName, out typeName);
+                if (serializedType.Assembly == typeof(OpticalData).Assembly)
+                {
+                    assemblyName = null;
+                }
+            }
+
             public override Type BindToType(string assemblyName, string typeName)
             {
-                var type = base.BindToType(assemblyName, typeName);
-                if (type.Assembly != typeof(OpticalData).Assembly && type.Assembly != typeof(object).Assembly)
+                var type = assemblyName == null ? typeof(OpticalData).Assembly.GetType(typeName) : base.BindToType(assemblyName, typeName);
+                if (type == null || (type.Assembly != typeof(OpticalData).Assembly && type.Assembly != typeof(object).Assembly))
                 {
                     throw new JsonSerializationException("Type not allowed in a measure file: " + typeName);
                 }

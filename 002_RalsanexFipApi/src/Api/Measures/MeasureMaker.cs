@@ -13,7 +13,6 @@ using Ralsanex.Fip.Models.Identifications;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.TestConfiguration;
 using Ralsanex.Fip.Models.Tests;
-using Ralsanex.Fip.Models.TestSettings;
 using Ralsanex.Fip.Resources.Properties.Fip;
 using Ralsanex.Fip.SignalProcessing;
 using Ralsanex.Fip.SignalProcessing.Droid;

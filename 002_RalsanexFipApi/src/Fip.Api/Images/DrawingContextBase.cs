@@ -7,7 +7,7 @@ namespace Ralsanex.Fip.Images
     /// <summary>
     /// A working bitmap that images are drawn on and extracted from.
     /// </summary>
-    public class DrawingContextBase : IDisposable
+    public partial class DrawingContextBase : IDisposable
     {
         private readonly SKBitmap _working;
 
@@ -35,9 +35,31 @@ namespace Ralsanex.Fip.Images
             return Create(size, true);
         }
 
+        /// <summary>
+        /// A drawing context; the platform's own kind where the platform gives one.
+        /// </summary>
         public static DrawingContextBase Create(Size size, bool clear)
         {
-            return new DrawingContextBase(size, clear);
+            DrawingContextBase context = null;
+            CreatePlatformContext(size, clear, ref context);
+            return context ?? new DrawingContextBase(size, clear);
+        }
+
+        static partial void CreatePlatformContext(Size size, bool clear, ref DrawingContextBase context);
+
+        /// <summary>
+        /// The working pixels as ARGB values, row after row.
+        /// </summary>
+        protected int[] GetWorkingPixels()
+        {
+            var pixels = new int[_working.Width * _working.Height];
+            var colors = _working.Pixels;
+            for (var i = 0; i < colors.Length; i++)
+            {
+                pixels[i] = (int)(uint)colors[i];
+            }
+
+            return pixels;
         }
 
         public void DrawImage(DrawingImage image, Point position)

@@ -7,7 +7,7 @@ namespace Ralsanex.Fip.Images
     /// <summary>
     /// A fiber end-face image: decoded from PNG/JPEG bytes or made from a gray-scale probe buffer.
     /// </summary>
-    public class DrawingImage : DrawingImageBase
+    public partial class DrawingImage : DrawingImageBase
     {
         /// <summary>
         /// Decodes an encoded image (PNG, JPEG...); empty bytes give an empty image.
@@ -33,6 +33,14 @@ namespace Ralsanex.Fip.Images
         /// </summary>
         public GrayScaleBuffer GrayScaleBuffer { get; private set; }
 
+        /// <summary>
+        /// The image as PNG (<see cref="DrawingImageBase.GetBytes"/> gives its gray levels).
+        /// </summary>
+        public new byte[] GetBytes()
+        {
+            return GetPngBytes();
+        }
+
         public static DrawingImage Create(byte[] bytes)
         {
             return new DrawingImage(bytes);
@@ -41,6 +49,22 @@ namespace Ralsanex.Fip.Images
         public static DrawingImage Create(SKBitmap bitmap)
         {
             return new DrawingImage(bitmap.Copy());
+        }
+
+        /// <summary>
+        /// An image from ARGB pixel values, row after row.
+        /// </summary>
+        public static DrawingImage Create(int[] argbPixels, int width, int height)
+        {
+            var bitmap = new SKBitmap(new SKImageInfo(width, height, SKColorType.Bgra8888, SKAlphaType.Premul));
+            var colors = new SKColor[width * height];
+            for (var i = 0; i < colors.Length; i++)
+            {
+                colors[i] = new SKColor((uint)argbPixels[i]);
+            }
+
+            bitmap.Pixels = colors;
+            return new DrawingImage(bitmap);
         }
 
         /// <summary>

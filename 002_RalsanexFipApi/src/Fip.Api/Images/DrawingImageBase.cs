@@ -29,9 +29,30 @@ namespace Ralsanex.Fip.Images
         public bool IsDisposed { get; private set; }
 
         /// <summary>
-        /// The image as PNG.
+        /// The pixels as 8-bit gray levels, row after row (as the probe sends an image).
         /// </summary>
         public byte[] GetBytes()
+        {
+            if (Bitmap == null)
+            {
+                return new byte[0];
+            }
+
+            var colors = Bitmap.Pixels;
+            var gray = new byte[colors.Length];
+            for (var i = 0; i < colors.Length; i++)
+            {
+                var color = colors[i];
+                gray[i] = (byte)(((color.Red * 299) + (color.Green * 587) + (color.Blue * 114)) / 1000);
+            }
+
+            return gray;
+        }
+
+        /// <summary>
+        /// The image as PNG.
+        /// </summary>
+        public byte[] GetPngBytes()
         {
             return GetBytes(SKEncodedImageFormat.Png, 100);
         }
@@ -66,7 +87,7 @@ namespace Ralsanex.Fip.Images
         /// </summary>
         public Stream GetStream()
         {
-            return new MemoryStream(GetBytes(), false);
+            return new MemoryStream(GetPngBytes(), false);
         }
 
         public virtual void Dispose()

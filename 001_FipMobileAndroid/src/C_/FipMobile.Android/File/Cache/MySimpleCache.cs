@@ -9,7 +9,7 @@ namespace FipMobile.File.Cache
 {
     public class MySimpleCache : SQLiteConnectionWithLock
     {
-        public MySimpleCache(SQLiteConnectionString connectionString) : base(connectionString, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create)
+        public MySimpleCache(SQLiteConnectionString connectionString) : base(new SQLiteConnectionString(connectionString.DatabasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, connectionString.StoreDateTimeAsTicks))
         {
             CreateTable<SQliteCacheTable>();
         }
