@@ -108,9 +108,13 @@ namespace Ralsanex.Fip.Models
         }
 
         /// <summary>
-        /// True when the inspection could not give a verdict (an analysis error).
+        /// True when the inspection could not give the verdict asked: an analysis error, or an analysis asked
+        /// and no result.
         /// </summary>
-        public bool HasInspectionError() => HasAnalysisError();
+        public bool HasInspectionError(bool analysisRequested)
+        {
+            return HasAnalysisError() || (analysisRequested && !HasValidResult());
+        }
 
         /// <summary>
         /// The verdict: null when not analysed.
