@@ -43,7 +43,6 @@ using FipMobile.File.Import;
 using FipMobile.Ui.Utilities;
 using FipMobile.Ui.Controls;
 using FipMobile.Ui.Controls.LiveVideo;
-using FipMobile.File.Files;
 using FipMobile.UiNew.Mpo.MpoLiveVideoIndicators;
 using FipMobile.UiNew.Mpo.Steps;
 using FipMobile.UiNew.Mpo;

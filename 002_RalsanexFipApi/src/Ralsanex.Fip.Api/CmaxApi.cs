@@ -5,7 +5,6 @@ using Ralsanex.Fip.Api.Fip;
 using Ralsanex.Fip.Api.Framework;
 using Ralsanex.Fip.Api.Serialization;
 using Ralsanex.Fip.WiFi.Probe.LiveVideo;
-using Ralsanex.Kernos.Core;
 using Ralsanex.Mvvm;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Files;

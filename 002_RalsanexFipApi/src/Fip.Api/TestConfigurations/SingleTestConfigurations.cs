@@ -4,7 +4,6 @@ using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.TestConfiguration;
-using Ralsanex.Fip.Repositories.Tests;
 using Ralsanex.Mvvm;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Android.Views.Animations;
 using Ralsanex.Fip.Api.Extensions;
-using Ralsanex.Fip.Api.Measure.Repositories;
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;

@@ -1,7 +1,6 @@
 using Ralsanex.Fip2;
 using Ralsanex.Mvvm;
 using Ralsanex.Fip.Models.Measures;
-using Ralsanex.Fip.Models.Optical;
 using Ralsanex.Fip.Models.Fip;
 
 namespace Ralsanex.Fip.Models.Tests

@@ -1,16 +1,11 @@
-using Ralsanex.Fip.Measures.SOR;
-using Ralsanex.Fip.Measures.SR4;
-using Ralsanex.Fip.Measures.SRV3;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.Results;
 using Ralsanex.Fip.Models.Services;
-using Ralsanex.Fip.PMMeasures;
 using Ralsanex.Kernos.Optical;
 using Ralsanex.Mvvm;
 using Ralsanex.Fip.Extensions;
-using Ralsanex.Fip.Factories;
 
 namespace Ralsanex.Fip.Api.Measures
 {
