@@ -1,7 +1,7 @@
 using System.Drawing;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.TestConfiguration;
+using Ralsanex.Fip.Models.Tests;
 
 namespace Ralsanex.Fip.Models
 {

@@ -1,6 +1,6 @@
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.TestConfiguration;
+using Ralsanex.Fip.Models.Tests;
 
 namespace Ralsanex.Fip.Models
 {

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.TestConfiguration;
+using Ralsanex.Fip.Models.Tests;
 
 namespace Ralsanex.Fip.Models
 {

@@ -1,8 +1,8 @@
 using Newtonsoft.Json;
 using Ralsanex.Fip.Images;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.TestConfiguration;
+using Ralsanex.Fip.Models.Tests;
 
 namespace Ralsanex.Fip.Models
 {

@@ -3,10 +3,10 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Ralsanex.Fip.Images;
-using Ralsanex.Kernos.Optical;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.TestConfiguration;
+using Ralsanex.Fip.Models.Tests;
+using Ralsanex.Kernos.Optical;
 
 namespace Ralsanex.Fip.Models
 {
