@@ -3,7 +3,6 @@ using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Kernos.Optical;
-using static Ralsanex.Fip.Files.CMaxFiles;
 
 namespace Ralsanex.Fip.Api.Measures
 {

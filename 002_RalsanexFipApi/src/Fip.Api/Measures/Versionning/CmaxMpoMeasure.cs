@@ -2,7 +2,6 @@ using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Measures;
 using System.Linq;
-using Ralsanex.Fip.Models.Fip.Format;
 
 namespace Ralsanex.Fip.Api.Measures
 {
