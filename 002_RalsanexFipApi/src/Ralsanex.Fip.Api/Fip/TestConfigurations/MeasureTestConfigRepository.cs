@@ -56,9 +56,9 @@ namespace Ralsanex.Fip.Api.TestConfigurations
 
         public FiberArrangement FiberArrangement { get => GetMfConnectorValue(c => (FiberArrangement)c.Type, FiberArrangement.Array1x8); set { } }
 
-        public bool PolarityAnalysis { get => GetMfConnectorValue(c => (c.AnalysisConfiguration & MchMeasurementMode.Polarity) != 0, false); set { } }
+        public bool PolarityAnalysis { get => GetMfConnectorValue(c => (c.AnalysisConfiguration & AnalysisConfiguration.Polarity) != 0, false); set { } }
 
-        public bool ContinuityAnalysis { get => GetMfConnectorValue(c => (c.AnalysisConfiguration & MchMeasurementMode.Continuity) != 0, false); set { } }
+        public bool ContinuityAnalysis { get => GetMfConnectorValue(c => (c.AnalysisConfiguration & AnalysisConfiguration.Continuity) != 0, false); set { } }
 
         public Polarity PolarityExpected { get; set; }
 
