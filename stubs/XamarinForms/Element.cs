@@ -199,7 +199,12 @@ namespace Xamarin.Forms
     }
 
     /// <summary>An element with a size, a place and a look. Sizes are stored; a renderer or host lays them out.</summary>
-    public class VisualElement : NavigableElement, IAnimatable
+    public interface IVisualElementController : IElementController
+    {
+        void NativeSizeChanged();
+    }
+
+    public class VisualElement : NavigableElement, IAnimatable, IVisualElementController
     {
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
@@ -380,6 +385,11 @@ namespace Xamarin.Forms
         internal bool HasResources
         {
             get { return _resources != null; }
+        }
+
+        void IVisualElementController.NativeSizeChanged()
+        {
+            InvalidateMeasure();
         }
 
         public void BatchBegin()
