@@ -30,38 +30,18 @@ namespace Xamarin.Essentials
         }
     }
 
-    public enum DisplayOrientation
-    {
-        Unknown,
-        Portrait,
-        Landscape
-    }
-
-    public enum DisplayRotation
-    {
-        Unknown,
-        Rotation0,
-        Rotation90,
-        Rotation180,
-        Rotation270
-    }
-
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation, DisplayRotation rotation)
+        public DisplayInfo(double width, double height, double density)
         {
             Width = width;
             Height = height;
             Density = density;
-            Orientation = orientation;
-            Rotation = rotation;
         }
 
         public double Width { get; }
         public double Height { get; }
         public double Density { get; }
-        public DisplayOrientation Orientation { get; }
-        public DisplayRotation Rotation { get; }
     }
 
     public class DisplayInfoChangedEventArgs : EventArgs
@@ -77,7 +57,7 @@ namespace Xamarin.Essentials
     /// <summary>The screen: a phone of 1080 x 1920 pixels at density 2.625 unless the host sets another.</summary>
     public static class DeviceDisplay
     {
-        private static DisplayInfo _mainDisplayInfo = new DisplayInfo(1080, 1920, 2.625, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
+        private static DisplayInfo _mainDisplayInfo = new DisplayInfo(1080, 1920, 2.625);
 
         public static event EventHandler<DisplayInfoChangedEventArgs> MainDisplayInfoChanged;
 

@@ -20,12 +20,6 @@ namespace Xamarin.Forms
             _current = this;
         }
 
-        public event EventHandler<ModalPushedEventArgs> ModalPushed;
-        public event EventHandler<ModalPoppingEventArgs> ModalPopping;
-        public event EventHandler<ModalPoppedEventArgs> ModalPopped;
-        public event EventHandler<Page> PageAppearing;
-        public event EventHandler<Page> PageDisappearing;
-
         public static Application Current
         {
             get { return _current; }
@@ -60,8 +54,6 @@ namespace Xamarin.Forms
                 OnPropertyChanged(nameof(MainPage));
             }
         }
-
-        public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
 
         /// <summary>The application's resources (XAML "Resources"); not public, so that the program's own Resources classes keep their simple name.</summary>
         internal ResourceDictionary LocalResources
@@ -105,11 +97,6 @@ namespace Xamarin.Forms
             return new PlatformElementConfiguration<T, Application>(this);
         }
 
-        public Task SavePropertiesAsync()
-        {
-            return Task.CompletedTask;
-        }
-
         public void SendStart()
         {
             OnStart();
@@ -136,66 +123,6 @@ namespace Xamarin.Forms
         protected virtual void OnResume()
         {
         }
-
-        internal void RaiseModalPushed(Page page)
-        {
-            ModalPushed?.Invoke(this, new ModalPushedEventArgs(page));
-        }
-
-        internal bool RaiseModalPopping(Page page)
-        {
-            var args = new ModalPoppingEventArgs(page);
-            ModalPopping?.Invoke(this, args);
-            return !args.Cancel;
-        }
-
-        internal void RaiseModalPopped(Page page)
-        {
-            ModalPopped?.Invoke(this, new ModalPoppedEventArgs(page));
-        }
-
-        internal void RaisePageAppearing(Page page)
-        {
-            PageAppearing?.Invoke(this, page);
-        }
-
-        internal void RaisePageDisappearing(Page page)
-        {
-            PageDisappearing?.Invoke(this, page);
-        }
-    }
-
-    public abstract class ModalEventArgs : EventArgs
-    {
-        protected ModalEventArgs(Page modal)
-        {
-            Modal = modal;
-        }
-
-        public Page Modal { get; }
-    }
-
-    public class ModalPushedEventArgs : ModalEventArgs
-    {
-        public ModalPushedEventArgs(Page modal) : base(modal)
-        {
-        }
-    }
-
-    public class ModalPoppedEventArgs : ModalEventArgs
-    {
-        public ModalPoppedEventArgs(Page modal) : base(modal)
-        {
-        }
-    }
-
-    public class ModalPoppingEventArgs : ModalEventArgs
-    {
-        public ModalPoppingEventArgs(Page modal) : base(modal)
-        {
-        }
-
-        public bool Cancel { get; set; }
     }
 
     public enum DependencyFetchTarget

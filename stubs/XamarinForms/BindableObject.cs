@@ -155,7 +155,19 @@ namespace Xamarin.Forms
             return value;
         }
 
+        /// <summary>Sets a value as the program does: a one-way or one-time binding of the property is dropped, a two-way one carries the value back.</summary>
         public void SetValue(BindableProperty property, object value)
+        {
+            BindingExpression expression;
+            if (_bindings.TryGetValue(property, out expression) && expression.IsSourceToTargetOnly)
+            {
+                RemoveBinding(property);
+            }
+            SetValueKeepingBindings(property, value);
+        }
+
+        /// <summary>Sets a value as a control or renderer does: the property's bindings stay.</summary>
+        internal void SetValueKeepingBindings(BindableProperty property, object value)
         {
             SetValueCore(property, value, false);
             BindingExpression expression;

@@ -80,6 +80,11 @@ namespace Xamarin.Forms
 
         public BindingBase Binding { get; }
 
+        public bool IsSourceToTargetOnly
+        {
+            get { return Mode == BindingMode.OneWay || Mode == BindingMode.OneTime; }
+        }
+
         private BindingMode Mode
         {
             get { return Binding.Mode == BindingMode.Default ? _property.DefaultBindingMode : Binding.Mode; }

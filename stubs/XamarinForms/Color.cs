@@ -51,10 +51,7 @@ namespace Xamarin.Forms
         public static readonly Color Yellow = FromRgb(255, 255, 0);
         public static readonly Color Orange = FromRgb(255, 165, 0);
         public static readonly Color Gray = FromRgb(128, 128, 128);
-        public static readonly Color LightGray = FromRgb(211, 211, 211);
-        public static readonly Color DarkGray = FromRgb(169, 169, 169);
         public static readonly Color Silver = FromRgb(192, 192, 192);
-        public static readonly Color Accent = FromRgb(51, 153, 255);
 
         public static Color FromRgb(int r, int g, int b)
         {
@@ -106,11 +103,6 @@ namespace Xamarin.Forms
             return new Color(R, G, B, alpha);
         }
 
-        public string ToHex()
-        {
-            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", (int)(A * 255), (int)(R * 255), (int)(G * 255), (int)(B * 255));
-        }
-
         public bool Equals(Color other)
         {
             return _isDefault == other._isDefault && R == other.R && G == other.G && B == other.B && A == other.A;
@@ -138,7 +130,7 @@ namespace Xamarin.Forms
 
         public override string ToString()
         {
-            return _isDefault ? "Default" : ToHex();
+            return _isDefault ? "Default" : $"[Color: A={A}, R={R}, G={G}, B={B}]";
         }
 
         private static double Clamp(double v)

@@ -15,7 +15,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Label), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Label), 14.0);
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(Label), FontAttributes.None);
-        public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(Label), null);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
         public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(Label), LineBreakMode.WordWrap);
@@ -45,12 +44,6 @@ namespace Xamarin.Forms
             set { SetValue(FontAttributesProperty, value); }
         }
 
-        public string FontFamily
-        {
-            get { return (string)GetValue(FontFamilyProperty); }
-            set { SetValue(FontFamilyProperty, value); }
-        }
-
         public TextAlignment HorizontalTextAlignment
         {
             get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); }
@@ -61,18 +54,6 @@ namespace Xamarin.Forms
         {
             get { return (TextAlignment)GetValue(VerticalTextAlignmentProperty); }
             set { SetValue(VerticalTextAlignmentProperty, value); }
-        }
-
-        public TextAlignment XAlign
-        {
-            get { return HorizontalTextAlignment; }
-            set { HorizontalTextAlignment = value; }
-        }
-
-        public TextAlignment YAlign
-        {
-            get { return VerticalTextAlignment; }
-            set { VerticalTextAlignment = value; }
         }
 
         public LineBreakMode LineBreakMode
@@ -98,15 +79,12 @@ namespace Xamarin.Forms
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Button), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Button), 14.0);
         public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(Button), FontAttributes.None);
-        public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(Button), null);
         public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(ImageSource), typeof(Button), null);
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Button), Color.Default);
         public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create(nameof(BorderWidth), typeof(double), typeof(Button), -1.0);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(Button), -1);
 
         public event EventHandler Clicked;
-        public event EventHandler Pressed;
-        public event EventHandler Released;
 
         public string Text
         {
@@ -144,12 +122,6 @@ namespace Xamarin.Forms
             set { SetValue(FontAttributesProperty, value); }
         }
 
-        public string FontFamily
-        {
-            get { return (string)GetValue(FontFamilyProperty); }
-            set { SetValue(FontFamilyProperty, value); }
-        }
-
         public ImageSource ImageSource
         {
             get { return (ImageSource)GetValue(ImageSourceProperty); }
@@ -181,14 +153,12 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            Pressed?.Invoke(this, EventArgs.Empty);
             Clicked?.Invoke(this, EventArgs.Empty);
             ICommand command = Command;
             if (command != null && command.CanExecute(CommandParameter))
             {
                 command.Execute(CommandParameter);
             }
-            Released?.Invoke(this, EventArgs.Empty);
         }
 
         private void OnCommandChanged(ICommand oldCommand, ICommand newCommand)
@@ -213,7 +183,7 @@ namespace Xamarin.Forms
         {
             if (Command != null)
             {
-                IsEnabled = Command.CanExecute(CommandParameter);
+                SetValueKeepingBindings(IsEnabledProperty, Command.CanExecute(CommandParameter));
             }
         }
     }
@@ -224,12 +194,8 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView), Keyboard.Default);
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputView), null);
-        public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor), typeof(Color), typeof(InputView), Color.Default);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(InputView), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(InputView), 14.0);
-        public static readonly BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(InputView), FontAttributes.None);
-        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create(nameof(MaxLength), typeof(int), typeof(InputView), int.MaxValue);
-        public static readonly BindableProperty IsReadOnlyProperty = BindableProperty.Create(nameof(IsReadOnly), typeof(bool), typeof(InputView), false);
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
@@ -251,12 +217,6 @@ namespace Xamarin.Forms
             set { SetValue(PlaceholderProperty, value); }
         }
 
-        public Color PlaceholderColor
-        {
-            get { return (Color)GetValue(PlaceholderColorProperty); }
-            set { SetValue(PlaceholderColorProperty, value); }
-        }
-
         public Color TextColor
         {
             get { return (Color)GetValue(TextColorProperty); }
@@ -268,31 +228,11 @@ namespace Xamarin.Forms
             get { return (double)GetValue(FontSizeProperty); }
             set { SetValue(FontSizeProperty, value); }
         }
-
-        public FontAttributes FontAttributes
-        {
-            get { return (FontAttributes)GetValue(FontAttributesProperty); }
-            set { SetValue(FontAttributesProperty, value); }
-        }
-
-        public int MaxLength
-        {
-            get { return (int)GetValue(MaxLengthProperty); }
-            set { SetValue(MaxLengthProperty, value); }
-        }
-
-        public bool IsReadOnly
-        {
-            get { return (bool)GetValue(IsReadOnlyProperty); }
-            set { SetValue(IsReadOnlyProperty, value); }
-        }
     }
 
     public class Entry : InputView
     {
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
-        public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create(nameof(IsPassword), typeof(bool), typeof(Entry), false);
-        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand), typeof(Entry), null);
 
         public event EventHandler Completed;
 
@@ -302,26 +242,10 @@ namespace Xamarin.Forms
             set { SetValue(HorizontalTextAlignmentProperty, value); }
         }
 
-        public bool IsPassword
-        {
-            get { return (bool)GetValue(IsPasswordProperty); }
-            set { SetValue(IsPasswordProperty, value); }
-        }
-
-        public ICommand ReturnCommand
-        {
-            get { return (ICommand)GetValue(ReturnCommandProperty); }
-            set { SetValue(ReturnCommandProperty, value); }
-        }
-
         /// <summary>What the keyboard's return key does.</summary>
         public void SendCompleted()
         {
             Completed?.Invoke(this, EventArgs.Empty);
-            if (ReturnCommand != null && ReturnCommand.CanExecute(null))
-            {
-                ReturnCommand.Execute(null);
-            }
         }
     }
 
@@ -341,8 +265,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(Switch), false, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((Switch)b).Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
-        public static readonly BindableProperty OnColorProperty = BindableProperty.Create(nameof(OnColor), typeof(Color), typeof(Switch), Color.Default);
-        public static readonly BindableProperty ThumbColorProperty = BindableProperty.Create(nameof(ThumbColor), typeof(Color), typeof(Switch), Color.Default);
 
         public event EventHandler<ToggledEventArgs> Toggled;
 
@@ -351,39 +273,6 @@ namespace Xamarin.Forms
             get { return (bool)GetValue(IsToggledProperty); }
             set { SetValue(IsToggledProperty, value); }
         }
-
-        public Color OnColor
-        {
-            get { return (Color)GetValue(OnColorProperty); }
-            set { SetValue(OnColorProperty, value); }
-        }
-
-        public Color ThumbColor
-        {
-            get { return (Color)GetValue(ThumbColorProperty); }
-            set { SetValue(ThumbColorProperty, value); }
-        }
-    }
-
-    public class CheckBox : View
-    {
-        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBox), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CheckBox)b).CheckedChanged?.Invoke(b, new CheckedChangedEventArgs((bool)n)));
-        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(CheckBox), Color.Default);
-
-        public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
-
-        public bool IsChecked
-        {
-            get { return (bool)GetValue(IsCheckedProperty); }
-            set { SetValue(IsCheckedProperty, value); }
-        }
-
-        public Color Color
-        {
-            get { return (Color)GetValue(ColorProperty); }
-            set { SetValue(ColorProperty, value); }
-        }
     }
 
     public class Slider : View
@@ -391,21 +280,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty MinimumProperty = BindableProperty.Create(nameof(Minimum), typeof(double), typeof(Slider), 0.0);
         public static readonly BindableProperty MaximumProperty = BindableProperty.Create(nameof(Maximum), typeof(double), typeof(Slider), 1.0);
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(double), typeof(Slider), 0.0, BindingMode.TwoWay,
-            coerceValue: (b, v) => Math.Min(((Slider)b).Maximum, Math.Max(((Slider)b).Minimum, (double)v)),
-            propertyChanged: (b, o, n) => ((Slider)b).ValueChanged?.Invoke(b, new ValueChangedEventArgs((double)o, (double)n)));
-
-        public Slider()
-        {
-        }
-
-        public Slider(double min, double max, double val)
-        {
-            Maximum = max;
-            Minimum = min;
-            Value = val;
-        }
-
-        public event EventHandler<ValueChangedEventArgs> ValueChanged;
+            coerceValue: (b, v) => Math.Min(((Slider)b).Maximum, Math.Max(((Slider)b).Minimum, (double)v)));
 
         public double Minimum
         {
@@ -430,7 +305,6 @@ namespace Xamarin.Forms
     public class Picker : View
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Picker), null);
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(Picker), Color.Default);
         public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(Picker), 14.0);
         public static readonly BindableProperty SelectedIndexProperty = BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(Picker), -1, BindingMode.TwoWay,
             coerceValue: (b, v) => ((Picker)b).CoerceIndex((int)v),
@@ -445,7 +319,7 @@ namespace Xamarin.Forms
 
         public Picker()
         {
-            _items.CollectionChanged += (s, e) => { SelectedIndex = CoerceIndex(SelectedIndex); };
+            _items.CollectionChanged += (s, e) => SetValueKeepingBindings(SelectedIndexProperty, CoerceIndex(SelectedIndex));
         }
 
         public event EventHandler SelectedIndexChanged;
@@ -461,18 +335,10 @@ namespace Xamarin.Forms
             set { SetValue(ItemsSourceProperty, value); }
         }
 
-        public BindingBase ItemDisplayBinding { get; set; }
-
         public string Title
         {
             get { return (string)GetValue(TitleProperty); }
             set { SetValue(TitleProperty, value); }
-        }
-
-        public Color TextColor
-        {
-            get { return (Color)GetValue(TextColorProperty); }
-            set { SetValue(TextColorProperty, value); }
         }
 
         public double FontSize
@@ -517,7 +383,7 @@ namespace Xamarin.Forms
             if (!_syncing)
             {
                 _syncing = true;
-                SelectedItem = ItemAt(SelectedIndex);
+                SetValueKeepingBindings(SelectedItemProperty, ItemAt(SelectedIndex));
                 _syncing = false;
             }
             SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
@@ -530,7 +396,7 @@ namespace Xamarin.Forms
                 return;
             }
             _syncing = true;
-            SelectedIndex = ItemsSource != null ? ItemsSource.IndexOf(item) : _items.IndexOf(item as string);
+            SetValueKeepingBindings(SelectedIndexProperty, ItemsSource != null ? ItemsSource.IndexOf(item) : _items.IndexOf(item as string));
             _syncing = false;
         }
 
@@ -554,18 +420,11 @@ namespace Xamarin.Forms
     public class BoxView : View
     {
         public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(BoxView), Color.Default);
-        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(double), typeof(BoxView), 0.0);
 
         public Color Color
         {
             get { return (Color)GetValue(ColorProperty); }
             set { SetValue(ColorProperty, value); }
-        }
-
-        public double CornerRadius
-        {
-            get { return (double)GetValue(CornerRadiusProperty); }
-            set { SetValue(CornerRadiusProperty, value); }
         }
     }
 
@@ -615,12 +474,6 @@ namespace Xamarin.Forms
             get { return (WebViewSource)GetValue(SourceProperty); }
             set { SetValue(SourceProperty, value); }
         }
-
-        public bool CanGoBack { get; private set; }
-
-        public void Reload()
-        {
-        }
     }
 
     /// <summary>Views made from ItemTemplate over ItemsSource, one shown at Position.</summary>
@@ -631,13 +484,10 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(CarouselView), null,
             propertyChanged: (b, o, n) => ((CarouselView)b).OnItemsSourceChanged());
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselView), 0, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((CarouselView)b).OnPositionChanged((int)o, (int)n));
+            propertyChanged: (b, o, n) => ((CarouselView)b).OnPositionChanged((int)n));
         public static readonly BindableProperty CurrentItemProperty = BindableProperty.Create(nameof(CurrentItem), typeof(object), typeof(CarouselView), null, BindingMode.TwoWay);
-        public static readonly BindableProperty IsSwipeEnabledProperty = BindableProperty.Create(nameof(IsSwipeEnabled), typeof(bool), typeof(CarouselView), true);
 
         private readonly List<object> _items = new List<object>();
-
-        public event EventHandler<PositionChangedEventArgs> PositionChanged;
 
         public IEnumerable ItemsSource
         {
@@ -662,14 +512,6 @@ namespace Xamarin.Forms
             get { return GetValue(CurrentItemProperty); }
             set { SetValue(CurrentItemProperty, value); }
         }
-
-        public bool IsSwipeEnabled
-        {
-            get { return (bool)GetValue(IsSwipeEnabledProperty); }
-            set { SetValue(IsSwipeEnabledProperty, value); }
-        }
-
-        public IndicatorView IndicatorView { get; set; }
 
         /// <summary>The views made from the template, one an item.</summary>
         public IReadOnlyList<object> ItemViews
@@ -703,7 +545,7 @@ namespace Xamarin.Forms
                 changing.CollectionChanged -= OnCollectionChanged;
                 changing.CollectionChanged += OnCollectionChanged;
             }
-            CurrentItem = Position >= 0 && Position < _items.Count ? ItemAt(Position) : null;
+            SetValueKeepingBindings(CurrentItemProperty, Position >= 0 && Position < _items.Count ? ItemAt(Position) : null);
         }
 
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -724,38 +566,19 @@ namespace Xamarin.Forms
             return null;
         }
 
-        private void OnPositionChanged(int oldPosition, int newPosition)
+        private void OnPositionChanged(int newPosition)
         {
             if (ItemsSource != null)
             {
-                CurrentItem = ItemAt(newPosition);
+                SetValueKeepingBindings(CurrentItemProperty, ItemAt(newPosition));
             }
-            if (IndicatorView != null)
-            {
-                IndicatorView.Position = newPosition;
-            }
-            PositionChanged?.Invoke(this, new PositionChangedEventArgs(oldPosition, newPosition));
         }
-    }
-
-    public class PositionChangedEventArgs : EventArgs
-    {
-        public PositionChangedEventArgs(int previousPosition, int currentPosition)
-        {
-            PreviousPosition = previousPosition;
-            CurrentPosition = currentPosition;
-        }
-
-        public int PreviousPosition { get; }
-        public int CurrentPosition { get; }
     }
 
     public class IndicatorView : View
     {
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(IndicatorView), 0, BindingMode.TwoWay);
         public static readonly BindableProperty CountProperty = BindableProperty.Create(nameof(Count), typeof(int), typeof(IndicatorView), 0);
-        public static readonly BindableProperty IndicatorColorProperty = BindableProperty.Create(nameof(IndicatorColor), typeof(Color), typeof(IndicatorView), Color.Default);
-        public static readonly BindableProperty SelectedIndicatorColorProperty = BindableProperty.Create(nameof(SelectedIndicatorColor), typeof(Color), typeof(IndicatorView), Color.Default);
 
         public int Position
         {
@@ -767,18 +590,6 @@ namespace Xamarin.Forms
         {
             get { return (int)GetValue(CountProperty); }
             set { SetValue(CountProperty, value); }
-        }
-
-        public Color IndicatorColor
-        {
-            get { return (Color)GetValue(IndicatorColorProperty); }
-            set { SetValue(IndicatorColorProperty, value); }
-        }
-
-        public Color SelectedIndicatorColor
-        {
-            get { return (Color)GetValue(SelectedIndicatorColorProperty); }
-            set { SetValue(SelectedIndicatorColorProperty, value); }
         }
     }
 }

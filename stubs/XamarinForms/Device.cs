@@ -188,7 +188,6 @@ namespace Xamarin.Forms
 
         public static string RuntimePlatform { get; set; } = Android;
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
-        public static FlowDirection FlowDirection { get; set; } = FlowDirection.LeftToRight;
 
         public static bool IsInvokeRequired
         {
@@ -198,37 +197,6 @@ namespace Xamarin.Forms
         public static void BeginInvokeOnMainThread(Action action)
         {
             MainLoop.Invoke(action);
-        }
-
-        public static Task InvokeOnMainThreadAsync(Action action)
-        {
-            return InvokeOnMainThreadAsync(() =>
-            {
-                action();
-                return true;
-            });
-        }
-
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func)
-        {
-            var result = new TaskCompletionSource<T>();
-            MainLoop.Invoke(() =>
-            {
-                try
-                {
-                    result.SetResult(func());
-                }
-                catch (Exception e)
-                {
-                    result.SetException(e);
-                }
-            });
-            return result.Task;
-        }
-
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
-        {
-            return InvokeOnMainThreadAsync<Task>(funcTask).Unwrap();
         }
 
         /// <summary>Calls the callback on the main loop every interval while it returns true.</summary>
@@ -304,78 +272,5 @@ namespace Xamarin.Forms
             }
         }
 
-        public static double GetNamedSize(NamedSize size, Element targetElement)
-        {
-            return GetNamedSize(size, targetElement?.GetType());
-        }
-
-        public static T OnPlatform<T>(T iOS, T Android, T WinPhone)
-        {
-            return RuntimePlatform == Device.iOS ? iOS : (RuntimePlatform == Device.Android ? Android : WinPhone);
-        }
-
-        public static void OpenUri(Uri uri)
-        {
-            OpenedUris.Add(uri);
-        }
-
-        /// <summary>The addresses the app asked the phone to open, for a host to show.</summary>
-        public static List<Uri> OpenedUris { get; } = new List<Uri>();
-    }
-
-    public enum FlowDirection
-    {
-        MatchParent,
-        LeftToRight,
-        RightToLeft
-    }
-
-    public class On
-    {
-        public string Platform { get; set; }
-        public object Value { get; set; }
-    }
-
-    /// <summary>A value chosen by the platform the app runs on (Android here).</summary>
-    [ContentProperty("Platforms")]
-    public class OnPlatform<T>
-    {
-        public T Default { get; set; }
-        public IList<On> Platforms { get; } = new List<On>();
-
-        public static implicit operator T(OnPlatform<T> onPlatform)
-        {
-            foreach (On on in onPlatform.Platforms)
-            {
-                if (on.Platform != null && System.Array.IndexOf(on.Platform.Split(','), Device.RuntimePlatform) >= 0)
-                {
-                    return (T)BindableObject.ConvertTo(on.Value, typeof(T));
-                }
-            }
-            return onPlatform.Default;
-        }
-    }
-
-    public class OnIdiom<T>
-    {
-        public T Phone { get; set; }
-        public T Tablet { get; set; }
-        public T Desktop { get; set; }
-        public T Default { get; set; }
-
-        public static implicit operator T(OnIdiom<T> onIdiom)
-        {
-            switch (Device.Idiom)
-            {
-                case TargetIdiom.Phone:
-                    return onIdiom.Phone;
-                case TargetIdiom.Tablet:
-                    return onIdiom.Tablet;
-                case TargetIdiom.Desktop:
-                    return onIdiom.Desktop;
-                default:
-                    return onIdiom.Default;
-            }
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms (Element, NavigableElement, VisualElement, View, Behavior, ResourceDictionary, Style), written from the program's callers.
+// Stand-in for Xamarin.Forms (Element, NavigableElement, VisualElement, View, Behavior, ResourceDictionary), written from the program's callers.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,7 +11,6 @@ namespace Xamarin.Forms
     public abstract class Element : BindableObject, IElementController
     {
         public static readonly BindableProperty ClassIdProperty = BindableProperty.Create(nameof(ClassId), typeof(string), typeof(Element), null);
-        public static readonly BindableProperty AutomationIdProperty = BindableProperty.Create(nameof(AutomationId), typeof(string), typeof(Element), null);
 
         private readonly List<Element> _logicalChildren = new List<Element>();
         private readonly List<Element> _contextChildren = new List<Element>();
@@ -20,20 +19,11 @@ namespace Xamarin.Forms
 
         public event EventHandler<ElementEventArgs> ChildAdded;
         public event EventHandler<ElementEventArgs> ChildRemoved;
-        public event EventHandler ParentChanged;
-
-        public Guid Id { get; } = Guid.NewGuid();
 
         public string ClassId
         {
             get { return (string)GetValue(ClassIdProperty); }
             set { SetValue(ClassIdProperty, value); }
-        }
-
-        public string AutomationId
-        {
-            get { return (string)GetValue(AutomationIdProperty); }
-            set { SetValue(AutomationIdProperty, value); }
         }
 
         public string StyleId { get; set; }
@@ -55,7 +45,6 @@ namespace Xamarin.Forms
                 }
                 OnParentSet();
                 OnPropertyChanged(nameof(Parent));
-                ParentChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -67,10 +56,10 @@ namespace Xamarin.Forms
 
         public void SetValueFromRenderer(BindableProperty property, object value)
         {
-            SetValue(property, value);
+            SetValueKeepingBindings(property, value);
         }
 
-        public object FindByName(string name)
+        internal object FindByName(string name)
         {
             for (Element e = this; e != null; e = e.Parent)
             {
@@ -179,14 +168,6 @@ namespace Xamarin.Forms
         public Element Element { get; }
     }
 
-    public static class NameScopeExtensions
-    {
-        public static T FindByName<T>(this Element element, string name)
-        {
-            return (T)element.FindByName(name);
-        }
-    }
-
     public abstract class NavigableElement : Element
     {
         private INavigation _navigation;
@@ -222,14 +203,11 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1.0);
         public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0.0);
         public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0.0);
-        public static readonly BindableProperty AnchorXProperty = BindableProperty.Create(nameof(AnchorX), typeof(double), typeof(VisualElement), 0.5);
         public static readonly BindableProperty AnchorYProperty = BindableProperty.Create(nameof(AnchorY), typeof(double), typeof(VisualElement), 0.5);
         public static readonly BindableProperty XProperty = BindableProperty.Create(nameof(X), typeof(double), typeof(VisualElement), 0.0);
         public static readonly BindableProperty YProperty = BindableProperty.Create(nameof(Y), typeof(double), typeof(VisualElement), 0.0);
         public static readonly BindableProperty WidthProperty = BindableProperty.Create(nameof(Width), typeof(double), typeof(VisualElement), -1.0);
         public static readonly BindableProperty HeightProperty = BindableProperty.Create(nameof(Height), typeof(double), typeof(VisualElement), -1.0);
-        public static readonly BindableProperty StyleProperty = BindableProperty.Create(nameof(Style), typeof(Style), typeof(VisualElement), null,
-            propertyChanged: (b, o, n) => ((Style)n)?.ApplyTo(b));
 
         private readonly ObservableCollection<Behavior> _behaviors = new ObservableCollection<Behavior>();
         private ResourceDictionary _resources;
@@ -327,12 +305,6 @@ namespace Xamarin.Forms
             set { SetValue(TranslationYProperty, value); }
         }
 
-        public double AnchorX
-        {
-            get { return (double)GetValue(AnchorXProperty); }
-            set { SetValue(AnchorXProperty, value); }
-        }
-
         public double AnchorY
         {
             get { return (double)GetValue(AnchorYProperty); }
@@ -362,12 +334,6 @@ namespace Xamarin.Forms
         public Rectangle Bounds
         {
             get { return new Rectangle(X, Y, Width, Height); }
-        }
-
-        public Style Style
-        {
-            get { return (Style)GetValue(StyleProperty); }
-            set { SetValue(StyleProperty, value); }
         }
 
         public IList<Behavior> Behaviors
@@ -404,10 +370,10 @@ namespace Xamarin.Forms
         public void Layout(Rectangle bounds)
         {
             bool sizeChanged = bounds.Width != Width || bounds.Height != Height;
-            SetValue(XProperty, bounds.X);
-            SetValue(YProperty, bounds.Y);
-            SetValue(WidthProperty, bounds.Width);
-            SetValue(HeightProperty, bounds.Height);
+            SetValueKeepingBindings(XProperty, bounds.X);
+            SetValueKeepingBindings(YProperty, bounds.Y);
+            SetValueKeepingBindings(WidthProperty, bounds.Width);
+            SetValueKeepingBindings(HeightProperty, bounds.Height);
             if (sizeChanged)
             {
                 OnSizeAllocated(bounds.Width, bounds.Height);
@@ -422,13 +388,13 @@ namespace Xamarin.Forms
 
         public bool Focus()
         {
-            SetValue(IsFocusedProperty, true);
+            SetValueKeepingBindings(IsFocusedProperty, true);
             return true;
         }
 
         public void Unfocus()
         {
-            SetValue(IsFocusedProperty, false);
+            SetValueKeepingBindings(IsFocusedProperty, false);
         }
 
         protected virtual SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
@@ -597,11 +563,6 @@ namespace Xamarin.Forms
     /// <summary>Named resources; a lookup climbs the element tree, then the application.</summary>
     public class ResourceDictionary : Dictionary<string, object>
     {
-        public void Add(Style style)
-        {
-            this[style.TargetType.FullName] = style;
-        }
-
         internal static bool TryFind(Element element, string key, out object value)
         {
             for (Element e = element; e != null; e = e.Parent)
@@ -617,33 +578,6 @@ namespace Xamarin.Forms
             }
             value = null;
             return Application.Current != null && Application.Current.LocalResources.TryGetValue(key, out value);
-        }
-    }
-
-    public class Setter
-    {
-        public BindableProperty Property { get; set; }
-        public object Value { get; set; }
-    }
-
-    public class Style
-    {
-        public Style(Type targetType)
-        {
-            TargetType = targetType;
-        }
-
-        public Type TargetType { get; }
-        public IList<Setter> Setters { get; } = new List<Setter>();
-        public Style BasedOn { get; set; }
-
-        internal void ApplyTo(BindableObject bindable)
-        {
-            BasedOn?.ApplyTo(bindable);
-            foreach (Setter setter in Setters)
-            {
-                bindable.SetValue(setter.Property, setter.Value);
-            }
         }
     }
 }

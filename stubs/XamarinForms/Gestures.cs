@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms (gesture recognizers), written from the program's callers. A host raises them with SendTapped, SendPan and SendSwiped.
+// Stand-in for Xamarin.Forms (gesture recognizers), written from the program's callers. A host raises them with SendTapped and SendPan.
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
@@ -106,66 +106,6 @@ namespace Xamarin.Forms
         public void SendPan(View sender, double totalX, double totalY, GestureStatus status, int gestureId = 1)
         {
             PanUpdated?.Invoke(sender, new PanUpdatedEventArgs(status, gestureId, totalX, totalY));
-        }
-    }
-
-    public class SwipedEventArgs : EventArgs
-    {
-        public SwipedEventArgs(object parameter, SwipeDirection direction)
-        {
-            Parameter = parameter;
-            Direction = direction;
-        }
-
-        public object Parameter { get; }
-        public SwipeDirection Direction { get; }
-    }
-
-    public class SwipeGestureRecognizer : GestureRecognizer
-    {
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(SwipeGestureRecognizer), null);
-        public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(SwipeGestureRecognizer), null);
-        public static readonly BindableProperty DirectionProperty = BindableProperty.Create(nameof(Direction), typeof(SwipeDirection), typeof(SwipeGestureRecognizer), default(SwipeDirection));
-        public static readonly BindableProperty ThresholdProperty = BindableProperty.Create(nameof(Threshold), typeof(uint), typeof(SwipeGestureRecognizer), 100u);
-
-        public event EventHandler<SwipedEventArgs> Swiped;
-
-        public ICommand Command
-        {
-            get { return (ICommand)GetValue(CommandProperty); }
-            set { SetValue(CommandProperty, value); }
-        }
-
-        public object CommandParameter
-        {
-            get { return GetValue(CommandParameterProperty); }
-            set { SetValue(CommandParameterProperty, value); }
-        }
-
-        public SwipeDirection Direction
-        {
-            get { return (SwipeDirection)GetValue(DirectionProperty); }
-            set { SetValue(DirectionProperty, value); }
-        }
-
-        public uint Threshold
-        {
-            get { return (uint)GetValue(ThresholdProperty); }
-            set { SetValue(ThresholdProperty, value); }
-        }
-
-        /// <summary>Raises a swipe on the view when its direction is one this recognizer listens for.</summary>
-        public void SendSwiped(View sender, SwipeDirection direction)
-        {
-            if ((Direction & direction) == 0)
-            {
-                return;
-            }
-            if (Command != null && Command.CanExecute(CommandParameter))
-            {
-                Command.Execute(CommandParameter);
-            }
-            Swiped?.Invoke(sender, new SwipedEventArgs(CommandParameter, direction));
         }
     }
 }

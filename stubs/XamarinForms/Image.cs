@@ -35,19 +35,9 @@ namespace Xamarin.Forms
             return FromResource(resource, resolvingType.Assembly);
         }
 
-        public static ImageSource FromUri(Uri uri)
-        {
-            return new UriImageSource { Uri = uri };
-        }
-
         public static implicit operator ImageSource(string source)
         {
-            return Uri.TryCreate(source, UriKind.Absolute, out Uri uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
-        }
-
-        public static implicit operator ImageSource(Uri uri)
-        {
-            return FromUri(uri);
+            return FromFile(source);
         }
     }
 
@@ -98,22 +88,11 @@ namespace Xamarin.Forms
         }
     }
 
-    public sealed class UriImageSource : ImageSource
-    {
-        public Uri Uri { get; set; }
-
-        public override string ToString()
-        {
-            return "Uri: " + Uri;
-        }
-    }
-
     public class Image : View
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(Image), null,
             propertyChanged: (b, o, n) => ((Image)b).OnSourceChanged((ImageSource)o, (ImageSource)n));
         public static readonly BindableProperty AspectProperty = BindableProperty.Create(nameof(Aspect), typeof(Aspect), typeof(Image), Aspect.AspectFit);
-        public static readonly BindableProperty IsOpaqueProperty = BindableProperty.Create(nameof(IsOpaque), typeof(bool), typeof(Image), false);
 
         public ImageSource Source
         {
@@ -125,17 +104,6 @@ namespace Xamarin.Forms
         {
             get { return (Aspect)GetValue(AspectProperty); }
             set { SetValue(AspectProperty, value); }
-        }
-
-        public bool IsOpaque
-        {
-            get { return (bool)GetValue(IsOpaqueProperty); }
-            set { SetValue(IsOpaqueProperty, value); }
-        }
-
-        public bool IsLoading
-        {
-            get { return false; }
         }
 
         private void OnSourceChanged(ImageSource oldSource, ImageSource newSource)

@@ -54,16 +54,6 @@ namespace Xamarin.Forms
         {
         }
 
-        public IDictionary<BindableProperty, BindingBase> Bindings
-        {
-            get { return _bindings; }
-        }
-
-        public IDictionary<BindableProperty, object> Values
-        {
-            get { return _values; }
-        }
-
         public void SetBinding(BindableProperty property, BindingBase binding)
         {
             _bindings[property] = binding;
@@ -117,19 +107,6 @@ namespace Xamarin.Forms
         protected abstract DataTemplate OnSelectTemplate(object item, BindableObject container);
     }
 
-    public static class DataTemplateExtensions
-    {
-        public static DataTemplate SelectDataTemplate(this DataTemplate self, object item, BindableObject container)
-        {
-            return self.SelectTemplateCore(item, container);
-        }
-
-        public static object CreateContent(this DataTemplate self, object item, BindableObject container)
-        {
-            return self.SelectTemplateCore(item, container).CreateContent();
-        }
-    }
-
     /// <summary>A row of a list or table.</summary>
     public abstract class Cell : Element
     {
@@ -140,7 +117,6 @@ namespace Xamarin.Forms
         public event EventHandler Tapped;
         public event EventHandler Appearing;
         public event EventHandler Disappearing;
-        public event EventHandler ForceUpdateSizeRequested;
 
         public bool IsEnabled
         {
@@ -158,17 +134,6 @@ namespace Xamarin.Forms
             }
         }
 
-        public double RenderHeight
-        {
-            get { return Height; }
-        }
-
-        public IList<MenuItem> ContextActions { get; } = new List<MenuItem>();
-
-        public void ForceUpdateSize()
-        {
-            ForceUpdateSizeRequested?.Invoke(this, EventArgs.Empty);
-        }
 
         public void SendAppearing()
         {
@@ -232,8 +197,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(TextCell), null);
         public static readonly BindableProperty DetailProperty = BindableProperty.Create(nameof(Detail), typeof(string), typeof(TextCell), null);
-        public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(TextCell), Color.Default);
-        public static readonly BindableProperty DetailColorProperty = BindableProperty.Create(nameof(DetailColor), typeof(Color), typeof(TextCell), Color.Default);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(TextCell), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TextCell), null);
 
@@ -247,18 +210,6 @@ namespace Xamarin.Forms
         {
             get { return (string)GetValue(DetailProperty); }
             set { SetValue(DetailProperty, value); }
-        }
-
-        public Color TextColor
-        {
-            get { return (Color)GetValue(TextColorProperty); }
-            set { SetValue(TextColorProperty, value); }
-        }
-
-        public Color DetailColor
-        {
-            get { return (Color)GetValue(DetailColorProperty); }
-            set { SetValue(DetailColorProperty, value); }
         }
 
         public ICommand Command
@@ -280,38 +231,6 @@ namespace Xamarin.Forms
             {
                 Command.Execute(CommandParameter);
             }
-        }
-    }
-
-    public class ImageCell : TextCell
-    {
-        public static readonly BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(ImageSource), typeof(ImageCell), null);
-
-        public ImageSource ImageSource
-        {
-            get { return (ImageSource)GetValue(ImageSourceProperty); }
-            set { SetValue(ImageSourceProperty, value); }
-        }
-    }
-
-    public class SwitchCell : Cell
-    {
-        public static readonly BindableProperty OnProperty = BindableProperty.Create(nameof(On), typeof(bool), typeof(SwitchCell), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((SwitchCell)b).OnChanged?.Invoke(b, new ToggledEventArgs((bool)n)));
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(SwitchCell), null);
-
-        public event EventHandler<ToggledEventArgs> OnChanged;
-
-        public bool On
-        {
-            get { return (bool)GetValue(OnProperty); }
-            set { SetValue(OnProperty, value); }
-        }
-
-        public string Text
-        {
-            get { return (string)GetValue(TextProperty); }
-            set { SetValue(TextProperty, value); }
         }
     }
 
@@ -448,12 +367,6 @@ namespace Xamarin.Forms
         public int SelectedItemIndex { get; }
     }
 
-    public enum ListViewSelectionMode
-    {
-        None,
-        Single
-    }
-
     public class ListView : ItemsView<Cell>
     {
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(ListView), null, BindingMode.OneWayToSource,
@@ -461,30 +374,15 @@ namespace Xamarin.Forms
         public static readonly BindableProperty RowHeightProperty = BindableProperty.Create(nameof(RowHeight), typeof(int), typeof(ListView), -1);
         public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create(nameof(HasUnevenRows), typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(ListView), false, BindingMode.TwoWay);
-        public static readonly BindableProperty IsPullToRefreshEnabledProperty = BindableProperty.Create(nameof(IsPullToRefreshEnabled), typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty RefreshCommandProperty = BindableProperty.Create(nameof(RefreshCommand), typeof(ICommand), typeof(ListView), null);
-        public static readonly BindableProperty SeparatorColorProperty = BindableProperty.Create(nameof(SeparatorColor), typeof(Color), typeof(ListView), Color.Default);
-        public static readonly BindableProperty SeparatorVisibilityProperty = BindableProperty.Create(nameof(SeparatorVisibility), typeof(SeparatorVisibility), typeof(ListView), SeparatorVisibility.Default);
-        public static readonly BindableProperty HeaderProperty = BindableProperty.Create(nameof(Header), typeof(object), typeof(ListView), null);
-        public static readonly BindableProperty FooterProperty = BindableProperty.Create(nameof(Footer), typeof(object), typeof(ListView), null);
-        public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(ListViewSelectionMode), typeof(ListView), ListViewSelectionMode.Single);
 
         public ListView()
         {
         }
 
-        public ListView(ListViewCachingStrategy strategy)
-        {
-            CachingStrategy = strategy;
-        }
-
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
         public event EventHandler Refreshing;
-        public event EventHandler<ItemVisibilityEventArgs> ItemAppearing;
-        public event EventHandler<ItemVisibilityEventArgs> ItemDisappearing;
-
-        public ListViewCachingStrategy CachingStrategy { get; }
 
         public object SelectedItem
         {
@@ -510,53 +408,15 @@ namespace Xamarin.Forms
             set { SetValue(IsRefreshingProperty, value); }
         }
 
-        public bool IsPullToRefreshEnabled
-        {
-            get { return (bool)GetValue(IsPullToRefreshEnabledProperty); }
-            set { SetValue(IsPullToRefreshEnabledProperty, value); }
-        }
-
         public ICommand RefreshCommand
         {
             get { return (ICommand)GetValue(RefreshCommandProperty); }
             set { SetValue(RefreshCommandProperty, value); }
         }
 
-        public Color SeparatorColor
-        {
-            get { return (Color)GetValue(SeparatorColorProperty); }
-            set { SetValue(SeparatorColorProperty, value); }
-        }
-
-        public SeparatorVisibility SeparatorVisibility
-        {
-            get { return (SeparatorVisibility)GetValue(SeparatorVisibilityProperty); }
-            set { SetValue(SeparatorVisibilityProperty, value); }
-        }
-
-        public object Header
-        {
-            get { return GetValue(HeaderProperty); }
-            set { SetValue(HeaderProperty, value); }
-        }
-
-        public object Footer
-        {
-            get { return GetValue(FooterProperty); }
-            set { SetValue(FooterProperty, value); }
-        }
-
-        public ListViewSelectionMode SelectionMode
-        {
-            get { return (ListViewSelectionMode)GetValue(SelectionModeProperty); }
-            set { SetValue(SelectionModeProperty, value); }
-        }
-
-        public bool IsGroupingEnabled { get; set; }
-
         public void BeginRefresh()
         {
-            IsRefreshing = true;
+            SetValueKeepingBindings(IsRefreshingProperty, true);
             Refreshing?.Invoke(this, EventArgs.Empty);
             if (RefreshCommand != null && RefreshCommand.CanExecute(null))
             {
@@ -566,11 +426,7 @@ namespace Xamarin.Forms
 
         public void EndRefresh()
         {
-            IsRefreshing = false;
-        }
-
-        public void ScrollTo(object item, ScrollToPosition position, bool animated)
-        {
+            SetValueKeepingBindings(IsRefreshingProperty, false);
         }
 
         /// <summary>What a tap on the row at <paramref name="index"/> does: the row's own tap, the selection, then ItemTapped.</summary>
@@ -582,10 +438,7 @@ namespace Xamarin.Forms
             }
             object item = RowItems[index];
             Rows[index].SendTapped();
-            if (SelectionMode != ListViewSelectionMode.None)
-            {
-                SelectedItem = item;
-            }
+            SetValueKeepingBindings(SelectedItemProperty, item);
             ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
         }
 
@@ -599,7 +452,6 @@ namespace Xamarin.Forms
         protected override void SetupContent(Cell content, int index)
         {
             base.SetupContent(content, index);
-            ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(RowItems[index], index));
             content.SendAppearing();
         }
 
@@ -615,18 +467,6 @@ namespace Xamarin.Forms
             }
             ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(item, index));
         }
-    }
-
-    public class ItemVisibilityEventArgs : EventArgs
-    {
-        public ItemVisibilityEventArgs(object item, int itemIndex)
-        {
-            Item = item;
-            ItemIndex = itemIndex;
-        }
-
-        public object Item { get; }
-        public int ItemIndex { get; }
     }
 
     public abstract class TableSectionBase : BindableObject

@@ -53,8 +53,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Layout), default(Thickness));
         public static readonly BindableProperty IsClippedToBoundsProperty = BindableProperty.Create(nameof(IsClippedToBounds), typeof(bool), typeof(Layout), false);
 
-        public event EventHandler LayoutChanged;
-
         public Thickness Padding
         {
             get { return (Thickness)GetValue(PaddingProperty); }
@@ -72,14 +70,6 @@ namespace Xamarin.Forms
             OnSizeAllocated(Width, Height);
         }
 
-        public void RaiseChild(View view)
-        {
-        }
-
-        public void LowerChild(View view)
-        {
-        }
-
         protected virtual void InvalidateLayout()
         {
             InvalidateMeasure();
@@ -93,7 +83,6 @@ namespace Xamarin.Forms
         {
             base.OnSizeAllocated(width, height);
             LayoutChildren(Padding.Left, Padding.Top, Math.Max(0, width - Padding.HorizontalThickness), Math.Max(0, height - Padding.VerticalThickness));
-            LayoutChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -215,7 +204,6 @@ namespace Xamarin.Forms
             validateValue: (b, v) => (int)v >= 1);
         public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1,
             validateValue: (b, v) => (int)v >= 1);
-        public static readonly BindableProperty RowSpacingProperty = BindableProperty.Create(nameof(RowSpacing), typeof(double), typeof(Grid), 6.0);
         public static readonly BindableProperty ColumnSpacingProperty = BindableProperty.Create(nameof(ColumnSpacing), typeof(double), typeof(Grid), 6.0);
 
         public Grid()
@@ -226,12 +214,6 @@ namespace Xamarin.Forms
         public new IGridList<View> Children { get; }
         public ColumnDefinitionCollection ColumnDefinitions { get; set; } = new ColumnDefinitionCollection();
         public RowDefinitionCollection RowDefinitions { get; set; } = new RowDefinitionCollection();
-
-        public double RowSpacing
-        {
-            get { return (double)GetValue(RowSpacingProperty); }
-            set { SetValue(RowSpacingProperty, value); }
-        }
 
         public double ColumnSpacing
         {
@@ -284,10 +266,6 @@ namespace Xamarin.Forms
             void Add(View view, int left, int top);
 
             void Add(View view, int left, int right, int top, int bottom);
-
-            void AddHorizontal(View view);
-
-            void AddVertical(View view);
         }
 
         private sealed class GridChildren : Collection<View>, IGridList<View>
@@ -311,26 +289,6 @@ namespace Xamarin.Forms
                 SetColumnSpan(view, Math.Max(1, right - left));
                 SetRowSpan(view, Math.Max(1, bottom - top));
                 Add(view);
-            }
-
-            public void AddHorizontal(View view)
-            {
-                int column = 0;
-                foreach (View v in this)
-                {
-                    column = Math.Max(column, GetColumn(v) + GetColumnSpan(v));
-                }
-                Add(view, column, 0);
-            }
-
-            public void AddVertical(View view)
-            {
-                int row = 0;
-                foreach (View v in this)
-                {
-                    row = Math.Max(row, GetRow(v) + GetRowSpan(v));
-                }
-                Add(view, 0, row);
             }
         }
     }
@@ -525,8 +483,6 @@ namespace Xamarin.Forms
     public class Frame : ContentView
     {
         public static readonly BindableProperty HasShadowProperty = BindableProperty.Create(nameof(HasShadow), typeof(bool), typeof(Frame), true);
-        public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Frame), Color.Default);
-        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(float), typeof(Frame), -1f);
 
         public Frame()
         {
@@ -537,24 +493,6 @@ namespace Xamarin.Forms
         {
             get { return (bool)GetValue(HasShadowProperty); }
             set { SetValue(HasShadowProperty, value); }
-        }
-
-        public Color BorderColor
-        {
-            get { return (Color)GetValue(BorderColorProperty); }
-            set { SetValue(BorderColorProperty, value); }
-        }
-
-        public Color OutlineColor
-        {
-            get { return BorderColor; }
-            set { BorderColor = value; }
-        }
-
-        public float CornerRadius
-        {
-            get { return (float)GetValue(CornerRadiusProperty); }
-            set { SetValue(CornerRadiusProperty, value); }
         }
     }
 
@@ -567,9 +505,6 @@ namespace Xamarin.Forms
                 ((ScrollView)b).RemoveLogicalChild((View)o);
                 ((ScrollView)b).AddLogicalChild((View)n);
             });
-        public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(ScrollOrientation), typeof(ScrollView), ScrollOrientation.Vertical);
-
-        public event EventHandler<ScrolledEventArgs> Scrolled;
 
         public View Content
         {
@@ -577,52 +512,9 @@ namespace Xamarin.Forms
             set { SetValue(ContentProperty, value); }
         }
 
-        public ScrollOrientation Orientation
-        {
-            get { return (ScrollOrientation)GetValue(OrientationProperty); }
-            set { SetValue(OrientationProperty, value); }
-        }
-
-        public double ScrollX { get; private set; }
-        public double ScrollY { get; private set; }
-
-        public Task ScrollToAsync(double x, double y, bool animated)
-        {
-            ScrollX = x;
-            ScrollY = y;
-            Scrolled?.Invoke(this, new ScrolledEventArgs(x, y));
-            return Task.CompletedTask;
-        }
-
-        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated)
-        {
-            var v = element as VisualElement;
-            return ScrollToAsync(v?.X ?? 0, v?.Y ?? 0, animated);
-        }
-
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
             Content?.Layout(new Rectangle(x, y, width, height));
         }
-    }
-
-    public enum ScrollToPosition
-    {
-        MakeVisible,
-        Start,
-        Center,
-        End
-    }
-
-    public class ScrolledEventArgs : EventArgs
-    {
-        public ScrolledEventArgs(double x, double y)
-        {
-            ScrollX = x;
-            ScrollY = y;
-        }
-
-        public double ScrollX { get; }
-        public double ScrollY { get; }
     }
 }

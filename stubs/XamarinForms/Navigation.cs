@@ -129,7 +129,6 @@ namespace Xamarin.Forms
             page.Parent = Application.Current;
             hidden?.SendDisappearing();
             page.SendAppearing();
-            Application.Current?.RaiseModalPushed(page);
             return Task.CompletedTask;
         }
 
@@ -149,10 +148,6 @@ namespace Xamarin.Forms
             {
                 return Task.FromResult<Page>(null);
             }
-            if (Application.Current != null && !Application.Current.RaiseModalPopping(top))
-            {
-                return Task.FromResult<Page>(null);
-            }
             lock (Modals)
             {
                 Modals.Remove(top);
@@ -163,7 +158,6 @@ namespace Xamarin.Forms
                 top.Parent = null;
             }
             Application.Current?.VisibleRoot?.SendAppearing();
-            Application.Current?.RaiseModalPopped(top);
             return Task.FromResult(top);
         }
 

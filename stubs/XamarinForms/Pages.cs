@@ -84,13 +84,11 @@ namespace Xamarin.Forms
         }
     }
 
-    public class Page : VisualElement, ILayout
+    public class Page : VisualElement
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page), null);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page), false);
-        public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create(nameof(BackgroundImageSource), typeof(ImageSource), typeof(Page), null);
 
         internal static readonly object PendingAlertsLock = new object();
         internal static readonly List<PendingAlert> PendingAlertsList = new List<PendingAlert>();
@@ -123,7 +121,6 @@ namespace Xamarin.Forms
 
         public event EventHandler Appearing;
         public event EventHandler Disappearing;
-        public event EventHandler LayoutChanged;
 
         /// <summary>The alerts shown and not answered yet, oldest first.</summary>
         public static IReadOnlyList<PendingAlert> PendingAlerts
@@ -149,22 +146,10 @@ namespace Xamarin.Forms
             set { SetValue(IconImageSourceProperty, value); }
         }
 
-        public ImageSource BackgroundImageSource
-        {
-            get { return (ImageSource)GetValue(BackgroundImageSourceProperty); }
-            set { SetValue(BackgroundImageSourceProperty, value); }
-        }
-
         public Thickness Padding
         {
             get { return (Thickness)GetValue(PaddingProperty); }
             set { SetValue(PaddingProperty, value); }
-        }
-
-        public bool IsBusy
-        {
-            get { return (bool)GetValue(IsBusyProperty); }
-            set { SetValue(IsBusyProperty, value); }
         }
 
         public IList<ToolbarItem> ToolbarItems
@@ -194,13 +179,6 @@ namespace Xamarin.Forms
             return PendingAlert.Show(new PendingAlert(PendingAlertKind.ActionSheet, title, null, null, cancel, destruction, buttons));
         }
 
-        public Task<string> DisplayPromptAsync(string title, string message, string accept = "OK", string cancel = "Cancel", string placeholder = null,
-            int maxLength = -1, Keyboard keyboard = null, string initialValue = "")
-        {
-            var alert = new PendingAlert(PendingAlertKind.Prompt, title, message, accept, cancel, null, null) { InitialText = initialValue };
-            return PendingAlert.Show(alert).ContinueWith(t => t.Result == accept ? alert.Text : null, TaskContinuationOptions.ExecuteSynchronously);
-        }
-
         public void SendAppearing()
         {
             if (_hasAppeared)
@@ -210,7 +188,6 @@ namespace Xamarin.Forms
             _hasAppeared = true;
             OnAppearing();
             Appearing?.Invoke(this, EventArgs.Empty);
-            Application.Current?.RaisePageAppearing(this);
             (this as IPageContainer<Page>)?.CurrentPage?.SendAppearing();
         }
 
@@ -224,18 +201,12 @@ namespace Xamarin.Forms
             _hasAppeared = false;
             OnDisappearing();
             Disappearing?.Invoke(this, EventArgs.Empty);
-            Application.Current?.RaisePageDisappearing(this);
         }
 
         /// <summary>What the back key does: true when the page handled it.</summary>
         public bool SendBackButtonPressed()
         {
             return OnBackButtonPressed();
-        }
-
-        public void ForceLayout()
-        {
-            OnSizeAllocated(Width, Height);
         }
 
         public IPlatformElementConfiguration<T, Page> On<T>() where T : IConfigPlatform
@@ -260,7 +231,6 @@ namespace Xamarin.Forms
         {
             base.OnSizeAllocated(width, height);
             LayoutChildren(Padding.Left, Padding.Top, width - Padding.HorizontalThickness, height - Padding.VerticalThickness);
-            LayoutChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void LayoutChildren(double x, double y, double width, double height)
@@ -277,17 +247,13 @@ namespace Xamarin.Forms
         }
     }
 
-    public interface ILayout
-    {
-    }
-
     public interface IPageContainer<out T> where T : Page
     {
         T CurrentPage { get; }
     }
 
     [ContentProperty("Content")]
-    public class ContentPage : TemplatedPage
+    public class ContentPage : Page
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
             propertyChanged: (b, o, n) =>
@@ -303,19 +269,11 @@ namespace Xamarin.Forms
         }
     }
 
-    public class TemplatedPage : Page
-    {
-    }
-
     /// <summary>A page holding a stack of pages; the top one is shown.</summary>
     public class NavigationPage : Page, IPageContainer<Page>
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(Page), true);
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
-        public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.CreateAttached("BackButtonTitle", typeof(string), typeof(Page), null);
-        public static readonly BindableProperty TitleViewProperty = BindableProperty.CreateAttached("TitleView", typeof(View), typeof(NavigationPage), null);
         public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
 
         private readonly List<Page> _stack = new List<Page>();
 
@@ -330,7 +288,6 @@ namespace Xamarin.Forms
 
         public event EventHandler<NavigationEventArgs> Pushed;
         public event EventHandler<NavigationEventArgs> Popped;
-        public event EventHandler<NavigationEventArgs> PoppedToRoot;
 
         public Page CurrentPage
         {
@@ -348,12 +305,6 @@ namespace Xamarin.Forms
             set { SetValue(BarBackgroundColorProperty, value); }
         }
 
-        public Color BarTextColor
-        {
-            get { return (Color)GetValue(BarTextColorProperty); }
-            set { SetValue(BarTextColorProperty, value); }
-        }
-
         internal IReadOnlyList<Page> Stack
         {
             get { return _stack; }
@@ -367,26 +318,6 @@ namespace Xamarin.Forms
         public static void SetHasNavigationBar(BindableObject page, bool value)
         {
             page.SetValue(HasNavigationBarProperty, value);
-        }
-
-        public static bool GetHasBackButton(Page page)
-        {
-            return (bool)page.GetValue(HasBackButtonProperty);
-        }
-
-        public static void SetHasBackButton(Page page, bool value)
-        {
-            page.SetValue(HasBackButtonProperty, value);
-        }
-
-        public static void SetBackButtonTitle(BindableObject page, string value)
-        {
-            page.SetValue(BackButtonTitleProperty, value);
-        }
-
-        public static void SetTitleView(BindableObject bindable, View value)
-        {
-            bindable.SetValue(TitleViewProperty, value);
         }
 
         public Task PushAsync(Page page)
@@ -460,7 +391,6 @@ namespace Xamarin.Forms
             {
                 RootPage.SendAppearing();
             }
-            PoppedToRoot?.Invoke(this, new NavigationEventArgs(RootPage));
             return Task.CompletedTask;
         }
 
@@ -567,50 +497,12 @@ namespace Xamarin.Forms
             }
         }
 
-        public object SelectedItem
-        {
-            get { return CurrentPage; }
-            set { CurrentPage = value as T; }
-        }
-
         protected virtual void OnCurrentPageChanged()
         {
         }
     }
 
     public class TabbedPage : MultiPage<Page>
-    {
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(TabbedPage), Color.Default);
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(TabbedPage), Color.Default);
-        public static readonly BindableProperty SelectedTabColorProperty = BindableProperty.Create(nameof(SelectedTabColor), typeof(Color), typeof(TabbedPage), Color.Default);
-        public static readonly BindableProperty UnselectedTabColorProperty = BindableProperty.Create(nameof(UnselectedTabColor), typeof(Color), typeof(TabbedPage), Color.Default);
-
-        public Color BarBackgroundColor
-        {
-            get { return (Color)GetValue(BarBackgroundColorProperty); }
-            set { SetValue(BarBackgroundColorProperty, value); }
-        }
-
-        public Color BarTextColor
-        {
-            get { return (Color)GetValue(BarTextColorProperty); }
-            set { SetValue(BarTextColorProperty, value); }
-        }
-
-        public Color SelectedTabColor
-        {
-            get { return (Color)GetValue(SelectedTabColorProperty); }
-            set { SetValue(SelectedTabColorProperty, value); }
-        }
-
-        public Color UnselectedTabColor
-        {
-            get { return (Color)GetValue(UnselectedTabColorProperty); }
-            set { SetValue(UnselectedTabColorProperty, value); }
-        }
-    }
-
-    public class CarouselPage : MultiPage<ContentPage>
     {
     }
 
@@ -620,7 +512,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(MenuItem), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(MenuItem), null);
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(MenuItem), null);
-        public static readonly BindableProperty IsDestructiveProperty = BindableProperty.Create(nameof(IsDestructive), typeof(bool), typeof(MenuItem), false);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(MenuItem), true);
 
         public event EventHandler Clicked;
@@ -649,12 +540,6 @@ namespace Xamarin.Forms
             set { SetValue(IconImageSourceProperty, value); }
         }
 
-        public bool IsDestructive
-        {
-            get { return (bool)GetValue(IsDestructiveProperty); }
-            set { SetValue(IsDestructiveProperty, value); }
-        }
-
         public bool IsEnabled
         {
             get { return (bool)GetValue(IsEnabledProperty); }
@@ -680,21 +565,6 @@ namespace Xamarin.Forms
     {
         public ToolbarItem()
         {
-        }
-
-        public ToolbarItem(string name, string icon, Action activated, ToolbarItemOrder order = ToolbarItemOrder.Default, int priority = 0)
-        {
-            Text = name;
-            if (icon != null)
-            {
-                IconImageSource = icon;
-            }
-            if (activated != null)
-            {
-                Clicked += (s, e) => activated();
-            }
-            Order = order;
-            Priority = priority;
         }
 
         public ToolbarItemOrder Order { get; set; }

@@ -49,11 +49,6 @@ namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
             config.Element.SetValue(UseSafeAreaProperty, value);
             return config;
         }
-
-        public static bool UsingSafeArea(this IPlatformElementConfiguration<iOS, FormsElement> config)
-        {
-            return (bool)config.Element.GetValue(UseSafeAreaProperty);
-        }
     }
 
     public static class Application

@@ -86,11 +86,6 @@ namespace Xamarin.Forms
         public double Y { get; set; }
         public static readonly Point Zero = new Point();
 
-        public double Distance(Point other)
-        {
-            return Math.Sqrt(Math.Pow(X - other.X, 2) + Math.Pow(Y - other.Y, 2));
-        }
-
         public override string ToString()
         {
             return $"{{X={X} Y={Y}}}";
@@ -320,36 +315,6 @@ namespace Xamarin.Forms
         Data
     }
 
-    [Flags]
-    public enum SwipeDirection
-    {
-        Right = 1,
-        Left = 2,
-        Up = 4,
-        Down = 8
-    }
-
-    public enum ScrollOrientation
-    {
-        Vertical,
-        Horizontal,
-        Both,
-        Neither
-    }
-
-    public enum ListViewCachingStrategy
-    {
-        RetainElement,
-        RecycleElement,
-        RecycleElementAndDataTemplate
-    }
-
-    public enum SeparatorVisibility
-    {
-        Default,
-        None
-    }
-
     /// <summary>Keyboard kinds an input view asks for.</summary>
     public class Keyboard
     {
@@ -363,11 +328,6 @@ namespace Xamarin.Forms
         public static Keyboard Default { get; } = new Keyboard("Default");
         public static Keyboard Text { get; } = new Keyboard("Text");
         public static Keyboard Numeric { get; } = new Keyboard("Numeric");
-        public static Keyboard Email { get; } = new Keyboard("Email");
-        public static Keyboard Telephone { get; } = new Keyboard("Telephone");
-        public static Keyboard Url { get; } = new Keyboard("Url");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
 
         public override string ToString()
         {
@@ -418,27 +378,5 @@ namespace Xamarin.Forms
 
         public string OldTextValue { get; }
         public string NewTextValue { get; }
-    }
-
-    public class ValueChangedEventArgs : EventArgs
-    {
-        public ValueChangedEventArgs(double oldValue, double newValue)
-        {
-            OldValue = oldValue;
-            NewValue = newValue;
-        }
-
-        public double OldValue { get; }
-        public double NewValue { get; }
-    }
-
-    public class CheckedChangedEventArgs : EventArgs
-    {
-        public CheckedChangedEventArgs(bool value)
-        {
-            Value = value;
-        }
-
-        public bool Value { get; }
     }
 }
