@@ -121,6 +121,7 @@ namespace Xamarin.Forms
         private readonly Dictionary<BindableProperty, object> _values = new Dictionary<BindableProperty, object>();
         private readonly Dictionary<BindableProperty, BindingExpression> _bindings = new Dictionary<BindableProperty, BindingExpression>();
         private bool _bindingContextInherited;
+        private object _inheritedContext;
 
         public event PropertyChangedEventHandler PropertyChanged;
         public event PropertyChangingEventHandler PropertyChanging;
@@ -169,7 +170,7 @@ namespace Xamarin.Forms
         /// <summary>Sets a value as a control or renderer does: the property's bindings stay.</summary>
         internal void SetValueKeepingBindings(BindableProperty property, object value)
         {
-            SetValueCore(property, value, false);
+            SetValueCore(property, value);
             BindingExpression expression;
             if (_bindings.TryGetValue(property, out expression))
             {
@@ -213,7 +214,7 @@ namespace Xamarin.Forms
             RemoveBinding(targetProperty);
             var expression = new BindingExpression(this, targetProperty, binding);
             _bindings[targetProperty] = expression;
-            expression.Apply(GetBindingSource(binding));
+            expression.Apply(binding.SourceObject ?? (targetProperty == BindingContextProperty ? _inheritedContext : BindingContext));
         }
 
         public void RemoveBinding(BindableProperty property)
@@ -226,35 +227,34 @@ namespace Xamarin.Forms
             }
         }
 
+        /// <summary>Hands the parent's binding context down: it becomes the context unless one is set here, or the source of a binding of BindingContext.</summary>
         public static void SetInheritedBindingContext(BindableObject bindable, object value)
         {
+            bindable._inheritedContext = value;
+            BindingExpression contextBinding;
+            if (bindable._bindings.TryGetValue(BindingContextProperty, out contextBinding))
+            {
+                if (contextBinding.Binding.SourceObject == null)
+                {
+                    contextBinding.Apply(value);
+                }
+                return;
+            }
             if (bindable.IsSet(BindingContextProperty) && !bindable._bindingContextInherited)
             {
                 return;
             }
+            bindable.SetValueCore(BindingContextProperty, value);
             bindable._bindingContextInherited = true;
-            bindable.SetValueCore(BindingContextProperty, value, false);
-            bindable._bindingContextInherited = true;
-        }
-
-        internal bool HasOwnBindingContext
-        {
-            get { return IsSet(BindingContextProperty) && !_bindingContextInherited; }
-        }
-
-        internal BindingBase GetBinding(BindableProperty property)
-        {
-            BindingExpression expression;
-            return _bindings.TryGetValue(property, out expression) ? expression.Binding : null;
         }
 
         /// <summary>Sets a value as a binding does: no push back to the source of the property's own binding.</summary>
         internal void SetValueFromBinding(BindableProperty property, object value)
         {
-            SetValueCore(property, value, true);
+            SetValueCore(property, value);
         }
 
-        private void SetValueCore(BindableProperty property, object value, bool fromBinding)
+        private void SetValueCore(BindableProperty property, object value)
         {
             if (property == null)
             {
@@ -270,9 +270,13 @@ namespace Xamarin.Forms
                 value = property.CoerceValue(this, value);
             }
             object old = GetValue(property);
-            bool same = Equals(old, value) && _values.ContainsKey(property);
-            if (same)
+            if (Equals(old, value))
             {
+                _values[property] = value;
+                if (property == BindingContextProperty)
+                {
+                    _bindingContextInherited = false;
+                }
                 return;
             }
             property.PropertyChanging?.Invoke(this, old, value);
@@ -282,11 +286,8 @@ namespace Xamarin.Forms
             {
                 _bindingContextInherited = false;
             }
-            if (!Equals(old, value))
-            {
-                OnPropertyChanged(property.PropertyName);
-                property.PropertyChanged?.Invoke(this, old, value);
-            }
+            OnPropertyChanged(property.PropertyName);
+            property.PropertyChanged?.Invoke(this, old, value);
         }
 
         internal static object ConvertTo(object value, Type type)
@@ -329,11 +330,6 @@ namespace Xamarin.Forms
             }
             PropagateBindingContext(context);
             OnBindingContextChanged();
-        }
-
-        private object GetBindingSource(BindingBase binding)
-        {
-            return binding.SourceObject ?? BindingContext;
         }
 
         internal virtual void PropagateBindingContext(object context)
