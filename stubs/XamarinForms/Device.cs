@@ -271,6 +271,5 @@ namespace Xamarin.Forms
                     return 14;
             }
         }
-
     }
 }

@@ -134,7 +134,6 @@ namespace Xamarin.Forms
             }
         }
 
-
         public void SendAppearing()
         {
             OnAppearing();
@@ -375,10 +374,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HasUnevenRowsProperty = BindableProperty.Create(nameof(HasUnevenRows), typeof(bool), typeof(ListView), false);
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(ListView), false, BindingMode.TwoWay);
         public static readonly BindableProperty RefreshCommandProperty = BindableProperty.Create(nameof(RefreshCommand), typeof(ICommand), typeof(ListView), null);
-
-        public ListView()
-        {
-        }
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
