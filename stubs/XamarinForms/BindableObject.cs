@@ -217,6 +217,14 @@ namespace Xamarin.Forms
             expression.Apply(binding.SourceObject ?? (targetProperty == BindingContextProperty ? _inheritedContext : BindingContext));
         }
 
+        /// <summary>Binds to a path of the binding context. An instance method (Forms has it as an extension) because the program also calls it
+        /// without a receiver and from files that do not import Xamarin.Forms.</summary>
+        public void SetBinding(BindableProperty targetProperty, string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null,
+            string stringFormat = null)
+        {
+            SetBinding(targetProperty, new Binding(path, mode, converter, null, stringFormat));
+        }
+
         public void RemoveBinding(BindableProperty property)
         {
             BindingExpression expression;

@@ -406,15 +406,3 @@ namespace Xamarin.Forms
         }
     }
 }
-
-namespace Xamarin.Forms
-{
-    public static class BindableObjectExtensions
-    {
-        public static void SetBinding(this BindableObject self, BindableProperty targetProperty, string path, BindingMode mode = BindingMode.Default,
-            IValueConverter converter = null, string stringFormat = null)
-        {
-            self.SetBinding(targetProperty, new Binding(path, mode, converter, null, stringFormat));
-        }
-    }
-}
