@@ -16,7 +16,6 @@ using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.TestSettings;
 using Ralsanex.Fip.Resources.Properties.Fip;
 using Ralsanex.Fip.SignalProcessing;
-using Ralsanex.Fip.SignalProcessing.Droid;
 using Ralsanex.Kernos.Extensions;
 using Ralsanex.Kernos.Optical;
 using FipResources = Ralsanex.Fip.Resources.Properties.Fip.Resources;

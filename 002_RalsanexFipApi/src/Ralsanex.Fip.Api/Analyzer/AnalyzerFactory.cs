@@ -16,7 +16,7 @@ namespace Ralsanex.Fip.Api.Analyzer
             BindTypes();
         }
 
-        public void CaptureOrAnalyze(CaptureCommandValue commandValue, DrawingImage captureImage)
+        public void CaptureOrAnalyze(CaptureCommandValue commandValue, DrawingImage captureImage = null)
         {
             var config = commandValue.Parameters.TestConfig;
             var connector = ConnectorType.ST;

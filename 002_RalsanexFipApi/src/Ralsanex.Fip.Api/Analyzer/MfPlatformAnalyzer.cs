@@ -1,9 +1,5 @@
-using Ralsanex.Fip.Api.Config;
 using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.Measures;
-using Ralsanex.Fip.Api.MpoFibers;
-using Ralsanex.Fip.Api.Probe;
-using Ralsanex.Fip.Api.Session;
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Images;

@@ -6,7 +6,6 @@ using Ralsanex.Fip.Images;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.WiFi;
-using Ralsanex.Fip.NativeSignalProcessing;
 using Ralsanex.Fip.Serialization;
 using Ralsanex.Fip.WiFi;
 using Ralsanex.Fip.WiFi.Probe.Analysis;

@@ -1,15 +1,11 @@
-using CmaxApi.Extensions;
 using Ralsanex.Fip.Api.FipKey;
 using Ralsanex.Fip.Api.FipKey.Models;
 using Ralsanex.Fip.Device;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models;
-using Ralsanex.Fip.Models.DocumentModel;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Models.Fip.Calibration;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.Tests;
-using Ralsanex.Fip.Models.Tests.ReturnLoss;
 using Ralsanex.Fip.Models.WiFi;
 using Ralsanex.Fip.SignalProcessing;
 using Ralsanex.Mvvm;

@@ -12,7 +12,7 @@ namespace Ralsanex.Fip.WiFi.Probe.Analysis
 
         protected override byte[] GetSendBytes()
         {
-            return GetNameAndCommandBytes(PolarityAnalysis ? (byte)1 : (byte)0);
+            return GetNameAndCommandBytes(new[] { PolarityAnalysis ? (byte)1 : (byte)0 });
         }
     }
 }

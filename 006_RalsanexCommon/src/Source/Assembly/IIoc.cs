@@ -41,7 +41,7 @@ namespace Ralsanex.Mvvm
 
         void BindManyAsSingleton(Type type1, Type type2, Type type3);
 
-        void BindAsSingleton<T, TConcrete>(Action<IIoc, TConcrete> onActivate, Action<IIoc,TConcrete> onDeactivate) where TConcrete : T;
+        void BindAsSingleton<T, TConcrete>(Action<IIoc, TConcrete> onActivate, Action<IIoc,TConcrete> onDeactivate = null) where TConcrete : T;
 
         void RebindToSelf<T>();
 
@@ -53,7 +53,7 @@ namespace Ralsanex.Mvvm
 
         void RebindAsSingleton<T, TConcrete>(TConcrete instance) where TConcrete : T;
 
-        void RebindAsSingleton<T, TConcrete>(Action<IIoc, TConcrete> onActivate, Action<IIoc, TConcrete> onDeactivate) where TConcrete : T;
+        void RebindAsSingleton<T, TConcrete>(Action<IIoc, TConcrete> onActivate, Action<IIoc, TConcrete> onDeactivate = null) where TConcrete : T;
 
         void BindToInstanceAsSingleton<T1>(T1 instance);
 

@@ -40,6 +40,11 @@ namespace Ralsanex.Fip.Api.Files
 			return GetAppPublicFolder();
 		}
 
+		public override string TestConfigurationImportExportFolder
+		{
+			get { return Path.Combine(GetPrivateDocumentsFolder(), "TestConfigurations/"); }
+		}
+
 		#endregion
 	}
 }

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
-using Ralsanex.Fip.Api.Images;
 using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.Measures;
 using Ralsanex.Fip.Device;

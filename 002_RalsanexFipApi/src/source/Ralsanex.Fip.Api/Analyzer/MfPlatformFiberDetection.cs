@@ -1,5 +1,4 @@
 using Ralsanex.Fip.Api.Fip.WiFi.Probe.Analysis;
-using Ralsanex.Fip.Api.Fip.WiFi.Probe.Mpo;
 using Ralsanex.Fip.Api.Fip.WiFi.Tcp;
 using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.Measures;
@@ -109,7 +108,7 @@ namespace Ralsanex.Fip.Api.Analyzer
 
         private List<MpoFiber> UpdateFibers(CaptureCommandValue commandValue, FInfo[] fiberInfos)
         {
-            Fibers fibers = commandValue.MeasureInfo.Connector.Fibers;
+            var fibers = commandValue.MeasureInfo.Connector.Fibers;
             List<MpoFiber> mpoFibers = new List<MpoFiber>();
 
             foreach (FInfo fiberInfo in fiberInfos)

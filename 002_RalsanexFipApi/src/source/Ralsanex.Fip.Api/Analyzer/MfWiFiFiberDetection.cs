@@ -1,5 +1,4 @@
 using Ralsanex.Fip.Api.Fip.WiFi.Probe.Analysis;
-using Ralsanex.Fip.Api.Fip.WiFi.Probe.Mpo;
 using Ralsanex.Fip.Api.Fip.WiFi.Tcp;
 using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.Measures;
@@ -146,7 +145,7 @@ namespace Ralsanex.Fip.Api.Analyzer
                     connector.UpdatePolarity(detectedPolarity.Value, testConfig.PolarityExpected, isKeyUp: true);
             }
 
-            Fibers fibers = connector.Fibers;
+            var fibers = connector.Fibers;
             bool needToMapFiber = nbFibers != testConfig.FiberArrangement.GetFibersCount();
 
             List<MpoFiber> updatedFibers = fibers.ExtractFiberFromBuffer(buff, indexShift, nbFibers, polarityAndContinuityAnalysis, testConfig.ContinuityAnalysis, needToMapFiber);

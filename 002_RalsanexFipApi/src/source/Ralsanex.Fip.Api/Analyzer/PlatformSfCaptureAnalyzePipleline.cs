@@ -1,4 +1,3 @@
-using Ralsanex.Fip.Api.Fip.WiFi.Probe.Shared;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Tests;

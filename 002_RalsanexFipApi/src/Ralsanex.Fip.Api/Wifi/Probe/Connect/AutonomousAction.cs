@@ -16,7 +16,7 @@ namespace Ralsanex.Fip.WiFi.Probe.Connect
         protected override byte[] GetSendBytes()
         {
             var command = this.UpdateCommand(this.Name,
-                                             Convert.ToByte(CommandValue.Parameters.SetAutonomous));
+                                             new[] { Convert.ToByte(CommandValue.Parameters.SetAutonomous) });
 		    return this.EncodeString(command);
 	    }
 

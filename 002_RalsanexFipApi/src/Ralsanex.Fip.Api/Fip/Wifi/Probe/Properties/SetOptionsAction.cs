@@ -42,19 +42,19 @@ namespace Ralsanex.Fip.Api.Fip.WiFi.Probe.Properties
             }
             if (IsBufferAck(buffer))
             {
-                Log.LogInfo(this, "Connect == ACK");
+                Ralsanex.Mvvm.Log.LogInfo(this, "Connect == ACK");
                 return _ackedCommandSizeRemaining;
             }
             if (IsBufferTry(buffer))
             {
-                Log.LogInfo(this, "SetOptions command: TRY");
+                Ralsanex.Mvvm.Log.LogInfo(this, "SetOptions command: TRY");
                 return 0;
             }
             if (IsBufferNak(buffer))
             {
                 return 0;
             }
-            Log.LogInfo(this, "SetOptions == None");
+            Ralsanex.Mvvm.Log.LogInfo(this, "SetOptions == None");
             return 0;
         }
     }

@@ -48,7 +48,7 @@ namespace Ralsanex.Fip.Api.Fip.WIN32.Simulator
         public FiberInfo[] GetFiberLines(Field field, int expectedLines, int expectedFibersPerLine)
         {
             var imagePosition = field.ToImagePosition();
-            return _mpoConnector.Fibers.Where(x => x.ImgPosition == imagePosition).Select(xx => new FiberInfo() { fiberNumber = (byte)xx.FiberNumber, lineNumber = (byte)xx.FiberLine, X = (ushort)xx.PositionX, Y = (ushort)xx.PositionY, field = field, continuity = xx.Continuity }).ToArray();
+            return _mpoConnector.Fibers.Where(x => x.ImgPosition == imagePosition).Select(xx => new FiberInfo() { fiberNumber = (byte)xx.FiberNumber, lineNumber = (byte)xx.FiberLine, X = (ushort)xx.PositionX, Y = (ushort)xx.PositionY, field = field, continuity = ToNative(xx.Continuity) }).ToArray();
         }
 
         public void GetFieldsRegistration(out short leftMiddleDeltaX, out short leftMiddleDeltaY, out short middleRightDeltaX, out short middleRightDeltaY)
@@ -61,14 +61,14 @@ namespace Ralsanex.Fip.Api.Fip.WIN32.Simulator
 
         public FiberInfo[] GetFinalFiberLinesWithoutAssumption()
         {
-            return _mpoConnector.Fibers.Select(xx => new FiberInfo() { fiberNumber = (byte)xx.FiberNumber, lineNumber = (byte)xx.FiberLine, X = (ushort)xx.PositionX, Y = (ushort)xx.PositionY, field = xx.ImgPosition.ToField(), continuity = xx.Continuity }).ToArray();
+            return _mpoConnector.Fibers.Select(xx => new FiberInfo() { fiberNumber = (byte)xx.FiberNumber, lineNumber = (byte)xx.FiberLine, X = (ushort)xx.PositionX, Y = (ushort)xx.PositionY, field = xx.ImgPosition.ToField(), continuity = ToNative(xx.Continuity) }).ToArray();
         }
 
         public FiberInfo[] GetFinalFiberLinesAndPolarity(ref NativePolarity detectedPolarity)
         {
-            detectedPolarity = _config.Results.GetPolarity();
+            detectedPolarity = ToNative(_config.Results.GetPolarity());
 
-            return _mpoConnector.Fibers.Select(xx => new FiberInfo() { fiberNumber = (byte)xx.FiberNumber, lineNumber = (byte)xx.FiberLine, X = (ushort)xx.PositionX, Y = (ushort)xx.PositionY, field = xx.ImgPosition.ToField(), continuity = xx.Continuity }).ToArray();
+            return _mpoConnector.Fibers.Select(xx => new FiberInfo() { fiberNumber = (byte)xx.FiberNumber, lineNumber = (byte)xx.FiberLine, X = (ushort)xx.PositionX, Y = (ushort)xx.PositionY, field = xx.ImgPosition.ToField(), continuity = ToNative(xx.Continuity) }).ToArray();
         }
 
         public bool SameFieldDetected(ref bool bLeftMiddleIdentical, ref bool bMiddleRightIdentical, ref bool bLeftRightIdentical)
@@ -97,7 +97,7 @@ namespace Ralsanex.Fip.Api.Fip.WIN32.Simulator
         {
             _finalFibers = finalFibers;
             for (var i = 0; i < _finalFibers.Length; i++)
-                _finalFibers[i].continuity = _config.Results.GetContinuity(i);
+                _finalFibers[i].continuity = ToNative(_config.Results.GetContinuity(i));
         }
 
         public Models.Polarity GetPolarity()
@@ -108,6 +108,36 @@ namespace Ralsanex.Fip.Api.Fip.WIN32.Simulator
         public FiberInfo[] GetContinuity()
         {
             return _finalFibers;
+        }
+
+        private static SignalProcessing.Continuity ToNative(Models.Continuity continuity)
+        {
+            switch (continuity)
+            {
+                case Models.Continuity.Pass:
+                    return SignalProcessing.Continuity.Pass;
+                case Models.Continuity.Fail:
+                    return SignalProcessing.Continuity.Fail;
+                default:
+                    return SignalProcessing.Continuity.Undefined;
+            }
+        }
+
+        private static NativePolarity ToNative(Models.Polarity polarity)
+        {
+            switch (polarity)
+            {
+                case Models.Polarity.TypeA:
+                    return NativePolarity.TypeA;
+                case Models.Polarity.TypeB:
+                    return NativePolarity.TypeB;
+                case Models.Polarity.TypeC:
+                    return NativePolarity.TypeC;
+                case Models.Polarity.TypeD:
+                    return NativePolarity.TypeD;
+                default:
+                    return NativePolarity.Unknown;
+            }
         }
     }
 }
