@@ -23,7 +23,7 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
         internal static void RefreshLiveVideo(int imgWidth, byte[] buffer, SimulatedFip fip)
         {
             var ft = fip.FiberType;
-            if (ft == Device.FiberType.MultiMode)
+            if (ft == Models.FiberType.MultiMode)
             {
                 RefreshMfLiveVideo(imgWidth, buffer, fip);
             }

@@ -5,12 +5,10 @@ using Ralsanex.Fip.Api.Fip;
 using Ralsanex.Fip.Api.Framework;
 using Ralsanex.Fip.Api.Serialization;
 using Ralsanex.Fip.WiFi.Probe.LiveVideo;
-using Ralsanex.Kernos.Core;
 using Ralsanex.Mvvm;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Files;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Mvvm.Serialization.Storage;
 using Ralsanex.Fip.Api.Analyzer;
 using Ralsanex.Fip.Api.Measures;
 using Ralsanex.Fip.Models.Services;
@@ -26,7 +24,6 @@ using Ralsanex.Fip.Models.UserPreferences;
 using Ralsanex.Fip.Models.Identifications;
 using Ralsanex.Fip.WiFi;
 using Ralsanex.Fip.Models.WiFi;
-using Ralsanex.Mvvm.Framework.Xamarin;
 
 namespace Ralsanex.Fip.Api
 {

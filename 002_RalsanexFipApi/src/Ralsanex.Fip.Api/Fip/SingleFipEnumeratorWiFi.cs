@@ -87,7 +87,7 @@ namespace Ralsanex.Fip.Api.Fip
       model = serial = null;
 
       //Probe does not answer to ping
-      if (!_socketProvider.Ping(callTimeout: 250))
+      if (!_socketProvider.Ping(timeout: 250))
         return false;
 
       SocketProviderBase.Current = _socketProvider;

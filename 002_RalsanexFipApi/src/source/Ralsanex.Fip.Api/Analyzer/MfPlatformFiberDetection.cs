@@ -131,7 +131,7 @@ namespace Ralsanex.Fip.Api.Analyzer
                         break;
                 }
 
-                MpoFiber mpoFiber = fibers.UpdateFiberPosition((int)fiberInfo.fiberNumber, (int)fiberInfo.lineNumber, (int)fiberInfo.X, (int)fiberInfo.Y, (int)fiberInfo.field, continuity);
+                MpoFiber mpoFiber = fibers.UpdateFiberPosition((int)fiberInfo.fiberNumber, (int)fiberInfo.lineNumber, (int)fiberInfo.X, (int)fiberInfo.Y, (int)fiberInfo.field, continuity, null, false);
 
                 if (mpoFiber == null)
                     return null;

@@ -142,7 +142,7 @@ namespace Ralsanex.Fip.Api.Analyzer
                 indexShift = 12;
 
                 if (testConfig.PolarityAnalysis)
-                    connector.UpdatePolarity(detectedPolarity.Value, testConfig.PolarityExpected, isKeyUp: true);
+                    connector.UpdatePolarity(detectedPolarity.Value, testConfig.PolarityExpected, switchIfKeyUp: true);
             }
 
             var fibers = connector.Fibers;
