@@ -9,7 +9,6 @@ using Ralsanex.Mvvm;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Files;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Mvvm.Serialization.Storage;
 using Ralsanex.Fip.Api.Analyzer;
 using Ralsanex.Fip.Api.Measures;
 using Ralsanex.Fip.Api.Measure;
@@ -26,7 +25,6 @@ using Ralsanex.Fip.Models.UserPreferences;
 using Ralsanex.Fip.Models.Identifications;
 using Ralsanex.Fip.WiFi;
 using Ralsanex.Fip.Models.WiFi;
-using Ralsanex.Mvvm.Framework.Xamarin;
 
 namespace Ralsanex.Fip.Api
 {

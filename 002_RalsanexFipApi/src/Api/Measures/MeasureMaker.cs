@@ -15,7 +15,6 @@ using Ralsanex.Fip.Models.TestConfiguration;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Resources.Properties.Fip;
 using Ralsanex.Fip.SignalProcessing;
-using Ralsanex.Fip.SignalProcessing.Droid;
 using Ralsanex.Kernos.Optical;
 using FipResources = Ralsanex.Fip.Resources.Properties.Fip.Resources;
 

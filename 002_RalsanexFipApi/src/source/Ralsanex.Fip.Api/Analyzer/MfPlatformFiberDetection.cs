@@ -1,5 +1,4 @@
 using Ralsanex.Fip.Api.Fip.WiFi.Probe.Analysis;
-using Ralsanex.Fip.Api.Fip.WiFi.Probe.Mpo;
 using Ralsanex.Fip.Api.Fip.WiFi.Tcp;
 using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.Measures;
@@ -109,7 +108,7 @@ namespace Ralsanex.Fip.Api.Analyzer
 
         private List<MpoFiber> UpdateFibers(CaptureCommandValue commandValue, FInfo[] fiberInfos)
         {
-            Fibers fibers = commandValue.MeasureInfo.Connector.Fibers;
+            var fibers = commandValue.MeasureInfo.Connector.Fibers;
             List<MpoFiber> mpoFibers = new List<MpoFiber>();
 
             foreach (FInfo fiberInfo in fiberInfos)
@@ -132,7 +131,7 @@ namespace Ralsanex.Fip.Api.Analyzer
                         break;
                 }
 
-                MpoFiber mpoFiber = fibers.UpdateFiberPosition((int)fiberInfo.fiberNumber, (int)fiberInfo.lineNumber, (int)fiberInfo.X, (int)fiberInfo.Y, (int)fiberInfo.field, continuity);
+                MpoFiber mpoFiber = fibers.UpdateFiberPosition((int)fiberInfo.fiberNumber, (int)fiberInfo.lineNumber, (int)fiberInfo.X, (int)fiberInfo.Y, (int)fiberInfo.field, continuity, null, false);
 
                 if (mpoFiber == null)
                     return null;
