@@ -9,7 +9,6 @@ using Ralsanex.Fip.Models.UserMessages;
 using Ralsanex.Fip.ViewModels.Models;
 using Ralsanex.Fip.ViewModels.Services;
 using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
-using Ralsanex.Fip.ViewModels.ViewModels.PageInformation;
 using Xamarin.Essentials;
 
 namespace FipApp.Services

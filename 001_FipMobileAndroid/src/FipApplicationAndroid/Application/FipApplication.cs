@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ralsanex.Fip.App;
 using Ralsanex.Fip.Api.Fip.Simulator;
-using Ralsanex.Fip.Api.Fip.Simulator.Worker;
 using Ralsanex.Fip.ViewModels;
 using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
 using Ralsanex.Fip.Models;
@@ -15,15 +13,9 @@ using FipApp.Commands;
 using Ralsanex.Mvvm;
 using FipApp.Controllers;
 using FipApp.ViewModels;
-using Ralsanex.Fip.ViewModels.Commands.Probe;
 using Ralsanex.Fip.ViewModels.Services;
 using FipApp.States;
-using FipApp.ViewModels.Bindings;
-using FipApp.ViewModels.Cli;
-using Ralsanex.Fip.ViewModels.ViewModels.Fip;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
-using Ralsanex.Fip.ViewModels.ViewModels.PatchPanels;
-using Ralsanex.Fip.ViewModels.ViewModels.Reporting;
 
 namespace Fip.App
 {

@@ -13,7 +13,6 @@ using Ralsanex.Fip.ViewModels.ViewModels.UserMessages;
 using Ralsanex.Fip.ViewModels.ViewModels.Capture;
 using Ralsanex.Fip.ViewModels.ViewModels.Connection;
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.Binder;
 
 namespace FipApp.Controllers
 {

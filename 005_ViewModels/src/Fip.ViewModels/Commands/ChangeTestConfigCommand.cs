@@ -5,7 +5,6 @@ using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.ViewModels.Controllers;
 using Ralsanex.Fip.ViewModels.Models;
-using Ralsanex.Mvvm.Extensions;
 
 namespace Ralsanex.Fip.ViewModels.Commands
 {

@@ -7,8 +7,6 @@ using Ralsanex.Fip.Models.UserMessages;
 using Ralsanex.Fip.ViewModels;
 using Ralsanex.Fip.ViewModels.Commands;
 using Ralsanex.Fip.ViewModels.ViewModels;
-using Ralsanex.Fip.ViewModels.ViewModels.Fip;
-using Ralsanex.Fip.ViewModels.ViewModels.PatchPanels;
 using Ralsanex.Mvvm;
 
 namespace FipApp.ViewModels

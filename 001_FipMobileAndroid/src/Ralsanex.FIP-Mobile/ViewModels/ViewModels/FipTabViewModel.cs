@@ -1,7 +1,6 @@
 using FipApp.Commands;
 using FipApp.States;
 using Ralsanex.Fip.ViewModels.Commands;
-using Ralsanex.Fip.ViewModels.ViewModels.Fip;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Measures;

@@ -1,6 +1,5 @@
 using System;
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.DelegatedCommands;
 using System.Threading;
 
 namespace FipApp

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Ralsanex.Fip.Models.Identifications;
-using Ralsanex.Fip.ViewModels.ViewModels.Blending;
 using Ralsanex.Fip.Resources.Properties.Optical;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.Identifications

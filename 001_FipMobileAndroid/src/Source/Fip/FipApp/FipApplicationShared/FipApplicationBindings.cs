@@ -15,7 +15,6 @@ using Ralsanex.Fip.ViewModels.ViewModels.Capture;
 using Ralsanex.Fip.ViewModels.ViewModels.Connection;
 using Ralsanex.Fip.ViewModels.ViewModels.Mpo;
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.Common;
 
 namespace Fip.App
 {

@@ -1,7 +1,6 @@
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.ViewModels.Managers;
 using Ralsanex.Fip.ViewModels.Models;
 
 namespace Ralsanex.Fip.ViewModels.Commands
