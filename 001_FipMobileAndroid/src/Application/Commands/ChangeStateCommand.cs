@@ -2,7 +2,6 @@ using System.Windows.Input;
 using Ralsanex.Fip.ViewModels;
 using Ralsanex.Fip.ViewModels.Services;
 using Ralsanex.Mvvm;
-using Ralsanex.Fip.Models.Binder;
 
 namespace FipApp.Commands
 {

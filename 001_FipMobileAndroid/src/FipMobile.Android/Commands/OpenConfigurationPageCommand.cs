@@ -1,5 +1,4 @@
 using FipApp.States;
-using Ralsanex.Fip.Models.Binder;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.Tests;
