@@ -3,7 +3,7 @@ using Ralsanex.Fip.ViewModels;
 namespace FipApp.States
 {
     /// <summary>
-    /// Observer of the application states, called by <see cref="ApplicationStatesSubject"/> on each change.
+    /// Observes the changes of the application states.
     /// </summary>
     interface IStatesObserver : IObserver<ApplicationStates>
     {

@@ -1,7 +1,7 @@
 namespace FipMobile.ViewModels.ApplicationMenu.ApplicationSettings
 {
     /// <summary>
-    /// A settings section that can put its preferences back to the factory values.
+    /// A section of the settings that can be restored to the factory settings.
     /// </summary>
     public interface IRestorableUserPreferencesSectionViewModel
     {
