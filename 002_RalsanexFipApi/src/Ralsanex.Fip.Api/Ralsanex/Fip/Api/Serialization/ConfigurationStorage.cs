@@ -16,8 +16,9 @@ namespace Ralsanex.Fip.Serialization
   /// <summary>
   /// Base of the configuration files (test configurations, identification, probes): loads and saves one
   /// configuration object to a file, as JSON.
-  /// A configuration that is an <see cref="ISerializableInfo"/> writes its own values (GetObjectData) and reads them back
-  /// through its (ISerializationInfo, StreamingContext) constructor; any other object is written by its public properties.
+  /// A configuration that is an <see cref="ISerializableInfo"/> writes its own values with its
+  /// GetObjectData(ISerializationInfo, StreamingContext) method and reads them back through its
+  /// (ISerializationInfo, StreamingContext) constructor; any other object is written by its public properties.
   /// </summary>
   /// <typeparam name="T">Type of the configuration.</typeparam>
   public abstract class ConfigurationStorage<T> where T : class
@@ -181,9 +182,21 @@ namespace Ralsanex.Fip.Serialization
           case null:
             return null;
 
-          case ISerializableInfo serializable:
+          case ISerializableInfo _:
+            var getObjectData = value.GetType().GetMethod(
+              "GetObjectData",
+              BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
+              null,
+              new[] { typeof(ISerializationInfo), typeof(StreamingContext) },
+              null);
+
+            if (getObjectData == null)
+            {
+              throw new SerializationException("No GetObjectData in " + value.GetType());
+            }
+
             var info = new ConfigurationInfo(new JsonObject());
-            serializable.GetObjectData(info, Context);
+            getObjectData.Invoke(value, new object[] { info, Context });
             return info._values;
 
           case string text:
