@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Ralsanex.Fip.Models.Measures;
 
 namespace FipApp.TestFlow
 {
