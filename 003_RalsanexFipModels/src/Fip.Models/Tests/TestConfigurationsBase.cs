@@ -201,7 +201,7 @@ namespace Ralsanex.Fip.Models.Tests
 
         private void ChangeProperty<T>(string propertyName, T newValue, T oldValue, Action<ITestConfigRepository, T> setValue)
         {
-            ChangeProperty(propertyName, newValue, ref oldValue, old => setValue(TestConfigRepository, newValue));
+            ChangeProperty(propertyName, newValue, ref oldValue, old => setValue(TestConfigRepository, newValue), null);
         }
 
         #endregion

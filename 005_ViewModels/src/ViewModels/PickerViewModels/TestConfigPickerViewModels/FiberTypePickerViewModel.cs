@@ -29,10 +29,10 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
             Filter(
                 x => x.FiberType switch
                 {
-                    Extensions.UiFiberType.SingleMode => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.SingleMode && y.Connector == selectedTestConfig.Connector),
-                    Extensions.UiFiberType.SingleModeAPC => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.SingleModeAPC && y.Connector == selectedTestConfig.Connector),
-                    Extensions.UiFiberType.MultiModeAPC => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.MultiModeAPC && y.Connector == selectedTestConfig.Connector),
-                    Extensions.UiFiberType.MultiMode => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == Extensions.UiFiberType.MultiMode && y.Connector == selectedTestConfig.Connector),
+                    UiFiberType.SingleMode => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == UiFiberType.SingleMode && y.Connector == selectedTestConfig.Connector),
+                    UiFiberType.SingleModeAPC => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == UiFiberType.SingleModeAPC && y.Connector == selectedTestConfig.Connector),
+                    UiFiberType.MultiModeAPC => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == UiFiberType.MultiModeAPC && y.Connector == selectedTestConfig.Connector),
+                    UiFiberType.MultiMode => testConfigurations.TestConfigs.Any(y => y.Mode.ToUiFiberType(y.Polish) == UiFiberType.MultiMode && y.Connector == selectedTestConfig.Connector),
                     _ => throw new Exception("FiberType"),
                 },
                 list =>
@@ -46,10 +46,10 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
         {
             return new List<FiberTypeViewModel>
             {
-                new FiberTypeViewModel(Extensions.UiFiberType.SingleMode),
-                new FiberTypeViewModel(Extensions.UiFiberType.SingleModeAPC),
-                new FiberTypeViewModel(Extensions.UiFiberType.MultiMode),
-                new FiberTypeViewModel(Extensions.UiFiberType.MultiModeAPC)
+                new FiberTypeViewModel(UiFiberType.SingleMode),
+                new FiberTypeViewModel(UiFiberType.SingleModeAPC),
+                new FiberTypeViewModel(UiFiberType.MultiMode),
+                new FiberTypeViewModel(UiFiberType.MultiModeAPC)
             };
         }
     }

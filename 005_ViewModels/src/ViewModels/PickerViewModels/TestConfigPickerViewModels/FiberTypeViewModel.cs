@@ -1,5 +1,4 @@
 using Ralsanex.Mvvm;
-using static Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations.Extensions;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 {

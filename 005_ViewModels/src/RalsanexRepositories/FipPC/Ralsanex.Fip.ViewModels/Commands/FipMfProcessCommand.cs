@@ -45,7 +45,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
                     fiber.State = FiberState.Idle;
                 if(firstDefectfulFiber == -1 && fiber.State != FiberState.Idle)
                     firstDefectfulFiber = i;
-                fiber.GetCompletionStatusFromFiberResult(measureCompletionStatus, _measureInfo.Connector.TestConfig);
+                fiber.GetCompletionStatusFromFiberResult(measureCompletionStatus, _measureInfo.Connector.TestConfig, _measureInfo.CaptureParameters.StopOnFirstFail);
             }
             _measureInfo.Connector.SelectedFiberIndex = firstDefectfulFiber;
 
@@ -64,7 +64,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             }
 
             _measureInfo.Connector.UpdateStatus(measureCompletionStatus);
-            _measureInfo.CaptureParameters.Measure = _measureInfo.ToMeasure();
+            _measureInfo.CaptureParameters.Measure = _measureInfo.ToMeasure(new CompletionParameters { CompleteState = CaptureState.Complete, CompletionStatus = measureCompletionStatus, InspectionDate = DateTime.UtcNow, AnalysisDate = DateTime.UtcNow });
 
             if (parameter != null)
                 _captureObserver.CaptureComplete((CaptureCompletionFlags)parameter);

@@ -29,7 +29,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             if (flowTest != null)
             {
                 flowTest.ChangeMeasure(measure);
-                _testsSubject.ChangeSelectedTest(askConfirmation: false);
+                _testsSubject.ChangeSelectedTest(false);
             }
             else
             {

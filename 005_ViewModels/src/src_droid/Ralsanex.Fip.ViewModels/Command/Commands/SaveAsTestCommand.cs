@@ -47,7 +47,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             _fileSelector.GetFileToSave(new[] { FileFilterType.CmaxMeasure },
                                         _defaultFolder,
                                         defaultName,
-                                        FileFilterType.CmaxMeasure,
+                                        0,
                                         OnFileSelected);
         }
 

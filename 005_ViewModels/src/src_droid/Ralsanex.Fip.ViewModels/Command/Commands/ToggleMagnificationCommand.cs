@@ -22,7 +22,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
         public bool Visible
         {
             get { return _visible; }
-            internal set { ChangeProperty(PropertyVisible, value, out _visible); }
+            internal set { ChangeProperty(PropertyVisible, value, ref _visible); }
         }
 
         #region Commands

@@ -30,7 +30,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
         public string Text
         {
             get { return _text; }
-            set { ChangeProperty(PropertyText, value, out _text); }
+            set { ChangeProperty(PropertyText, value, ref _text); }
         }
 
         public bool Enabled
@@ -38,7 +38,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             get { return _enabled; }
             set
             {
-                if (ChangeProperty(PropertyEnabled, value, out _enabled))
+                if (ChangeProperty(PropertyEnabled, value, ref _enabled))
                     RaiseCanExecuteChanged();
             }
         }

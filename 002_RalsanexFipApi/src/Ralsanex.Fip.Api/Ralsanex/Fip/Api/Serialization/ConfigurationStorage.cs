@@ -134,6 +134,25 @@ namespace Ralsanex.Fip.Serialization
         return (TValue)FromNode(node, typeof(TValue));
       }
 
+      public bool TryGet<TValue>(string name, out TValue value)
+      {
+        value = default(TValue);
+        if (!_values.TryGetPropertyValue(name, out var node))
+        {
+          return false;
+        }
+
+        try
+        {
+          value = (TValue)FromNode(node, typeof(TValue));
+          return true;
+        }
+        catch (Exception)
+        {
+          return false;
+        }
+      }
+
       public TValue TryGet<TValue>(string name)
       {
         return TryGet(name, default(TValue));
