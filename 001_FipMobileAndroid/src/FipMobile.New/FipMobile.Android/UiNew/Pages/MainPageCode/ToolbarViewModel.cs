@@ -4,7 +4,6 @@ using FipApp.Commands;
 using FipApp.States;
 using FipApp.ViewModels;
 using Ralsanex.Fip.Extensions;
-using Ralsanex.Fip.Models.Binder;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.Tests;
