@@ -1,4 +1,4 @@
-using Ralsanex.Fip.Resources.Properties.Fip;
+using FipStrings = Ralsanex.Fip.Resources.Properties.Fip.Resources;
 
 namespace Ralsanex.Fip.Extensions
 {
@@ -12,7 +12,7 @@ namespace Ralsanex.Fip.Extensions
         /// </summary>
         public static string AsARCoatedString(this bool arCoated)
         {
-            return arCoated ? Resources.Yes : Resources.No;
+            return arCoated ? FipStrings.Yes : FipStrings.No;
         }
     }
 }
