@@ -1,4 +1,5 @@
 using Ralsanex.Mvvm;
+using static Ralsanex.Fip.ViewModels.ViewModels.Extensions;
 
 namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
 {
