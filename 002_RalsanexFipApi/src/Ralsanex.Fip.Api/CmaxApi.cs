@@ -5,7 +5,6 @@ using Ralsanex.Fip.Api.Fip;
 using Ralsanex.Fip.Api.Framework;
 using Ralsanex.Fip.Api.Serialization;
 using Ralsanex.Fip.WiFi.Probe.LiveVideo;
-using Ralsanex.Kernos.Core;
 using Ralsanex.Mvvm;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Files;
@@ -13,6 +12,7 @@ using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Mvvm.Serialization.Storage;
 using Ralsanex.Fip.Api.Analyzer;
 using Ralsanex.Fip.Api.Measures;
+using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Api.Serialization.TestConfigs;
 using Ralsanex.Fip.Models.Tests;
@@ -135,7 +135,7 @@ namespace Ralsanex.Fip.Api
 				UserPrefsStorage.Initialize(Ioc.Get<IPreferencesRepository>(), "");
 			});
 
-            Ioc.BindAsSingleton<IFileManagementComponent, WiFi.FileManagementComponent>();
+            Ioc.BindAsSingleton<IFileManagementComponent, FileManagementComponent>();
 
 			Ioc.BindToMethodToSelfAsSingleton<IDrawingService>(DrawingServiceBase.Current);
 			Ioc.BindToSelfAsSingleton<WiFiMeasureAndImageAccessor>();

@@ -1,0 +1,8 @@
+namespace Ralsanex.Fip.Models
+{
+    public enum AnalysisSensitivityMode
+    {
+        Normal = 0,
+        Enhanced = 1
+    }
+}
