@@ -10,6 +10,10 @@ namespace Ralsanex.Kernos
 
         bool TryGet<T>(string name, out T value);
 
+        T TryGet<T>(string name);
+
+        T TryGet<T>(string name, T defaultValue);
+
         T Get<T>(string name);
 
         int GetInt32(string name);
