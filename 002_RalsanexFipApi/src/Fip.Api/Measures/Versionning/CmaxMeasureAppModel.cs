@@ -1,5 +1,4 @@
 using Android.Views.Animations;
-using Ralsanex.Fip.Api.Extensions;
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
