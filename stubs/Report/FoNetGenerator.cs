@@ -69,7 +69,7 @@ namespace Ralsanex.Report.FoNet
 
                 foreach (var part in document.Parts)
                 {
-                    WriteHeading(part.Title, null);
+                    WriteHeading(part.Title, null, 0);
                     foreach (var row in part.Rows)
                     {
                         WriteRow(row.Key, row.Value);
@@ -78,10 +78,14 @@ namespace Ralsanex.Report.FoNet
 
                 foreach (var fiber in document.Fibers)
                 {
-                    WriteHeading(fiber.Name, fiber.Verdict);
-                    if (fiber.Image != null)
+                    using (var image = fiber.Image == null ? null : XImage.FromStream(() => new MemoryStream(fiber.Image)))
                     {
-                        WriteImage(fiber.Image);
+                        // The heading stays on the page of the image.
+                        WriteHeading(fiber.Name, fiber.Verdict, image == null ? 0 : ImageHeight(image) + 8);
+                        if (image != null)
+                        {
+                            WriteImage(image);
+                        }
                     }
 
                     foreach (var line in fiber.Lines)
@@ -138,9 +142,9 @@ namespace Ralsanex.Report.FoNet
             _y += height;
         }
 
-        private void WriteHeading(string text, string verdict)
+        private void WriteHeading(string text, string verdict, double following)
         {
-            Space(3 * LineHeight);
+            Space((3 * LineHeight) + following);
             _y += 8;
             _graphics.DrawString(text, _heading, XBrushes.Black, Margin, _y + 12);
             if (verdict != null)
@@ -175,17 +179,20 @@ namespace Ralsanex.Report.FoNet
             _y += LineHeight;
         }
 
-        private void WriteImage(byte[] png)
+        /// <summary>
+        /// Height of an image drawn at most 220 points wide and high.
+        /// </summary>
+        private static double ImageHeight(XImage image)
         {
-            using (var image = XImage.FromStream(() => new MemoryStream(png)))
-            {
-                var scale = Math.Min(220 / image.PointWidth, 220 / image.PointHeight);
-                var width = image.PointWidth * scale;
-                var height = image.PointHeight * scale;
-                Space(height + 8);
-                _graphics.DrawImage(image, Margin, _y + 4, width, height);
-                _y += height + 8;
-            }
+            return image.PointHeight * Math.Min(220 / image.PointWidth, 220 / image.PointHeight);
+        }
+
+        private void WriteImage(XImage image)
+        {
+            var height = ImageHeight(image);
+            Space(height + 8);
+            _graphics.DrawImage(image, Margin, _y + 4, image.PointWidth * height / image.PointHeight, height);
+            _y += height + 8;
         }
 
         private void WriteFooters(ReportDocument document)

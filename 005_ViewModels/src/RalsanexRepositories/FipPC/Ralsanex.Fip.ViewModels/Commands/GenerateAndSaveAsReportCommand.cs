@@ -1,5 +1,4 @@
 using System;
-using Ralsanex.Fip.Api.Exceptions;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Files;
 using Ralsanex.Fip.Models.Services;

@@ -1,4 +1,3 @@
-using Ralsanex.Fip.Api.Exceptions;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Models.UserMessages;

@@ -1,5 +1,4 @@
 using System;
-using Ralsanex.Fip.Api.Exceptions;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models.Analytics;
 using Ralsanex.Fip.Models.Measures;
