@@ -1,4 +1,3 @@
-using FipMobile.Values;
 using Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

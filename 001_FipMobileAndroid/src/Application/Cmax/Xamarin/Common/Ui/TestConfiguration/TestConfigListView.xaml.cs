@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Ralsanex.Fip.Models.JsonModels;
 using Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations;
 
 namespace FipMobile.Ui.TestConfiguration
