@@ -122,6 +122,10 @@ namespace Xamarin.Forms
         public event EventHandler Appearing;
         public event EventHandler Disappearing;
 
+        /// <summary>Raised after any page appeared or disappeared (main page set, navigation and modal push and pop, tab change): the platform follows the shown pages.</summary>
+        internal static event EventHandler AnyAppearing;
+        internal static event EventHandler AnyDisappearing;
+
         /// <summary>The alerts shown and not answered yet, oldest first.</summary>
         public static IReadOnlyList<PendingAlert> PendingAlerts
         {
@@ -188,6 +192,7 @@ namespace Xamarin.Forms
             _hasAppeared = true;
             OnAppearing();
             Appearing?.Invoke(this, EventArgs.Empty);
+            AnyAppearing?.Invoke(this, EventArgs.Empty);
             (this as IPageContainer<Page>)?.CurrentPage?.SendAppearing();
         }
 
@@ -201,6 +206,7 @@ namespace Xamarin.Forms
             _hasAppeared = false;
             OnDisappearing();
             Disappearing?.Invoke(this, EventArgs.Empty);
+            AnyDisappearing?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>What the back key does: true when the page handled it.</summary>

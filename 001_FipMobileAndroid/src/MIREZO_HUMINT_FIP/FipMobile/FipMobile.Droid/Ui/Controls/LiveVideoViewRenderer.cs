@@ -3,7 +3,6 @@ using System.Drawing;
 using Android.Content;
 using Android.Graphics;
 using Android.Widget;
-using FipMobile.UiNew.CaptureFingerprint;
 using FipMobile.UiNew.LiveVideo;
 using Ralsanex.Mvvm;
 using Xamarin.Forms.Platform.Android;

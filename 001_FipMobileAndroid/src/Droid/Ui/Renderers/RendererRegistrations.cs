@@ -1,0 +1,19 @@
+using FipMobile.Droid.Ui.Renderers;
+using FipMobile.Ui;
+using FipMobile.Ui.Base;
+using FipMobile.Ui.Controls;
+using FipMobile.Ui.DragAndDrop;
+using FipMobile.Ui.Identifications;
+using FipMobile.Ui.Views;
+using Xamarin.Forms;
+
+// The renderer of each custom element: the platform makes one for each such element on a shown page.
+[assembly: ExportRenderer(typeof(CustomStackLayout), typeof(CustomStackLayoutRenderer))]
+[assembly: ExportRenderer(typeof(DragField), typeof(DragFieldRenderer))]
+[assembly: ExportRenderer(typeof(DropZone), typeof(DropZoneRenderer))]
+[assembly: ExportRenderer(typeof(FocusView), typeof(FocusViewRenderer))]
+[assembly: ExportRenderer(typeof(IdentificationPicker), typeof(IdentificationPickerRenderer))]
+[assembly: ExportRenderer(typeof(LiveVideoFocusView), typeof(LiveVideoFocusViewRenderer))]
+[assembly: ExportRenderer(typeof(LocalHtmlWebView), typeof(LocalHtmlWebViewRenderer))]
+[assembly: ExportRenderer(typeof(SegmentedControl), typeof(SegmentedControlRenderer))]
+[assembly: ExportRenderer(typeof(Switch), typeof(MySwitchRenderer))]
