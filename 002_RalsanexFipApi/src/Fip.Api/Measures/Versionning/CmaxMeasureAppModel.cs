@@ -1,5 +1,4 @@
 using Android.Views.Animations;
-using Ralsanex.Fip.Api.Extensions;
 using Ralsanex.Fip.Api.Measure.Repositories;
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Models;
