@@ -1,8 +1,4 @@
 using Android.Views.Animations;
-<<<<<<< HEAD
-=======
-using Ralsanex.Fip.Api.Measure.Repositories;
->>>>>>> probe
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
