@@ -11,7 +11,7 @@ namespace Ralsanex.Fip.Api.Fip.WiFi.Tcp
 
         static SocketProviderBase()
         {
-            IPAddress addr = IPAddress.Parse("192.168.157.1");
+            IPAddress addr = IPAddress.Parse(System.Environment.GetEnvironmentVariable("FIPMOBILE_PROBE_ADDRESS") ?? "192.168.157.1");
 
             CommandEndPoint = new IPEndPoint(addr, 7578);
             LiveVideoEndPoint = new IPEndPoint(addr, 7579);

@@ -11,7 +11,6 @@ using Android.Telephony;
 using AndroidX.Core.Content;
 using Ralsanex.Fip.Models.UserMessages;
 using Ralsanex.Fip.Models.UserPreferences;
-using FipMobile.Droid.UI.Activities;
 using Ralsanex.Fip.Resources.Properties.Fip;
 using Android.App;
 using Android.Net;

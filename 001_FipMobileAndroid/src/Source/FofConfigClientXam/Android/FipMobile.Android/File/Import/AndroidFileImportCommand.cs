@@ -3,7 +3,6 @@ using Android.Content;
 using Xamarin.Forms;
 using FipMobile.File.Import;
 using Ralsanex.Mvvm;
-using FipMobile.Droid.UI.Activities;
 using Ralsanex.Fip.Resources.Properties.Fip;
 
 namespace FipMobile.Droid.File.Import

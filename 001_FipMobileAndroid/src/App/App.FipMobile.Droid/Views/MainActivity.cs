@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using FipMobile.Droid.File.Import;
+using FipMobile.Files;
+using Ralsanex.Mvvm;
+using Xamarin.Forms.Platform.Android;
+
+namespace FipMobile.Droid
+{
+    /// <summary>
+    /// The Forms activity: starts the application, registers itself in the container, hands the files that other
+    /// apps send to the FileIntentHandler and passes activity and permission results on.
+    /// </summary>
+    [Activity(Label = "FipMobile", LaunchMode = LaunchMode.SingleTask, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    public class MainActivity : FormsAppCompatActivity
+    {
+        private readonly Dictionary<int, Action<int, Result, Intent>> _resultCallbacks = new Dictionary<int, Action<int, Result, Intent>>();
+
+        private IIoc Container => FipApplicationAndroid.Current.Container;
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            base.OnCreate(bundle);
+            Xamarin.Forms.Forms.Init(this, bundle);
+
+            var fipApplication = FipApplicationAndroid.Current ?? new FipApplicationAndroid();
+            fipApplication.Container.RebindToInstanceAsSingleton(this);
+            LoadApplication(new FipMobileApp(fipApplication));
+
+            HandleFileIntent(Intent);
+        }
+
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            HandleFileIntent(intent);
+        }
+
+        /// <summary>
+        /// Starts an activity for a result that is handed to the callback.
+        /// </summary>
+        public void StartActivity(Intent intent, int requestCode, Action<int, Result, Intent> callback)
+        {
+            _resultCallbacks[requestCode] = callback;
+            StartActivityForResult(intent, requestCode);
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            if (_resultCallbacks.TryGetValue(requestCode, out var callback))
+            {
+                _resultCallbacks.Remove(requestCode);
+                callback(requestCode, resultCode, data);
+            }
+        }
+
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            AndroidPermissionsHandler.Current.OnRequestPermissionsResult(grantResults);
+        }
+
+        /// <summary>
+        /// The answer to the storage permission: the measures on the device can be listed once it is granted.
+        /// </summary>
+        public void OnPermissionResult(bool granted)
+        {
+            if (granted)
+            {
+                Container.Get<CMaxMeasuresRepository>().Refresh();
+            }
+        }
+
+        private void HandleFileIntent(Intent intent)
+        {
+            if (intent?.Data != null || (intent?.Extras != null && intent.Extras.ContainsKey(Intent.ExtraStream)))
+            {
+                Container.Get<FileIntentHandler>().ImportOrOpenFromIntent(intent);
+            }
+        }
+    }
+}
