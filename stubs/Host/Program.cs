@@ -251,29 +251,34 @@ namespace FipMobile.Host
         }
 
         /// <summary>The popups open now: Android dialogs, progress dialogs, then the page alerts.</summary>
-        private static List<Popup> Popups()
+        private static List<(string Text, List<string> Choices, Action<string, string> Press)> Popups()
         {
-            var popups = new List<Popup>();
+            var popups = new List<(string Text, List<string> Choices, Action<string, string> Press)>();
             foreach (var dialog in AndroidDialog.Showing)
             {
                 var buttons = dialog.Buttons;
-                popups.Add(new Popup("dialog: " + dialog.Title + " — " + dialog.Message, buttons.Values, (choice, typed) => dialog.ClickButton(buttons.First(x => x.Value == choice).Key)));
+                popups.Add(Popup("dialog: " + dialog.Title + " — " + dialog.Message, buttons.Values, (choice, typed) => dialog.ClickButton(buttons.First(x => x.Value == choice).Key)));
             }
 
             foreach (var progress in UserDialogs.OpenDialogs)
             {
                 var choices = progress.CanCancel ? new[] { progress.CancelText ?? "Cancel" } : new string[0];
                 var percent = progress.IsDeterministic ? " " + progress.PercentComplete + "%" : string.Empty;
-                popups.Add(new Popup("progress: " + progress.Title + percent, choices, (choice, typed) => progress.Cancel()));
+                popups.Add(Popup("progress: " + progress.Title + percent, choices, (choice, typed) => progress.Cancel()));
             }
 
             foreach (var alert in Page.PendingAlerts)
             {
                 var prompt = alert.Kind == PendingAlertKind.Prompt ? " (type: answer <choice> = <text>)" : string.Empty;
-                popups.Add(new Popup("alert: " + alert.Title + " — " + alert.Message + prompt, alert.Choices.ToList(), (choice, typed) => alert.Answer(choice, typed)));
+                popups.Add(Popup("alert: " + alert.Title + " — " + alert.Message + prompt, alert.Choices.ToList(), (choice, typed) => alert.Answer(choice, typed)));
             }
 
             return popups;
+        }
+
+        private static (string Text, List<string> Choices, Action<string, string> Press) Popup(string text, IEnumerable<string> choices, Action<string, string> press)
+        {
+            return (text, choices.Where(x => x != null).ToList(), press);
         }
 
         /// <summary>Prints the screen: the page, the open popups, and the toasts and outside intents since the last look.</summary>
@@ -374,22 +379,6 @@ namespace FipMobile.Host
                     Thread.Sleep(10);
                 }
             }
-        }
-
-        private sealed class Popup
-        {
-            public Popup(string text, IEnumerable<string> choices, Action<string, string> press)
-            {
-                Text = text;
-                Choices = choices.Where(x => x != null).ToList();
-                Press = press;
-            }
-
-            public string Text { get; }
-
-            public List<string> Choices { get; }
-
-            public Action<string, string> Press { get; }
         }
     }
 }
