@@ -1,3 +1,4 @@
+using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.Measures;
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Extensions;

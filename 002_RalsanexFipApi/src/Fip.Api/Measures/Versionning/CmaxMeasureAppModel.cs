@@ -1,4 +1,5 @@
 using Android.Views.Animations;
+using Ralsanex.Fip.Api.Measure;
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Fip;
