@@ -1,6 +1,6 @@
 namespace Ralsanex.Fip.ViewModels.Commands
 {
-    public interface ITextCommand
+    public interface ITextCommand : System.Windows.Input.ICommand
     {
         string Text { get; }
     }
