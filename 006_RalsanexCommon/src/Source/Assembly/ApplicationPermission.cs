@@ -9,5 +9,7 @@ namespace Ralsanex.Mvvm
         Bluetooth = 4,
         Camera = 5,
         Photo = 6,
+        Location = GeoLocation,
+        ExternalDeviceStorageWrite = ExternalStorage,
     }
 }
