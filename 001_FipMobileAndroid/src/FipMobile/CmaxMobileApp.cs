@@ -3,16 +3,12 @@ using System.ComponentModel;
 using Xamarin.Forms;
 
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.Modal;
-using Ralsanex.Mvvm.Collections;
-using Ralsanex.Mvvm.Commanding;
 
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.UserPreferences;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Models.Analytics;
-using Ralsanex.Fip.Models.Notifications;
 
 using Ralsanex.Fip.Api;
 using Ralsanex.Fip.Api.Files;
@@ -21,18 +17,9 @@ using Ralsanex.Fip.Resources.Properties.Fip;
 
 using Ralsanex.Fip.ViewModels.Models;
 using Ralsanex.Fip.ViewModels.ViewModels;
-using Ralsanex.Fip.ViewModels.ViewModels.Archive;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
-using Ralsanex.Fip.ViewModels.ViewModels.Measurements;
-using Ralsanex.Fip.ViewModels.ViewModels.DisplayMeasures;
-using Ralsanex.Fip.ViewModels.ViewModels.TileView;
-using Ralsanex.Fip.ViewModels.ViewModels.ApplicationMenu;
-using Ralsanex.Fip.ViewModels.ViewModels.ApplicationSettings;
 using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
-using Ralsanex.Fip.ViewModels.Ui;
 
-using Ralsanex.Fip2;
-using Ralsanex.Fip2.Formatters;
 
 using FipMobile.Ui.Pages;
 

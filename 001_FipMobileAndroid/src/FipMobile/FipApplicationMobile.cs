@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.Modal;
 
 using Ralsanex.Fip.Models.Files;
 using Ralsanex.Fip.Models;
@@ -12,19 +11,11 @@ using Ralsanex.Fip.ViewModels;
 using Ralsanex.Fip.ViewModels.ViewModels;
 using Ralsanex.Fip.ViewModels.Models;
 
-using Ralsanex.Fip.ViewModels.ViewModels.DisplayMeasures;
-using Ralsanex.Fip.ViewModels.ViewModels.Identifications.Dialogs;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
-using Ralsanex.Fip.ViewModels.ViewModels.ApplicationSettings;
 using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
-using Ralsanex.Fip.ViewModels.ViewModels.Dialog;
-using Ralsanex.Fip2;
-using Ralsanex.Fip.Models.Notifications;
 using Ralsanex.Fip.Models.Analytics;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Resources.Properties.Fip;
-using Ralsanex.Fip.Api.Services;
-using Ralsanex.Fip.Api.Tests;
 
 using Ralsanex.Catalog.Fip.ViewModels.Identification;
 
@@ -40,7 +31,6 @@ using FipMobile.Ui.Controls.LiveVideo;
 using FipMobile.UiNew.Pages;
 using FipMobile.UiNew.LiveVideo;
 using FipMobile.UiNew.Mpo;
-using FipMobile.UiNew.Mpo.MpoLiveVideoIndicators;
 
 using FipMobile.Utilities;
 using FipMobile.Services;
@@ -48,8 +38,6 @@ using FipMobile.Services.GeoLocation;
 using FipMobile.File.Import;
 using FipMobile.File.Cache;
 using FipMobile.Files;
-using FipMobile.Services.Font;
-using FipMobile.Profiling;
 using FipMobile.ViewModels;
 using FipMobile.ViewModels.Ui;
 using FipMobile.ViewModels.Archive;

@@ -1,34 +1,25 @@
 using Xamarin.Forms;
 
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.Modal;
 
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Identifications;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.UserPreferences;
-using Ralsanex.Fip.Models.Notifications;
 using Ralsanex.Fip.Models.Files;
 using Ralsanex.Fip.Models.Services;
 
 using Ralsanex.Fip.ViewModels.ViewModels;
 using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
 using Ralsanex.Fip.ViewModels.ViewModels.Mpo;
-using Ralsanex.Fip.ViewModels.ViewModels.DisplayMeasures;
-using Ralsanex.Fip.ViewModels.ViewModels.Report;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
-using Ralsanex.Fip.ViewModels.ViewModels.ApplicationSettings;
-using Ralsanex.Fip.ViewModels.ViewModels.Dialog;
 using Ralsanex.Fip.ViewModels.Models;
 
 using Ralsanex.Fip.Api;
 using Ralsanex.Fip.Api.Files;
-using Ralsanex.Fip.Api.Tests;
-using Ralsanex.Fip.Api.Services;
 
 using Ralsanex.Catalog.Fip.ViewModels.Identification;
 
-using Ralsanex.Fip2;
 
 using Ralsanex.Fip.Resources.Properties.Fip;
 
@@ -43,7 +34,6 @@ using FipMobile.File.Import;
 using FipMobile.Ui.Utilities;
 using FipMobile.Ui.Controls;
 using FipMobile.Ui.Controls.LiveVideo;
-using FipMobile.UiNew.Mpo.MpoLiveVideoIndicators;
 using FipMobile.UiNew.Mpo.Steps;
 using FipMobile.UiNew.Mpo;
 

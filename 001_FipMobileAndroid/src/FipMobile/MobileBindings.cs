@@ -1,5 +1,4 @@
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.Modal;
 
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Api;
@@ -7,18 +6,11 @@ using Ralsanex.Fip.Api.Files;
 using Ralsanex.Fip.Models.Identifications;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Models.Measures;
-using Ralsanex.Fip.Models.Notifications;
-using Ralsanex.Fip.Models.Probes;
-using Ralsanex.Fip.Models.Report;
 using Ralsanex.Fip.Models.UserPreferences;
 using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
-using Ralsanex.Fip.ViewModels.ViewModels.DisplayMeasures;
-using Ralsanex.Fip.ViewModels.ViewModels.Dialog;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
-using Ralsanex.Fip.ViewModels.ViewModels.Identifications.Dialogs;
 using Ralsanex.Fip.ViewModels.Models;
 
-using Ralsanex.Fip2;
 
 using FipMobile.Ui.Controls;
 using FipMobile.Ui.Controls.LiveVideo;

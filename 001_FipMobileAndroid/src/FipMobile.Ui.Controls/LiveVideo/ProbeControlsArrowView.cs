@@ -32,6 +32,17 @@ namespace FipMobile.Ui.Controls.LiveVideo
         private readonly TapGestureRecognizer _tapGesture = new TapGestureRecognizer {NumberOfTapsRequired = 1};
         private int _lastToggleTick;
 
+        protected ProbeControlsArrowView(string imageFile, bool up)
+        {
+            Source = imageFile;
+            _up = up;
+
+            _tapGesture.Tapped += TapGestureOnTapped;
+            _panGestureRecognizer.PanUpdated += ChangeTestGestureRecognizerOnPanUpdated;
+            GestureRecognizers.Add(_tapGesture);
+            GestureRecognizers.Add(_panGestureRecognizer);
+        }
+
         public void Dispose()
         {
             _tapGesture.Tapped -= TapGestureOnTapped;

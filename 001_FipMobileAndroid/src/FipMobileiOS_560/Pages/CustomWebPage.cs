@@ -11,6 +11,39 @@ namespace FipMobile.Ui.Pages
         private readonly Label _title;
         LocalHtmlWebView _webView;
 
+        public CustomWebPage(string title, string pageUri, bool hasAcceptButtons)
+        {
+            Title = title;
+            var layout = new StackLayout { Orientation = StackOrientation.Vertical, Spacing = 0 };
+
+            if (!string.IsNullOrEmpty(title))
+            {
+                _title = new Label
+                {
+                    Text = title,
+                    HorizontalTextAlignment = TextAlignment.Center,
+                    VerticalTextAlignment = TextAlignment.Center,
+                    FontAttributes = FontAttributes.Bold
+                };
+                layout.Children.Add(_title);
+            }
+
+            _webView = new LocalHtmlWebView { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
+            _webView.SetSource(pageUri);
+            layout.Children.Add(_webView);
+
+            if (hasAcceptButtons)
+            {
+                var declineButton = new Button { Text = Ralsanex.Fip.Resources.Properties.Fip.Resources.General_No, HorizontalOptions = LayoutOptions.FillAndExpand };
+                declineButton.Clicked += OnDeclineButtonPressed;
+                var acceptButton = new Button { Text = Ralsanex.Fip.Resources.Properties.Fip.Resources.General_Yes, HorizontalOptions = LayoutOptions.FillAndExpand };
+                acceptButton.Clicked += OnAcceptButtonPressed;
+                layout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, Children = { declineButton, acceptButton } });
+            }
+
+            Content = layout;
+        }
+
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height);

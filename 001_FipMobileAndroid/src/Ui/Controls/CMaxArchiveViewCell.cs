@@ -3,7 +3,6 @@ using FFImageLoading.Cache;
 using FFImageLoading.Forms;
 using FipMobile.Ui.Utilities;
 using Ralsanex.Fip.Models.Files;
-using Ralsanex.Fip.Properties;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

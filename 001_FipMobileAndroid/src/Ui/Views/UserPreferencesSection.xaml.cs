@@ -4,7 +4,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Ralsanex.Fip.ReportInterface.Models;
 
 using FipMobile.Files.UserPrefs;
 using FipMobile.ViewModels;

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using FipMobile.Strings;
 using Xamarin.Forms;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Extensions;

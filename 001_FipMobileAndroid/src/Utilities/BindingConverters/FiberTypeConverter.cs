@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using FipMobile.Strings;
 using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Models;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using FipMobile.Ui.Controls;
 using FipMobile.Ui.DragAndDrop;
 using FipMobile.Ui.Utilities;
 using Ralsanex.Catalog.Fip.ViewModels.Identification;
-using Ralsanex.Fip.ViewModels.Regions;
 using Ralsanex.Fip.ViewModels.ViewModels;
 using Ralsanex.Fip.ViewModels.ViewModels.Identifications;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using FipApp.Commands;
-using FipMobile.UiNew.Controls;
 using FipMobile.UiNew.Pages;
 using FipMobile.Ui.Utilities;
 using FipMobile.Ui.Views;

@@ -8,7 +8,6 @@ using FipMobile.Ui.Views.Result;
 using FipMobile.UiNew;
 using FipMobile.UiNew.Mpo;
 using Ralsanex.Catalog.Fip.ViewModels.Identification;
-using Ralsanex.Fip.Models.Catalog;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Resources.Properties;
 using Ralsanex.Fip.ViewModels.ViewModels;
@@ -18,10 +17,6 @@ using Ralsanex.Mvvm;
 using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
-using Ralsanex.Fip.Measurements;
-using Ralsanex.Fip.Measurements.Refinement;
-using Ralsanex.Fip.Measurements.Result;
-using Ralsanex.Fip.Models.Ccc;
 using Ralsanex.Fip.Models.Analytics;
 
 namespace FipMobile.Ui.Pages

@@ -1,6 +1,5 @@
 using Ralsanex.Fip.Images;
 using Ralsanex.Fip.Models.Tests;
-using Ralsanex.Fip.Models.TransitionAnalyzer;
 using Xamarin.Forms;
 
 namespace FipMobile.UiNew.Mpo

@@ -2,7 +2,6 @@ using System.IO;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Models.UserMessages;
 using Ralsanex.Fip.ViewModels.Commands;
-using Ralsanex.Fip.ViewModels.Commands.Parameters;
 using Ralsanex.Mvvm;
 
 namespace FipMobile.File.Import

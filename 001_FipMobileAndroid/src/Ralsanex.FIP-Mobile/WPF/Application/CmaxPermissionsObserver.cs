@@ -35,7 +35,6 @@ namespace FipApp
         {
             var permissions = new[]
             {
-                ApplicationPermission.Location,
                 ApplicationPermission.GeoLocation
             };
             TaskRunner.Current.RunNotOnUiThread(() =>
@@ -56,7 +55,7 @@ namespace FipApp
         {
             var permissions = new[]
             {
-                ApplicationPermission.ExternalDeviceStorageWrite
+                ApplicationPermission.ExternalStorage
             };
             TaskRunner.Current.RunNotOnUiThread(async () =>
             {

@@ -23,7 +23,7 @@ namespace FipMobile.Ui
                                    WidthRequest = 15,
                                    Source = "ListCheck"
                                };
-            checkButton.SetBinding(IsVisibleProperty, ModalPickerItemViewModel.IsSelectedPropertyName);
+            checkButton.SetBinding(VisualElement.IsVisibleProperty, ModalPickerItemViewModel.IsSelectedPropertyName);
 
             var outterLayout = new AbsoluteLayout
                                {

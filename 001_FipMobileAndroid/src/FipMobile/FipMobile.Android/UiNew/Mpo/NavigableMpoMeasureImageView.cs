@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using FipMobile.Resx;
 using FipMobile.Utilities;
 using FipMobile.ViewExtension;
 using Ralsanex.Fip.ViewModels.ViewModels.Mpo;
@@ -90,7 +89,7 @@ namespace FipMobile.UiNew.Mpo
 
         private void RefreshResultViewOverlay_Patch()
         {
-            if (Ralsanex.Mvvm.RunningDevice.Current.OsVersion == Ralsanex.Mvvm.PlatformOS.Android5 &&
+            if (Ralsanex.Mvvm.RunningDevice.Current.OsVersion == Ralsanex.Mvvm.PlatformOS.Android &&
                 global::Android.OS.Build.VERSION.SdkInt <= global::Android.OS.BuildVersionCodes.M)
             {
                 ViewModel.RaiseSelectedIndexPropertyChanged(); //Android 5 specific bug (related to result view overlay not drawn when user starts with analysed image instead of fiber view -> same for android 6 after the some touches on the fiber image).

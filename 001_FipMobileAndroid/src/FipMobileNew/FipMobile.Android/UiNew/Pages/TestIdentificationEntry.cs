@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using FipApp.ViewModels;
-using FipMobile.Common;
 using FipMobile.Ui;
 using FipMobile.Ui.Utilities;
 using Ralsanex.Fip.Models.Identifications;

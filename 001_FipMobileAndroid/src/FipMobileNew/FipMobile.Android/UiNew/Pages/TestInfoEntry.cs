@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using FFImageLoading.Forms;
 using FipApp.ViewModels;
-using FipMobile.Common;
-using FipMobile.Log;
 using FipMobile.Ui;
 using FipMobile.Ui.Utilities;
 using Ralsanex.Mvvm;

@@ -1,4 +1,3 @@
-using FipApp.UiInterface;
 using FipApp.ViewModels;
 using FipMobile.UiNew.Mpo;
 using Xamarin.Forms;

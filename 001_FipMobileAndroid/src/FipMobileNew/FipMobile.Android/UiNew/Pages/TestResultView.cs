@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
 using FipApp.ViewModels;
-using FipMobile.Common;
 using FipMobile.Ui;
-using FipMobile.UiNew.Utilities;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.Resources.Properties;
 using Ralsanex.Mvvm;

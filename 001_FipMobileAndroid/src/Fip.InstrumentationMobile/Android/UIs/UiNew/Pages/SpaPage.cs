@@ -10,7 +10,6 @@ using FipMobile.Utilities;
 using FipMobile.ViewModels;
 
 using Ralsanex.Mvvm;
-using Ralsanex.Mvvm.Ui;
 
 using Xamarin.Forms;
 

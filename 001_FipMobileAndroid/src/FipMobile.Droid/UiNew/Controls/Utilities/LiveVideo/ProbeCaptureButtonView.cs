@@ -35,6 +35,14 @@ namespace FipMobile.Ui.Controls.LiveVideo
             private readonly string _enabledImage;
             private readonly string _disabledImage;
 
+            public CaptureButton(string enabledImage, string disabledImage)
+            {
+                _enabledImage = enabledImage;
+                _disabledImage = disabledImage;
+                ImageSource = IsEnabled ? _enabledImage : _disabledImage;
+                Clicked += OnClicked;
+            }
+
             private async void OnClicked(object sender, System.EventArgs eventArgs)
             {
                 if (IsEnabled)

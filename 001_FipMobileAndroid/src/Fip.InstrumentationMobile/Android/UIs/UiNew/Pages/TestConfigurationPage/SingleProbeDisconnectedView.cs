@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using FipMobile.Ui.Customs;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Resources.Properties;
 using Ralsanex.Fip.ViewModels;

@@ -1,7 +1,5 @@
 using FipApp.ViewModels;
 using FipMobile.Ui;
-using FipMobile.Ui.PagesBase;
-using Ralsanex.Mvvm.Ui;
 using Xamarin.Forms;
 
 namespace FipMobile.UiNew.Pages

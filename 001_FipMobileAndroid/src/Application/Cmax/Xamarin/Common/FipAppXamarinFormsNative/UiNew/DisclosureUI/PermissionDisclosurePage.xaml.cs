@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FipMobile.ViewModels;
-using FipMobile.UiNew.DisclosureUI.PermissionDisclosureViews;
 
 namespace FipMobile.UiNew
 {
