@@ -126,6 +126,11 @@ namespace FipMobile.ViewModels
 
         public List<UserPreferencesFieldViewModel> Fields { get; set; }
 
+        /// <summary>
+        /// Width of the field labels in percent of the screen (-1: the whole screen; 0: the labels size themselves).
+        /// </summary>
+        public int Width { get; set; }
+
 		#endregion // Properties
 
 		#region Internals
