@@ -16,14 +16,14 @@ namespace FipMobile.Ui.Views
 
         public UserPreferencesSection(UserPreferencesSectionViewModel userPreferencesSectionViewModel, bool isSmallScreenWidth)
         {
-            _section = new TableSection(userPreferencesSectionViewModel.Title);
+            _section = new TableSection(userPreferencesSectionViewModel.Name);
 
             if ((userPreferencesSectionViewModel.Width != 0) && (!isSmallScreenWidth))
             {
                 double labelWidth = userPreferencesSectionViewModel.Width == -1
                     ? DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density
                     : DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density / 100.0 * userPreferencesSectionViewModel.Width;
-                foreach (UserPreferencesFieldViewModel userPreferencesFieldViewModel in userPreferencesSectionViewModel.FieldViewModels)
+                foreach (UserPreferencesFieldViewModel userPreferencesFieldViewModel in userPreferencesSectionViewModel.Fields)
                 {
                     Label label = new Label
                     {
@@ -132,7 +132,7 @@ namespace FipMobile.Ui.Views
             }
             else
             {
-                foreach (UserPreferencesFieldViewModel userPreferencesFieldViewModel in userPreferencesSectionViewModel.FieldViewModels)
+                foreach (UserPreferencesFieldViewModel userPreferencesFieldViewModel in userPreferencesSectionViewModel.Fields)
                 {
                     Label label = new Label
                     {

@@ -5,12 +5,15 @@ using FipMobile.Ui.Controls;
 using FipMobile.Ui.DragAndDrop;
 using FipMobile.Ui.Identifications;
 using FipMobile.Ui.Views;
+using FipMobile.UiNew.Mpo;
 using Xamarin.Forms;
 
 // The renderer of each custom element: the platform makes one for each such element on a shown page.
+[assembly: ExportRenderer(typeof(BatteryLevelView), typeof(BatteryLevelViewRenderer))]
 [assembly: ExportRenderer(typeof(CustomStackLayout), typeof(CustomStackLayoutRenderer))]
 [assembly: ExportRenderer(typeof(DragField), typeof(DragFieldRenderer))]
 [assembly: ExportRenderer(typeof(DropZone), typeof(DropZoneRenderer))]
+[assembly: ExportRenderer(typeof(FiberImage), typeof(FiberImageRenderer))]
 [assembly: ExportRenderer(typeof(FocusView), typeof(FocusViewRenderer))]
 [assembly: ExportRenderer(typeof(IdentificationPicker), typeof(IdentificationPickerRenderer))]
 [assembly: ExportRenderer(typeof(LiveVideoFocusView), typeof(LiveVideoFocusViewRenderer))]

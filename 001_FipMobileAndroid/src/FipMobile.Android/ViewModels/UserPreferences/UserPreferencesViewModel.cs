@@ -126,6 +126,9 @@ namespace FipMobile.ViewModels
 
         public List<UserPreferencesFieldViewModel> Fields { get; set; }
 
+		/// <summary>Width of the field labels in percent of the screen width: 0 lets the labels take their own width, -1 the whole width.</summary>
+		public int Width { get; set; }
+
 		#endregion // Properties
 
 		#region Internals

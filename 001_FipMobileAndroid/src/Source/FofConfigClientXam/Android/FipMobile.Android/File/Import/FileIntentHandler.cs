@@ -98,7 +98,7 @@ namespace FipMobile.Droid.File.Import
 
             foreach(var fileModel in fileImportModels)
             {
-                if (fileModel.ImportStatus != FileSystem.FileImportStatus.Success)
+                if (fileModel.ImportStatus != FileImportModel.FileImportStatus.Success)
                 {
                     errors += fileModel.LocalizedImportStatus + "\n";
                     errorCounter++;
