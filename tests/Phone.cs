@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xamarin.Forms;
+using Xunit;
+
+namespace FipMobile.Tests
+{
+    /// <summary>
+    /// Starts the program as the phone does (MainActivity on a data folder of its own, the probe simulator switched
+    /// on by its setting, no real probe address) on a UI thread that pumps the Android and Forms queues.
+    /// One program a test run: its container and services are static.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        private readonly Thread _uiThread;
+        private readonly BlockingQueue _work = new BlockingQueue();
+        private volatile bool _stop;
+
+        public Phone()
+        {
+            Environment.SetEnvironmentVariable("FIPMOBILE_SIMULATION", "1");
+            Environment.SetEnvironmentVariable("FIPMOBILE_PROBE_ADDRESS", "127.0.0.1");
+            Root = Path.Combine(Path.GetTempPath(), "fipmobile-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Root);
+            Android.App.Application.SetDataRoot(Root);
+
+            var started = new ManualResetEventSlim();
+            _uiThread = new Thread(() =>
+            {
+                Android.OS.Looper.PrepareMainLooper();
+                MainLoop.Attach();
+                started.Set();
+                while (!_stop)
+                {
+                    var pumped = Android.OS.Looper.MainLooper.RunPending() + MainLoop.RunPending() + _work.RunPending();
+                    if (pumped == 0)
+                    {
+                        Thread.Sleep(5);
+                    }
+                }
+            }) { IsBackground = true, Name = "phone UI" };
+            _uiThread.Start();
+            started.Wait();
+
+            Ui(() =>
+            {
+                var context = Android.App.Application.Context;
+                context.StartActivity(new Android.Content.Intent(context, typeof(FipMobile.Droid.MainActivity)));
+            });
+            Assert.True(WaitFor(() => Application.Current?.MainPage != null, 30), "the application shows no page");
+        }
+
+        public string Root { get; }
+
+        /// <summary>
+        /// Runs the action on the UI thread and waits for it.
+        /// </summary>
+        public void Ui(Action action) => Ui(() => { action(); return 0; });
+
+        public T Ui<T>(Func<T> func)
+        {
+            T result = default(T);
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                _work.Add(() =>
+                {
+                    try { result = func(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                if (!done.Wait(TimeSpan.FromSeconds(60)))
+                {
+                    throw new TimeoutException("the UI thread did not answer");
+                }
+            }
+
+            if (error != null)
+            {
+                throw new Exception("on the UI thread: " + error.Message, error);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Waits until the condition, checked on the UI thread, holds.
+        /// </summary>
+        public bool WaitFor(Func<bool> condition, int seconds)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < end)
+            {
+                if (Ui(condition))
+                {
+                    return true;
+                }
+
+                Thread.Sleep(50);
+            }
+
+            return false;
+        }
+
+        public void Dispose()
+        {
+            _stop = true;
+            _uiThread.Join(TimeSpan.FromSeconds(5));
+            try { Directory.Delete(Root, true); } catch (IOException) { }
+        }
+
+        private sealed class BlockingQueue
+        {
+            private readonly System.Collections.Concurrent.ConcurrentQueue<Action> _actions = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+            public void Add(Action action) => _actions.Enqueue(action);
+
+            public int RunPending()
+            {
+                var count = 0;
+                while (_actions.TryDequeue(out var action))
+                {
+                    action();
+                    count++;
+                }
+
+                return count;
+            }
+        }
+    }
+
+    [CollectionDefinition("phone")]
+    public class PhoneCollection : ICollectionFixture<Phone>
+    {
+    }
+}

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Linq;
+using FipApp.States;
+using FipMobile.UiNew;
+using Xamarin.Forms;
+using Xunit;
+
+namespace FipMobile.Tests
+{
+    /// <summary>
+    /// The start of the program (J23 first launch, then the main screen with the detected probe).
+    /// </summary>
+    [Collection("phone")]
+    public class StartTests
+    {
+        private readonly Phone _phone;
+
+        public StartTests(Phone phone)
+        {
+            _phone = phone;
+        }
+
+        [Fact]
+        public void FirstLaunchShowsTheDisclosureThenTheDisconnectedViewWithTheSimulatedProbe()
+        {
+            if (_phone.Ui(() => Application.Current.VisiblePage is PermissionDisclosurePage))
+            {
+                Assert.Contains(_phone.Ui(() => Texts(Application.Current.VisiblePage)), t => t.Contains("location"));
+                _phone.Ui(() => TapButton("Next"));
+                _phone.Ui(() => TapButton("Next"));
+            }
+
+            Assert.True(_phone.WaitFor(() => !(Application.Current.VisiblePage is PermissionDisclosurePage), 10), "the disclosure stays open");
+            Assert.True(_phone.WaitFor(() => Texts(Application.Current.VisiblePage).Any(t => t.Contains("WifiSimulator")), 20), "the simulated probe is not shown");
+            var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
+            Assert.Equal(ApplicationState.Disconnected, _phone.Ui(() => container.Get<ApplicationStatesSubject>().ApplicationState));
+            Assert.Contains("Start live video", _phone.Ui(() => Texts(Application.Current.VisiblePage)));
+        }
+
+        internal static List<string> Texts(Element root)
+        {
+            var texts = new List<string>();
+            Walk(root, e =>
+            {
+                switch (e)
+                {
+                    case Label label when label.Text != null:
+                        texts.Add(label.Text);
+                        break;
+                    case Button button when button.Text != null:
+                        texts.Add(button.Text);
+                        break;
+                }
+            });
+            return texts;
+        }
+
+        internal static void TapButton(string text)
+        {
+            Button found = null;
+            Walk(Application.Current.VisiblePage, e =>
+            {
+                if (found == null && e is Button button && button.Text == text)
+                {
+                    found = button;
+                }
+            });
+            Assert.NotNull(found);
+            found.SendClicked();
+        }
+
+        private static void Walk(Element element, System.Action<Element> visit)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+
+            visit(element);
+            foreach (var child in element.LogicalChildren.ToList())
+            {
+                Walk(child, visit);
+            }
+        }
+    }
+}
