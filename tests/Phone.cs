@@ -54,6 +54,20 @@ namespace FipMobile.Tests
         public string Root { get; }
 
         /// <summary>
+        /// Closes the first-launch disclosure (two pages, Next) if it is open.
+        /// </summary>
+        public void PassDisclosure()
+        {
+            if (Ui(() => Application.Current.VisiblePage is FipMobile.UiNew.PermissionDisclosurePage))
+            {
+                Ui(() => StartTests.TapButton("Next"));
+                Ui(() => StartTests.TapButton("Next"));
+            }
+
+            Assert.True(WaitFor(() => !(Application.Current.VisiblePage is FipMobile.UiNew.PermissionDisclosurePage), 10), "the disclosure stays open");
+        }
+
+        /// <summary>
         /// Runs the action on the UI thread and waits for it.
         /// </summary>
         public void Ui(Action action) => Ui(() => { action(); return 0; });
