@@ -49,7 +49,7 @@ namespace Ralsanex.Fip.Api.Fip
                 _fipConnectingCommandInterfaces.Remove(connectParameters.Descriptor);
             }
 
-            if (commandInterface.Handle.ConnectionStatus == FipConnectionStatus.Polarity)
+            if (commandInterface.Handle.ConnectionStatus == FipConnectionStatus.Connected)
             {
                 _fipCommandInterfaces[commandInterface.Handle] = commandInterface;
                 return commandInterface.Handle;
