@@ -4,6 +4,6 @@ namespace Ralsanex.Fip.Device
     {
         Active = 0,
         PowerSave = 1,
-        FocusingAndIlluminationOn = 2
+        FocusingAndIlluminationOn = Active
     }
 }

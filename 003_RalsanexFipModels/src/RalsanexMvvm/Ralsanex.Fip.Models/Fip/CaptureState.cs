@@ -40,7 +40,7 @@ namespace Ralsanex.Fip.Models.Fip
         Detection = Analysing,
         Complete = AnalysisComplete,
         Completed = AnalysisComplete,
-        Done = AnalysisComplete,
+        Done = CaptureComplete,
         MpoCompleted = AnalysisComplete,
         Analyzed = AnalysisComplete,
         CompleteWithAnalysis = AnalysisComplete,
