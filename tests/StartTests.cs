@@ -47,8 +47,8 @@ namespace FipMobile.Tests
                     case Label label when label.Text != null:
                         texts.Add(label.Text);
                         break;
-                    case Button button when button.Text != null:
-                        texts.Add(button.Text);
+                    case Button button when Name(button) != null:
+                        texts.Add(Name(button));
                         break;
                 }
             });
@@ -60,7 +60,7 @@ namespace FipMobile.Tests
             Button found = null;
             Walk(Application.Current.VisiblePage, e =>
             {
-                if (found == null && e is Button button && button.Text == text)
+                if (found == null && e is Button button && Name(button) == text)
                 {
                     found = button;
                 }
@@ -68,6 +68,11 @@ namespace FipMobile.Tests
             Assert.NotNull(found);
             found.SendClicked();
         }
+
+        /// <summary>
+        /// A button's text, or the file of its image.
+        /// </summary>
+        private static string Name(Button button) => button.Text ?? (button.ImageSource as FileImageSource)?.File;
 
         private static void Walk(Element element, System.Action<Element> visit)
         {
