@@ -1,10 +1,15 @@
+using FipMobile.Droid.Ui.Controls;
 using FipMobile.Droid.Ui.Renderers;
+using FipMobile.Droid.Ui.Views.TestConfiguration;
 using FipMobile.Ui;
 using FipMobile.Ui.Base;
 using FipMobile.Ui.Controls;
+using FipMobile.Ui.Controls.MultiselectView;
 using FipMobile.Ui.DragAndDrop;
 using FipMobile.Ui.Identifications;
+using FipMobile.Ui.TestConfiguration;
 using FipMobile.Ui.Views;
+using FipMobile.UiNew.LiveVideo;
 using FipMobile.UiNew.Mpo;
 using Xamarin.Forms;
 
@@ -17,6 +22,10 @@ using Xamarin.Forms;
 [assembly: ExportRenderer(typeof(FocusView), typeof(FocusViewRenderer))]
 [assembly: ExportRenderer(typeof(IdentificationPicker), typeof(IdentificationPickerRenderer))]
 [assembly: ExportRenderer(typeof(LiveVideoFocusView), typeof(LiveVideoFocusViewRenderer))]
+[assembly: ExportRenderer(typeof(LiveVideoView), typeof(LiveVideoViewRenderer))]
 [assembly: ExportRenderer(typeof(LocalHtmlWebView), typeof(LocalHtmlWebViewRenderer))]
+[assembly: ExportRenderer(typeof(MeasureImageView), typeof(ZoomableImageRenderer))]
+[assembly: ExportRenderer(typeof(MultiselectListView), typeof(MultiselectListViewRenderer))]
 [assembly: ExportRenderer(typeof(SegmentedControl), typeof(SegmentedControlRenderer))]
+[assembly: ExportRenderer(typeof(TestConfigListView), typeof(TestConfigurationListViewRenderer))]
 [assembly: ExportRenderer(typeof(Switch), typeof(MySwitchRenderer))]
