@@ -100,6 +100,7 @@ namespace Ralsanex.Fip.ViewModels
 			ioc.BindToSelfAsSingleton<CommandFactory>();
 
 			ioc.RebindAsSingleton<ConnectionInfoBase, ConnectionInfo>();
+			ioc.BindTypeAsSingleton<ConnectionInfo>(() => (ConnectionInfo)ioc.Get<ConnectionInfoBase>());
 			ioc.BindToSelfAsSingleton<FipsListInfo>();
 			ioc.BindAsSingleton<IConnectionService, ConnectionService>();
 
@@ -153,6 +154,7 @@ namespace Ralsanex.Fip.ViewModels
 			ioc.BindToSelfAsSingleton<AskToSaveDirtyMeasureAndSaveCommand>();
 			
 			ioc.BindAsSingleton<IMeasureInfo, MeasureInfoProxy>();
+			ioc.BindTypeAsSingleton<MeasureInfoProxy>(() => (MeasureInfoProxy)ioc.Get<IMeasureInfo>());
 			ioc.BindToSelfAsSingleton<CancelMpoCaptureCommand>();
 			ioc.BindToSelfAsSingleton<ToggleCurrentImageCommand>();
 			ioc.BindToSelfAsSingleton<ToggleMagnificationCommand>();
