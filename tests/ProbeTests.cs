@@ -1,12 +1,17 @@
+using System.IO;
 using System.Linq;
 using FipApp.States;
+using Ralsanex.Fip.Models;
+using Ralsanex.Fip.Serialization;
+using Ralsanex.Fip.ViewModels.Commands;
 using Xamarin.Forms;
 using Xunit;
 
 namespace FipMobile.Tests
 {
     /// <summary>
-    /// The probe jobs on the simulated probe, from the main screen: connect and live video (J01, J03), disconnect (J02).
+    /// The probe jobs on the simulated probe, from the main screen: connect and live video (J01, J03), the capture
+    /// analysed against the selected test configuration (J05), save (J08) and disconnect (J02).
     /// </summary>
     [Collection("phone")]
     public class ProbeTests
@@ -19,21 +24,36 @@ namespace FipMobile.Tests
         }
 
         [Fact]
-        public void StartLiveVideoConnectsTheSimulatedProbeAndStopDisconnectsIt()
+        public void StartLiveVideoConnectsCapturesWithTheVerdictSavesAndDisconnects()
         {
             _phone.PassDisclosure();
-            var states = _phone.Ui(() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<ApplicationStatesSubject>());
+            var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
+            var states = _phone.Ui(() => container.Get<ApplicationStatesSubject>());
             Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("Start live video"), 30), "no Start live video button");
 
+            // The simulated probe captures by itself (auto-capture of the selected configuration) once connected;
+            // its SimulationResults "PF" grade the first fiber Pass.
             _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.LiveVideo, 30), "the probe does not connect");
-            Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.LiveVideo, 30), "no live video");
-            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("capture.png"), 10), "the live video view has no capture button");
+            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no analysed capture");
+            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("PASS"), 10), "the verdict is not shown");
 
-            _phone.Ui(() => StartTests.TapButton("stop.png"));
-            Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Disconnected, 30), "the probe does not disconnect");
-            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("Start live video"), 30), "the disconnected view does not come back");
+            _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Save").Activate());
+            Assert.True(_phone.WaitFor(() => SavedMeasures().Any(), 30), "no .cmax2 saved");
+            using (var stream = System.IO.File.OpenRead(SavedMeasures().First()))
+            {
+                var data = FileFactory.CreateReader(stream).Read();
+                var measure = data.GetAllCmaxV2().Single();
+                Assert.True(data.GetGlobalPassFail(measure));
+            }
+
+            // The result stays on screen (state Capture) while the probe is let go.
+            var connection = _phone.Ui(() => container.Get<Ralsanex.Fip.Models.Fip.ConnectionInfoBase>());
+            Assert.True(_phone.Ui(() => connection.FipHandleIsValid()));
+            _phone.Ui(() => container.Get<DisconnectCommand>().Execute(null));
+            Assert.True(_phone.WaitFor(() => !connection.FipHandleIsValid(), 30), "the probe does not disconnect");
         }
+
+        private string[] SavedMeasures() => Directory.GetFiles(_phone.Root, "*.cmax2", SearchOption.AllDirectories);
 
         /// <summary>
         /// The simulated probe's firmware is older than the program's: the update it recommends is declined.
