@@ -24,7 +24,7 @@ namespace FipMobile.Tests
         }
 
         [Fact]
-        public void StartLiveVideoConnectsCapturesWithTheVerdictSavesAndDisconnects()
+        public void StartLiveVideoConnectsCapturesWithTheVerdictSavesReportsAndDisconnects()
         {
             _phone.PassDisclosure();
             var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
@@ -45,6 +45,9 @@ namespace FipMobile.Tests
                 var measure = data.GetAllCmaxV2().Single();
                 Assert.True(data.GetGlobalPassFail(measure));
             }
+
+            _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Report").Activate());
+            Assert.True(_phone.WaitFor(() => Directory.GetFiles(_phone.Root, "*.pdf", SearchOption.AllDirectories).Any(f => new FileInfo(f).Length > 0), 30), "no PDF report");
 
             // The result stays on screen (state Capture) while the probe is let go.
             var connection = _phone.Ui(() => container.Get<Ralsanex.Fip.Models.Fip.ConnectionInfoBase>());
