@@ -38,7 +38,8 @@ namespace FipMobile.Host
             Walk(page, items, 0, null, false);
             foreach (var toolbarItem in page.ToolbarItems)
             {
-                items.Add(new ScreenItem { Kind = "toolbar", Text = toolbarItem.Text, Line = "[toolbar] " + toolbarItem.Text, Element = toolbarItem, Tap = toolbarItem.Activate });
+                var toolbarText = string.IsNullOrEmpty(toolbarItem.Text) ? ImageName(toolbarItem.IconImageSource) : toolbarItem.Text;
+                items.Add(new ScreenItem { Kind = "toolbar", Text = toolbarText, Line = "[toolbar] " + toolbarText, Element = toolbarItem, Tap = toolbarItem.Activate });
             }
 
             return items;
