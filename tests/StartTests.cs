@@ -26,11 +26,9 @@ namespace FipMobile.Tests
             if (_phone.Ui(() => Application.Current.VisiblePage is PermissionDisclosurePage))
             {
                 Assert.Contains(_phone.Ui(() => Texts(Application.Current.VisiblePage)), t => t.Contains("location"));
-                _phone.Ui(() => TapButton("Next"));
-                _phone.Ui(() => TapButton("Next"));
             }
 
-            Assert.True(_phone.WaitFor(() => !(Application.Current.VisiblePage is PermissionDisclosurePage), 10), "the disclosure stays open");
+            _phone.PassDisclosure();
             Assert.True(_phone.WaitFor(() => Texts(Application.Current.VisiblePage).Any(t => t.Contains("WifiSimulator")), 20), "the simulated probe is not shown");
             var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
             Assert.Equal(ApplicationState.Disconnected, _phone.Ui(() => container.Get<ApplicationStatesSubject>().ApplicationState));
