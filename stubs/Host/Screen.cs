@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AndroidX.RecyclerView.Widget;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 
 namespace FipMobile.Host
 {
@@ -95,6 +97,14 @@ namespace FipMobile.Host
                         Kind = "entry", Text = pickerName, Line = indent + "[picker " + pickerName + "] = " + picker.SelectedItem + "  {" + string.Join(", ", picker.Items) + "}", Element = picker,
                         Type = text => picker.SetValueFromRenderer(Picker.SelectedIndexProperty, IndexOf(picker.Items, text))
                     });
+                    return;
+                case ListView list when (Platform.GetRenderer(list)?.View as Android.Views.ViewGroup)?.GetChildAt(0) is RecyclerView recycler:
+                    // A list its renderer draws as a RecyclerView: the rows are the cells bound in its view holders, a tap clicks the row.
+                    foreach (var row in recycler.ViewHolders.Select(x => x.ItemView as Android.Views.ViewGroup).SelectMany(x => Enumerable.Range(0, x.ChildCount).Select(x.GetChildAt)).OfType<BaseCellView>())
+                    {
+                        AddRow(row.Cell, items, depth, () => row.PerformClick());
+                    }
+
                     return;
                 case ListView list:
                     for (var i = 0; i < list.Rows.Count; i++)
