@@ -61,7 +61,7 @@ namespace FipMobile.Tests
         /// <summary>
         /// The simulated probe's firmware is older than the program's: the update it recommends is declined.
         /// </summary>
-        private static bool AnswerFirmwareQuestion()
+        internal static bool AnswerFirmwareQuestion()
         {
             var alert = Page.PendingAlerts.FirstOrDefault(a => a.Choices.Contains("Cancel"));
             alert?.Answer("Cancel");
