@@ -38,7 +38,8 @@ namespace FipMobile.Tests
                 Assert.True(handle.IsValid);
                 api.StartSampling(handle);
                 api.StartLiveVideo(handle);
-                Thread.Sleep(500);
+                api.SetAutoFocus(handle, true);
+                Assert.True(SpinWait.SpinUntil(() => handle.Sample.FocusQuality == FocusLikeliness.OK, 10000), "no focus");
                 Assert.True(api.GetImage(handle).ToDrawingImage().Width > 0);
 
                 // The simulator's probe sees two rows of twelve fibers ("2[12]"), as the user picks it; "PF" alternates.
