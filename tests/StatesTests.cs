@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using FipApp.Controllers;
+using FipApp.States;
+using Ralsanex.Fip.Models.Measures;
+using Ralsanex.Fip.ViewModels.Commands;
+using Ralsanex.Fip.ViewModels.Models;
+using Ralsanex.Fip.ViewModels.ViewModels.Connection;
+using Xunit;
+
+namespace FipMobile.Tests
+{
+    /// <summary>
+    /// The application states the probe jobs move through: detection and connection (J01) to the live video, the
+    /// capture button (J05) to the analysed result, disconnection (J02) back to Disconnected.
+    /// </summary>
+    [Collection("phone")]
+    public class StatesTests
+    {
+        private readonly Phone _phone;
+
+        public StatesTests(Phone phone)
+        {
+            _phone = phone;
+        }
+
+        [Fact]
+        public void DetectionConnectCaptureAndDisconnectMoveTheApplicationStates()
+        {
+            _phone.PassDisclosure();
+            var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
+            var states = _phone.Ui(() => container.Get<ApplicationStatesSubject>());
+            var tests = _phone.Ui(() => container.Get<TestsSubject>());
+            var goToLiveVideo = _phone.Ui(() => container.Get<FipApp.ViewModels.FipTabViewModel>());
+            _phone.Ui(() => goToLiveVideo.GoToLiveVideo());
+            Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Disconnected, 10));
+            var seen = new StatesRecorder();
+            _phone.Ui(() => states.RegisterObserver(seen));
+
+            // The detection controller offers the simulated probe to the connect command.
+            Assert.IsType<DetectionController>(_phone.Ui(() => container.Get<DisconnectedViewModel>()));
+            var connect = _phone.Ui(() => container.Get<ConnectCommand>());
+            Assert.True(_phone.WaitFor(() => connect.SelectedFip?.SerialNumber == "WifiSimulator", 30), "the probe is not detected");
+            _phone.Ui(() => connect.Execute(null));
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no capture");
+            Assert.Equal(new[] { ApplicationState.Disconnected, ApplicationState.ConnectionInProgress, ApplicationState.LiveVideo }, seen.States.GetRange(0, 3));
+            Assert.Equal(ApplicationState.Capture, seen.States[seen.States.Count - 1]);
+
+            // Auto-capture off, the capture button captures from the live video.
+            var autoCapture = _phone.Ui(() => container.Get<FipAutoCaptureCommand>());
+            var connection = _phone.Ui(() => container.Get<Ralsanex.Fip.Models.Fip.ConnectionInfoBase>());
+            _phone.Ui(() => { goToLiveVideo.GoToLiveVideo(); autoCapture.Value = false; });
+            Assert.False(_phone.Ui(() => connection.FipHandle.Controls.AutoCapture));
+            Assert.Equal(ApplicationState.LiveVideo, states.ApplicationState);
+            var shown = _phone.Ui(() => tests.MeasureTest.Measure);
+            _phone.Ui(() => container.Get<FipCaptureButtonCommand>().Execute(null));
+            Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Capture, 30), "the capture button does not capture");
+            Assert.NotSame(shown, _phone.Ui(() => tests.MeasureTest.Measure));
+            Assert.Equal(Verdict.Pass, _phone.Ui(() => tests.MeasureTest.Measure.Result));
+
+            // Back to the live video with auto-capture on again, the probe is let go.
+            _phone.Ui(() =>
+            {
+                goToLiveVideo.GoToLiveVideo();
+                autoCapture.Value = true;
+                container.Get<DisconnectCommand>().Execute(null);
+            });
+            Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Disconnected, 30), "no Disconnected state");
+            _phone.Ui(() => states.UnregisterObserver(seen));
+        }
+
+        private sealed class StatesRecorder : IStatesObserver
+        {
+            public List<ApplicationState> States { get; } = new List<ApplicationState>();
+
+            public void SubjectChange(ApplicationStates modifications)
+            {
+                if (States.Count == 0 || States[States.Count - 1] != modifications.ApplicationState)
+                {
+                    States.Add(modifications.ApplicationState);
+                }
+            }
+        }
+    }
+}
