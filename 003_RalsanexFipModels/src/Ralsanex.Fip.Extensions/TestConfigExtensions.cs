@@ -71,7 +71,6 @@ namespace Ralsanex.Fip.Extensions
         {
             switch (connectorSubType)
             {
-                case ConnectorSubType.Fixed: return "Fixed";
                 case ConnectorSubType.MPO: return "MPO";
                 case ConnectorSubType.MTP: return "MTP";
                 case ConnectorSubType.UX: return "UX";

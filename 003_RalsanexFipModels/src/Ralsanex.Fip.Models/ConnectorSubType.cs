@@ -3,7 +3,7 @@ namespace Ralsanex.Fip.Models
     public enum ConnectorSubType
     {
         Fixed = 0,
-        MPO = 1,
+        MPO = Fixed,
         MTP = 2,
         UX = 3,
         Mdc = 4,

@@ -11,6 +11,6 @@ namespace Ralsanex.Fip.Models
         MultiMode = 6,
         Disable = Unknown,
         UPC = Male,
-        SM = Flat
+        SM = Male
     }
 }

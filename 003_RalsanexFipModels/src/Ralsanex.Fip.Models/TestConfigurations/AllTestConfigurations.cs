@@ -14,6 +14,7 @@ namespace Ralsanex.Fip.Models.TestConfigurations
             SingleFiberSelectedTestConfig = TestConfigRepository.SingleFiberSelectedTestConfig;
             TransceiverSelectedTestConfig = TestConfigRepository.TransceiverSelectedTestConfig;
             MultiFiberSelectedTestConfig = TestConfigRepository.MultiFiberSelectedTestConfig;
+            MfTransceiverSelectedTestConfig = TestConfigRepository.MfTransceiverSelectedTestConfig;
             SelectedTestConfig = TestConfigRepository.SelectedTestConfig;
             SelectedTestConfigKeys = TestConfigRepository.SelectedTestConfigKeys;
             MfCompatibility = MfCompatibility.Both;
