@@ -264,8 +264,14 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
             propertyChanged: (b, o, n) =>
             {
-                ((ContentPage)b).RemoveLogicalChild((View)o);
-                ((ContentPage)b).AddLogicalChild((View)n);
+                var page = (ContentPage)b;
+                page.RemoveLogicalChild((View)o);
+                page.AddLogicalChild((View)n);
+                if (page.Width >= 0 && page.Height >= 0)
+                {
+                    // A page that has its size lays out its new content.
+                    page.OnSizeAllocated(page.Width, page.Height);
+                }
             });
 
         public View Content

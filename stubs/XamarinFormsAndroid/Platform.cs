@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Forms.Platform.Android (the platform: a renderer for each element of the shown pages), written from the program's callers.
-// Nothing is laid out or drawn. When a page of the loaded application appears (main page set, navigation or modal push and pop,
-// tab change) the platform walks its element tree and creates, once, the registered renderer of each element that has one
-// (SetElement, then the element's property changes go to OnElementPropertyChanged); elements added later to a followed tree get
+// Nothing is drawn; a shown top page (main or modal) is laid out at the screen's size. When a page of the loaded application
+// appears (main page set, navigation or modal push and pop, tab change) the platform walks its element tree and creates, once,
+// the registered renderer of each element that has one (SetElement, then the element's property changes go to
+// OnElementPropertyChanged); elements added later to a followed tree get
 // theirs too, and the renderers of elements that leave the application's tree (popped, removed, replaced) are disposed.
 // The renderers' views are the children of the activity's content view. Host hook: Platform.GetRenderer(element).
 using System;
@@ -102,6 +103,20 @@ namespace Xamarin.Forms.Platform.Android
                     Follow(page);
                 }
             }
+
+            LayOutOnScreen((Page)sender);
+        }
+
+        /// <summary>A shown top page (the main page or a modal page) fills the screen.</summary>
+        private static void LayOutOnScreen(Page page)
+        {
+            if (_application == null || (page != _application.MainPage && !ModalPages().Contains(page)))
+            {
+                return;
+            }
+
+            var metrics = global::Android.Content.Res.Resources.System.DisplayMetrics;
+            page.Layout(new Rectangle(0, 0, metrics.WidthPixels / metrics.Density, metrics.HeightPixels / metrics.Density));
         }
 
         private static void OnPageDisappearing(object sender, EventArgs e)
