@@ -14,7 +14,7 @@ using Xunit;
 namespace FipMobile.Tests
 {
     /// <summary>
-    /// The archive (J09): a saved capture opens again from its row with its fibers, verdicts and identification.
+    /// The archive (J15): a saved capture opens again from its row with its fibers, verdicts and identification.
     /// </summary>
     [Collection("phone")]
     public class ArchiveTests
