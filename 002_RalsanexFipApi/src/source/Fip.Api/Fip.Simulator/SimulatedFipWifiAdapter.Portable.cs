@@ -112,6 +112,7 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
 				{ "SPolEnable", SPolEnable },
 				{ "SPu", SetProcessingUnit },
 				{ "SSourceField", SSourceField},
+				{ "SStandAlone", SetStandAlone },
 				{ "StartStream", StartStream },
 				{ "StopStream", StopStream },
 				{ "SXu", SetExtensionUnit },
@@ -131,6 +132,12 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
 		{
 			_fip.Options = BitConverter.ToUInt32(Buffer, Offset);
 			Offset += 4;
+			SetResponse(Acknowledge);
+		}
+
+		private void SetStandAlone()
+		{
+			_fip.SetAutonomous(Buffer[Offset++] != 0);
 			SetResponse(Acknowledge);
 		}
 

@@ -317,6 +317,11 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
             _fipConfig.UpdatedFirmwareVersion = fwVersion.ToString();
         }
 
+        internal void SetAutonomous(bool autonomous)
+        {
+            _fipConfig.RunAutonomously = autonomous;
+        }
+
         public override string ToString()
         {
             return base.ToString();
