@@ -88,6 +88,7 @@ namespace FipMobile
 		    
 		    _cancellationTokenSource.Cancel();
 		    _cancellationTokenSource = null;
+		    updateTask = null;
 		}
 
 	    async void UpdateTask()
