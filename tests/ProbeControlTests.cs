@@ -1,0 +1,159 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using FipApp.States;
+using Ralsanex.Fip.Api.Fip.Simulator;
+using Ralsanex.Fip.Models.Fip;
+using Ralsanex.Fip.Models.Services;
+using Ralsanex.Fip.ViewModels.Commands;
+using Xamarin.Forms;
+using Xunit;
+
+namespace FipMobile.Tests
+{
+    /// <summary>
+    /// The probe jobs around the capture, on the simulated probe: its controls (J04), the firmware update the program
+    /// recommends (J25), the autonomous mode (J26) and the dump file of an analysis error (J27).
+    /// </summary>
+    [Collection("phone")]
+    public class ProbeControlTests
+    {
+        private readonly Phone _phone;
+
+        public ProbeControlTests(Phone phone)
+        {
+            _phone = phone;
+        }
+
+        private static ApplicationStatesSubject States => Get<ApplicationStatesSubject>();
+
+        private static ConnectionInfoBase Connection => Get<ConnectionInfoBase>();
+
+        [Fact]
+        public void AutoFocusOffStopsTheProbesFocusingAndOnRunsItAgainAsItsSamplesShow()
+        {
+            ConnectAndCapture();
+            var autoCapture = _phone.Ui(() => Get<FipAutoCaptureCommand>());
+            var autoFocus = _phone.Ui(() => Get<FipAutoFocusCommand>());
+            _phone.Ui(() => { Get<GoToLiveVideoCommand>().Execute(null); autoCapture.Value = false; });
+
+            _phone.Ui(() => autoFocus.Value = false);
+            Assert.False(_phone.Ui(() => Connection.FipHandle.Controls.AutoFocus));
+            Assert.True(_phone.WaitFor(() => !Connection.FipHandle.Sample.AutoFocusInProgress, 10), "the probe keeps focusing");
+
+            // The probe starts focusing (its processing state in the samples) and ends at its best focus; no capture follows.
+            _phone.Ui(() => autoFocus.Value = true);
+            Assert.True(_phone.WaitFor(() => Connection.FipHandle.Sample.AutoFocusInProgress, 10), "the probe does not focus");
+            Assert.True(_phone.WaitFor(() => !Connection.FipHandle.Sample.AutoFocusInProgress, 20), "the probe's focus does not end");
+            Assert.True(_phone.Ui(() => Connection.FipHandle.Controls.AutoFocus && Connection.FipHandle.Controls.AutoCenter));
+            Assert.Equal(ApplicationState.LiveVideo, _phone.Ui(() => States.ApplicationState));
+
+            _phone.Ui(() => autoCapture.Value = true);
+            Disconnect();
+        }
+
+        [Fact]
+        public void TheRecommendedFirmwareUpdateAcceptedUpdatesTheProbeWhichThenReportsTheNewVersion()
+        {
+            var probe = SimulationEnvironment.SimulationConfig.Fips.Single(f => f.SerialNumber == "WifiSimulator");
+            Assert.Null(probe.UpdatedFirmwareVersion);
+            ToDisconnectedView();
+            _phone.Ui(() => StartTests.TapButton("Start live video"));
+            Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(a => a.Title.Contains("Firmware") && a.Choices.Contains("OK")), 30), "no firmware update question");
+            _phone.Ui(() => Page.PendingAlerts.First().Answer("OK"));
+            Assert.True(_phone.WaitFor(() => States.ApplicationState == ApplicationState.FirmwareUpdateInProgress, 10), "no firmware update");
+
+            // The update ends (the program waits for the probe to restart) with the probe let go.
+            Assert.True(_phone.WaitFor(() => States.ApplicationState == ApplicationState.Disconnected, 60), "the update does not end");
+            Assert.Equal(WiFiFirmwareValidatorBase.MaxFirmwareVersionSupported.ToString(), probe.UpdatedFirmwareVersion);
+            Assert.False(_phone.Ui(() => Connection.FipHandleIsValid()));
+
+            ConnectAndCapture();
+            Assert.Equal(WiFiFirmwareValidatorBase.MaxFirmwareVersionSupported, _phone.Ui(() => Connection.FipHandle.Descriptor.FirmwareVersion));
+            Assert.Empty(Page.PendingAlerts);
+            Disconnect();
+        }
+
+        [Fact]
+        public void TheAutonomousProbeButtonSetsTheProbeAutonomousAndLetsItGo()
+        {
+            var probe = SimulationEnvironment.SimulationConfig.Fips.Single(f => f.SerialNumber == "WifiSimulator");
+            ConnectAndCapture();
+            _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            try
+            {
+                Assert.False(probe.RunAutonomously);
+                _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.Single(t => t.Text == "Autonomous probe").Activate());
+                Assert.True(_phone.WaitFor(() => !Connection.FipHandleIsValid() && States.ApplicationState == ApplicationState.Disconnected, 30), "the probe is not let go");
+                Assert.True(probe.RunAutonomously);
+            }
+            finally
+            {
+                // Out of autonomous mode again (on the probe itself) for the other tests.
+                probe.RunAutonomously = false;
+            }
+
+            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("Start live video"), 30), "no Start live video button");
+        }
+
+        [Fact]
+        public void CreatingTheDumpFileOfACaptureWritesItsImageAndContextInTheDumpsFolder()
+        {
+            ConnectAndCapture();
+            var folder = Path.Combine(_phone.Ui(() => Get<IFilesInfo>().DefaultDataFolder), "Dumps");
+            var before = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
+
+            // As the answer "Report error" does: off the UI thread.
+            Get<CreateDumpFileCommand>().Execute(null);
+            var dump = Directory.GetFiles(folder, "Dump_*.zip").Except(before).Single();
+            using (var zip = ZipFile.OpenRead(dump))
+            {
+                Assert.Contains(zip.Entries, e => e.Name.StartsWith("section_") && e.Length > 0);
+                using (var context = new StreamReader(zip.GetEntry("context.txt").Open()))
+                {
+                    Assert.Contains("Name: SF SM PC", context.ReadToEnd());
+                }
+            }
+
+            Disconnect();
+        }
+
+        private static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
+
+        /// <summary>
+        /// From the disconnected view, Start live video connects the simulated probe (an older firmware is not updated),
+        /// which captures by itself.
+        /// </summary>
+        private void ConnectAndCapture()
+        {
+            ToDisconnectedView();
+            _phone.Ui(() => StartTests.TapButton("Start live video"));
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
+        }
+
+        /// <summary>
+        /// The probe let go and the disconnected view shown, as the other tests expect.
+        /// </summary>
+        private void ToDisconnectedView()
+        {
+            _phone.PassDisclosure();
+            if (_phone.Ui(() => Connection.FipHandleIsValid()))
+            {
+                Disconnect();
+            }
+
+            if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
+            {
+                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            }
+
+            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("Start live video"), 30), "no Start live video button");
+        }
+
+        private void Disconnect()
+        {
+            _phone.Ui(() => Get<DisconnectCommand>().Execute(null));
+            Assert.True(_phone.WaitFor(() => !Connection.FipHandleIsValid(), 30), "the probe does not disconnect");
+        }
+    }
+}
