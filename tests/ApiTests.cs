@@ -40,6 +40,7 @@ namespace FipMobile.Tests
                 api.StartLiveVideo(handle);
                 api.SetAutoFocus(handle, true);
                 Assert.True(SpinWait.SpinUntil(() => handle.Sample.FocusQuality == FocusLikeliness.OK, 10000), "no focus");
+                api.SetAutoFocus(handle, false); // focused: each step captures at once instead of waiting for the probe's own capture
                 Assert.True(api.GetImage(handle).ToDrawingImage().Width > 0);
 
                 // The simulator's probe sees two rows of twelve fibers ("2[12]"), as the user picks it; "PF" alternates.
