@@ -57,11 +57,12 @@ namespace FipMobile.Tests
             Assert.NotSame(shown, _phone.Ui(() => tests.MeasureTest.Measure));
             Assert.Equal(Verdict.Pass, _phone.Ui(() => tests.MeasureTest.Measure.Result));
 
-            // Back to the live video with auto-capture on again, the probe is let go.
+            // Back to the live video with auto-capture on again (the probe keeps it for the next connection), the probe is let go.
+            _phone.Ui(() => { goToLiveVideo.GoToLiveVideo(); autoCapture.Value = true; });
+            Assert.True(_phone.WaitFor(() => connection.FipHandle.Controls.AutoCapture, 10));
             _phone.Ui(() =>
             {
                 goToLiveVideo.GoToLiveVideo();
-                autoCapture.Value = true;
                 container.Get<DisconnectCommand>().Execute(null);
             });
             Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Disconnected, 30), "no Disconnected state");
