@@ -133,7 +133,7 @@ namespace FipMobile.Tests
         private void ConnectAndCapture()
         {
             _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture || ProbeTests.PressCapture(), 60), "no capture");
+            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
         }
 
         private static bool AnswerFirmwareQuestion()

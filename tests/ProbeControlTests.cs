@@ -128,7 +128,7 @@ namespace FipMobile.Tests
         {
             ToDisconnectedView();
             _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture || ProbeTests.PressCapture(), 60), "no capture");
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace FipMobile.Tests
             // The simulated probe captures by itself (auto-capture of the selected configuration) once connected;
             // its SimulationResults "PF" grade the first fiber Pass.
             _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture || PressCapture(), 60), "no analysed capture");
+            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no analysed capture");
             Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("PASS"), 10), "the verdict is not shown");
 
             // Saved is the state the Report item reads (a report of an unsaved measure names the report file).
@@ -130,21 +130,6 @@ namespace FipMobile.Tests
         {
             var alert = Page.PendingAlerts.FirstOrDefault(a => a.Choices.Contains("Cancel"));
             alert?.Answer("Cancel");
-            return false;
-        }
-
-        /// <summary>
-        /// In the live video, the capture button is pressed when the probe does not capture by itself.
-        /// </summary>
-        internal static bool PressCapture()
-        {
-            var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
-            var command = container.Get<FipCaptureButtonCommand>();
-            if (container.Get<ApplicationStatesSubject>().ApplicationState == ApplicationState.LiveVideo && command.CanExecute(null))
-            {
-                command.Execute(null);
-            }
-
             return false;
         }
     }
