@@ -101,20 +101,7 @@ namespace FipMobile.Tests
 
             Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
             _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture || PressCapture(), 60), "no capture");
-        }
-
-        /// <summary>
-        /// In the live video, the capture button is pressed when the probe does not capture by itself.
-        /// </summary>
-        private static bool PressCapture()
-        {
-            if (States.ApplicationState == ApplicationState.LiveVideo && Get<FipCaptureButtonCommand>().CanExecute(null))
-            {
-                Get<FipCaptureButtonCommand>().Execute(null);
-            }
-
-            return false;
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
         }
     }
 }
