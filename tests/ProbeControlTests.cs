@@ -48,7 +48,9 @@ namespace FipMobile.Tests
             Assert.True(_phone.Ui(() => Connection.FipHandle.Controls.AutoFocus && Connection.FipHandle.Controls.AutoCenter));
             Assert.Equal(ApplicationState.LiveVideo, _phone.Ui(() => States.ApplicationState));
 
+            // Auto-capture back on before the probe is let go, so that the probe keeps it for the next connection.
             _phone.Ui(() => autoCapture.Value = true);
+            Assert.True(_phone.WaitFor(() => Connection.FipHandle.Controls.AutoCapture, 10));
             Disconnect();
         }
 
@@ -154,6 +156,12 @@ namespace FipMobile.Tests
         {
             _phone.Ui(() => Get<DisconnectCommand>().Execute(null));
             Assert.True(_phone.WaitFor(() => !Connection.FipHandleIsValid(), 30), "the probe does not disconnect");
+            if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
+            {
+                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            }
+
+            Assert.True(_phone.WaitFor(() => States.ApplicationState == ApplicationState.Disconnected, 10), "the live view does not come back");
         }
     }
 }
