@@ -24,6 +24,7 @@ namespace FipMobile.Host
         private static readonly HashSet<ToastConfig> ToastsSeen = new HashSet<ToastConfig>();
         private static int _androidToastsSeen;
         private static int _outsideIntentsSeen;
+        private static readonly HashSet<Android.App.OutsideIntent> Picked = new HashSet<Android.App.OutsideIntent>();
 
         private static int Main(string[] args)
         {
@@ -228,7 +229,8 @@ namespace FipMobile.Host
             Console.WriteLine(popups.Count == 0 ? "?? no popup is open" : "?? no open popup offers \"" + choice + "\"");
         }
 
-        /// <summary>Hands the app a file as another app does: a VIEW intent with a file uri, to the running Forms activity or one started for it.</summary>
+        /// <summary>Hands the app a file as another app does: the pick of the file chooser the app opened, else a VIEW intent
+        /// with a file uri, to the running Forms activity or one started for it.</summary>
         private static void HandFile(string path)
         {
             var full = Path.GetFullPath(path);
@@ -239,6 +241,15 @@ namespace FipMobile.Host
             }
 
             var uri = Android.Net.Uri.FromFile(new Java.IO.File(full));
+            var chooser = AndroidApplication.OutsideIntents.LastOrDefault(x => x.RequestCode >= 0 && !Picked.Contains(x)
+                && (x.Intent.Action == Intent.ActionChooser || x.Intent.Action == Intent.ActionGetContent));
+            if (chooser != null)
+            {
+                Picked.Add(chooser);
+                chooser.Answer(Android.App.Result.Ok, new Intent { Data = uri });
+                return;
+            }
+
             var running = AndroidApplication.Activities.OfType<FormsAppCompatActivity>().LastOrDefault();
             if (running != null)
             {

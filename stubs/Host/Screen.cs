@@ -38,10 +38,14 @@ namespace FipMobile.Host
             var title = string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title;
             items.Add(new ScreenItem { Kind = "title", Text = title, Line = "== " + title + " ==" });
             Walk(page, items, 0, null, false);
-            foreach (var toolbarItem in page.ToolbarItems)
+            // The tool bar shows the page's items and those of the pages holding it (a navigation page's own items).
+            for (var holder = page; holder != null; holder = holder.Parent as Page)
             {
-                var toolbarText = string.IsNullOrEmpty(toolbarItem.Text) ? ImageName(toolbarItem.IconImageSource) : toolbarItem.Text;
-                items.Add(new ScreenItem { Kind = "toolbar", Text = toolbarText, Line = "[toolbar] " + toolbarText, Element = toolbarItem, Tap = toolbarItem.Activate });
+                foreach (var toolbarItem in holder.ToolbarItems)
+                {
+                    var toolbarText = string.IsNullOrEmpty(toolbarItem.Text) ? ImageName(toolbarItem.IconImageSource) : toolbarItem.Text;
+                    items.Add(new ScreenItem { Kind = "toolbar", Text = toolbarText, Line = "[toolbar] " + toolbarText, Element = toolbarItem, Tap = toolbarItem.Activate });
+                }
             }
 
             return items;
