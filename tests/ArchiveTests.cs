@@ -36,7 +36,7 @@ namespace FipMobile.Tests
 
             // A measure another test left on screen gives way to the live view (the Live video segment).
             _phone.Ui(() => container.Get<FipApp.ViewModels.FipTabViewModel>().GoToLiveVideo());
-            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("Start live video"), 30), "no Start live video button");
+            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
             _phone.Ui(() => StartTests.TapButton("Start live video"));
             Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no analysed capture");
             var captured = _phone.Ui(() => tests.MeasureTest.Measure);

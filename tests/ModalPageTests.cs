@@ -124,7 +124,7 @@ namespace FipMobile.Tests
                 _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
             }
 
-            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("Start live video"), 30), "no Start live video button");
+            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace FipMobile.Tests
             _phone.PassDisclosure();
             var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
             var states = _phone.Ui(() => container.Get<ApplicationStatesSubject>());
-            Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("Start live video"), 30), "no Start live video button");
+            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
 
             // The simulated probe captures by itself (auto-capture of the selected configuration) once connected;
             // its SimulationResults "PF" grade the first fiber Pass.
@@ -45,9 +45,12 @@ namespace FipMobile.Tests
             Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no analysed capture");
             Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("PASS"), 10), "the verdict is not shown");
 
+            // Saved is the state the Report item reads (a report of an unsaved measure names the report file).
+            var test = _phone.Ui(() => container.Get<Ralsanex.Fip.ViewModels.Models.TestsSubject>().MeasureTest);
             _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Save").Activate());
-            Assert.True(_phone.WaitFor(() => SavedMeasures().Any(), 30), "no .cmax2 saved");
-            using (var stream = System.IO.File.OpenRead(SavedMeasures().First()))
+            Assert.True(_phone.WaitFor(() => test.IsStateSet(Ralsanex.Fip.Models.Tests.FipTestState.Saved) && System.IO.File.Exists(test.Measure.FilePath), 30), "no .cmax2 saved");
+            var saved = _phone.Ui(() => test.Measure.FilePath);
+            using (var stream = System.IO.File.OpenRead(saved))
             {
                 var data = FileFactory.CreateReader(stream).Read();
                 var measure = data.GetAllCmaxV2().Single();
@@ -55,9 +58,9 @@ namespace FipMobile.Tests
             }
 
             _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Report").Activate());
-            Assert.True(_phone.WaitFor(() => Directory.GetFiles(_phone.Root, "*.pdf", SearchOption.AllDirectories).Any(f => new FileInfo(f).Length > 0), 30), "no PDF report");
-            var report = PdfText(Directory.GetFiles(_phone.Root, "*.pdf", SearchOption.AllDirectories).First());
-            Assert.Contains(Path.GetFileName(SavedMeasures().First()), report);
+            Assert.True(_phone.WaitFor(() => System.IO.File.Exists(test.ReportFilePath) && new FileInfo(test.ReportFilePath).Length > 0, 30), "no PDF report");
+            var report = PdfText(test.ReportFilePath);
+            Assert.Contains(Path.GetFileName(saved), report);
             Assert.Contains("PASS", report);
 
             // The result stays on screen (state Capture) while the probe is let go.
@@ -116,8 +119,6 @@ namespace FipMobile.Tests
 
             return map;
         }
-
-        private string[] SavedMeasures() => Directory.GetFiles(_phone.Root, "*.cmax2", SearchOption.AllDirectories);
 
         /// <summary>
         /// The simulated probe's firmware is older than the program's: the update it recommends is declined.

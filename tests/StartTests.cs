@@ -55,6 +55,23 @@ namespace FipMobile.Tests
 
         internal static void TapButton(string text)
         {
+            var found = FindButton(text);
+            Assert.NotNull(found);
+            found.SendClicked();
+        }
+
+        /// <summary>
+        /// Whether the shown button with the text takes a tap: enabled, its command able to run (Start live video once
+        /// the detected probe is selected).
+        /// </summary>
+        internal static bool CanTap(string text)
+        {
+            var found = FindButton(text);
+            return found != null && found.IsEnabled && found.Command?.CanExecute(found.CommandParameter) != false;
+        }
+
+        private static Button FindButton(string text)
+        {
             Button found = null;
             Walk(Application.Current.VisiblePage, e =>
             {
@@ -63,8 +80,7 @@ namespace FipMobile.Tests
                     found = button;
                 }
             });
-            Assert.NotNull(found);
-            found.SendClicked();
+            return found;
         }
 
         /// <summary>
