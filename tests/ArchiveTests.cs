@@ -70,7 +70,7 @@ namespace FipMobile.Tests
                 .ToList();
         }
 
-        private static BaseCellView Row(string fileName)
+        internal static BaseCellView Row(string fileName)
         {
             var list = (Application.Current.VisiblePage as CMaxArchivePage)?.ListView;
             var recycler = (Platform.GetRenderer(list)?.View as Android.Views.ViewGroup)?.GetChildAt(0) as RecyclerView;

@@ -142,7 +142,7 @@ namespace FipMobile.Tests
             return false;
         }
 
-        private static List<string> ListedNames()
+        internal static List<string> ListedNames()
         {
             return Elements(Application.Current.VisiblePage).OfType<ListView>().Single().RowItems.OfType<TestConfigViewModel2>().Select(c => c.Name).ToList();
         }
@@ -161,7 +161,7 @@ namespace FipMobile.Tests
         /// <summary>
         /// Taps the label with the text where a tap gesture takes it.
         /// </summary>
-        private static void TapLabel(string text)
+        internal static void TapLabel(string text)
         {
             Element element = Elements(Application.Current.VisiblePage).OfType<Label>().First(l => l.Text == text);
             while (!(element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
@@ -175,7 +175,7 @@ namespace FipMobile.Tests
         /// <summary>
         /// The element and the shown elements under it.
         /// </summary>
-        private static IEnumerable<Element> Elements(Element element)
+        internal static IEnumerable<Element> Elements(Element element)
         {
             if (element is VisualElement visual && !visual.IsVisible)
             {

@@ -1,0 +1,253 @@
+using System;
+using System.IO;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using FipApp.States;
+using FipMobile.Ui.Pages;
+using Ralsanex.Fip.Api.TestConfigurations;
+using Ralsanex.Fip.Models;
+using Ralsanex.Fip.Models.Fip;
+using Ralsanex.Fip.Models.Services;
+using Ralsanex.Fip.Models.Tests;
+using Ralsanex.Fip.ViewModels.Commands;
+using Ralsanex.Fip.ViewModels.Models;
+using Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations;
+using Xamarin.Forms;
+using Xunit;
+using AndroidApplication = Android.App.Application;
+using Application = Xamarin.Forms.Application;
+using Uri = Android.Net.Uri;
+
+namespace FipMobile.Tests
+{
+    /// <summary>
+    /// The file jobs: import from inside the app (J13), a FIP key that does not verify (J24), a file another app
+    /// hands over (J29), and sharing (J16) and deleting (J17) from the archive.
+    /// </summary>
+    [Collection("phone")]
+    public class FileJobsTests
+    {
+        private readonly Phone _phone;
+
+        public FileJobsTests(Phone phone)
+        {
+            _phone = phone;
+        }
+
+        private static ApplicationStatesSubject States => Get<ApplicationStatesSubject>();
+
+        [Fact]
+        public void ATestConfigurationFileImportedFromTheTestConfigurationPageIsListedAndKept()
+        {
+            ToLiveView();
+            var repository = _phone.Ui(() => Get<ITestConfigRepository>());
+            var selected = _phone.Ui(() => repository.SelectedTestConfig.Name);
+            var name = "Imported " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var file = Downloaded(name + ".cmax2cfg");
+            _phone.Ui(() =>
+            {
+                var setup = (AnalysisSetup)repository.SelectedTestConfig.GetAnalysisSetup().Clone();
+                setup.Key = Guid.NewGuid().ToString();
+                setup.Name = name;
+                new TestConfigExportFile(new[] { setup }.ToList()).Save(file);
+            });
+
+            OpenTestConfigurations(selected);
+            ImportThroughTheChooser(file);
+            Assert.Equal("File imported successfully", AnswerAlert());
+            Assert.True(_phone.WaitFor(() => ModalPageTests.ListedNames().Contains(name), 10), name + " is not listed");
+            var imported = _phone.Ui(() => Get<IFilesInfo>().ImportedTestConfigsFilePath);
+            _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
+            Assert.True(_phone.WaitFor(() => System.IO.File.Exists(imported) && System.IO.File.ReadAllText(imported).Contains(name), 10), name + " is not kept");
+
+            // The imported configuration is removed again (as the list's delete does) and the selection is unchanged.
+            OpenTestConfigurations(selected);
+            _phone.Ui(() =>
+            {
+                var list = ModalPageTests.Elements(Application.Current.VisiblePage).Select(e => e.BindingContext)
+                    .OfType<TestConfigurationsAndAnalysisConfigurationEditionViewModel>().First().TestConfigurationList;
+                list.HideOrRemove(list.TestConfigurationsList.Single(c => c.Name == name));
+            });
+            AnswerAlert();
+            _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
+            Assert.True(_phone.WaitFor(() => !System.IO.File.ReadAllText(imported).Contains(name), 10), name + " is not removed");
+            Assert.Equal(selected, _phone.Ui(() => repository.SelectedTestConfig.Name));
+            ToLiveView();
+        }
+
+        [Fact]
+        public void AFipKeyThatDoesNotVerifyIsRefusedAndNotStored()
+        {
+            ToLiveView();
+            var selected = _phone.Ui(() => Get<ITestConfigRepository>().SelectedTestConfig.Name);
+            var key = Downloaded("made-up-" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".mkey");
+            System.IO.File.WriteAllText(key, "<FipKey><Key SerialNumber=\"WifiSimulator\"><Operation Name=\"Autonomous\" Operation=\"add\"/></Key>"
+                + "<Signature>" + Convert.ToBase64String(new byte[256]) + "</Signature></FipKey>");
+            var stored = Path.Combine(_phone.Ui(() => Get<IFilesInfo>().FipKeyDirectoryPath), "CMaxCatalog.mkey");
+
+            OpenTestConfigurations(selected);
+            ImportThroughTheChooser(key);
+            Assert.Equal("FIP key import failed", AnswerAlert());
+            Assert.False(System.IO.File.Exists(stored), "the key is stored");
+            _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
+            ToLiveView();
+        }
+
+        [Fact]
+        public void AMeasureFileAnotherAppHandsOverOpensInTheResultView()
+        {
+            var saved = SaveACapture();
+            var sent = Downloaded(Path.GetFileNameWithoutExtension(saved) + "-sent.cmax2");
+            System.IO.File.Copy(saved, sent);
+            ToLiveView();
+            var tests = _phone.Ui(() => Get<TestsSubject>());
+
+            _phone.Ui(() => AndroidApplication.CurrentActivity.DeliverNewIntent(new Intent(Intent.ActionView, Uri.FromFile(new Java.IO.File(sent)))));
+            Assert.True(_phone.WaitFor(() => tests.MeasureTest.Measure?.FilePath == sent && States.ApplicationState == ApplicationState.Measure, 30), "the sent measure does not open");
+            Assert.Contains("PASS", _phone.Ui(() => StartTests.Texts(Application.Current.VisiblePage)));
+            ToLiveView();
+        }
+
+        [Fact]
+        public void SharingAnArchivedMeasureHandsItsFileToTheChosenApp()
+        {
+            var saved = SaveACapture();
+            Android.Content.PM.PackageManager.AddOutsideActivity("com.example.files", "com.example.files.Receive", "Files", Intent.ActionSend, Intent.ActionSendMultiple);
+            var before = AndroidApplication.OutsideIntents.Count;
+
+            ActOnArchiveRow(Path.GetFileName(saved), "Share");
+            Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(a => a.Choices.Contains("ConnectorMax2 measurement (.cmax2)")), 10), "no file format question");
+            _phone.Ui(() => Page.PendingAlerts.First(a => a.Choices.Contains("ConnectorMax2 measurement (.cmax2)")).Answer("ConnectorMax2 measurement (.cmax2)"));
+            Assert.True(_phone.WaitFor(() => AlertDialog.Showing.Any(d => d.Adapter != null), 10), "no app to share with is offered");
+            _phone.Ui(() => AlertDialog.Showing.First(d => d.Adapter != null).ClickItem(0));
+
+            Assert.True(_phone.WaitFor(() => AndroidApplication.OutsideIntents.Skip(before).Any(i => i.Intent.Action == Intent.ActionSend), 10), "no SEND intent");
+            var send = AndroidApplication.OutsideIntents.Skip(before).First(i => i.Intent.Action == Intent.ActionSend).Intent;
+            var stream = (Uri)send.GetParcelableExtra(Intent.ExtraStream);
+            Assert.Equal(saved, AndroidX.Core.Content.FileProvider.GetFileForUri(stream).Path);
+            ToLiveView();
+        }
+
+        [Fact]
+        public void DeletingAnArchivedMeasureRemovesItsFileAndRow()
+        {
+            var saved = SaveACapture();
+
+            ActOnArchiveRow(Path.GetFileName(saved), "Delete");
+            Assert.Equal("Delete the selected files?", AnswerAlert("OK"));
+            Assert.True(_phone.WaitFor(() => !System.IO.File.Exists(saved), 10), "the file is not deleted");
+            Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage is CMaxArchivePage && ArchiveTests.Row(Path.GetFileName(saved)) == null, 10), "the row stays");
+            ToLiveView();
+        }
+
+        private static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
+
+        /// <summary>
+        /// A file in the phone's download folder, where other apps leave files.
+        /// </summary>
+        private static string Downloaded(string name)
+        {
+            var folder = Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, "Download");
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, name);
+        }
+
+        /// <summary>
+        /// Opens the test configuration page from the selected configuration on the main page.
+        /// </summary>
+        private void OpenTestConfigurations(string selected)
+        {
+            _phone.Ui(() => ModalPageTests.TapLabel(selected));
+            Assert.True(_phone.WaitFor(() => Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is TestConfigurationsPage, 10), "the test configuration page does not open");
+        }
+
+        /// <summary>
+        /// The page's import item opens the file chooser, which answers with the file as a content uri.
+        /// </summary>
+        private void ImportThroughTheChooser(string file)
+        {
+            var before = AndroidApplication.OutsideIntents.Count;
+            _phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Last().ToolbarItems.First(t => (t.IconImageSource as FileImageSource)?.File == "ic_menu_import.png").Activate());
+            Assert.True(_phone.WaitFor(() => AndroidApplication.OutsideIntents.Skip(before).Any(i => i.Intent.Action == Intent.ActionChooser), 10), "no file chooser");
+            var uri = Uri.Parse("content://com.android.providers.downloads.documents/document/" + Path.GetFileName(file));
+            ContentResolver.RegisterContent(uri, file);
+            AndroidApplication.OutsideIntents.Skip(before).First(i => i.Intent.Action == Intent.ActionChooser).Answer(Result.Ok, new Intent { Data = uri });
+        }
+
+        /// <summary>
+        /// Waits for a popup, answers it (its first choice unless given) and gives its title.
+        /// </summary>
+        private string AnswerAlert(string choice = null)
+        {
+            Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(), 20), "no popup");
+            return _phone.Ui(() =>
+            {
+                var alert = Page.PendingAlerts.First();
+                alert.Answer(choice ?? alert.Choices.First());
+                return alert.Title;
+            });
+        }
+
+        /// <summary>
+        /// Connects the simulated probe, which captures by itself, and saves the capture.
+        /// </summary>
+        private string SaveACapture()
+        {
+            ToLiveView();
+            var tests = _phone.Ui(() => Get<TestsSubject>());
+            _phone.Ui(() => StartTests.TapButton("Start live video"));
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
+            var captured = _phone.Ui(() => tests.MeasureTest);
+            _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Save").Activate());
+            Assert.True(_phone.WaitFor(() => captured.IsStateSet(FipTestState.Saved) && System.IO.File.Exists(captured.Measure.FilePath), 30), "no .cmax2 saved");
+            return _phone.Ui(() => captured.Measure.FilePath);
+        }
+
+        /// <summary>
+        /// Opens the archive, long-presses the measure's row and taps the action bar's item.
+        /// </summary>
+        private void ActOnArchiveRow(string fileName, string action)
+        {
+            _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => (t.IconImageSource as FileImageSource)?.File == "ic_menu_archives.png").Activate());
+            Assert.True(_phone.WaitFor(() => ArchiveTests.Row(fileName) != null, 30), "no archive row for " + fileName);
+            _phone.Ui(() => ArchiveTests.Row(fileName).PerformLongClick());
+            Assert.True(_phone.WaitFor(() => AndroidApplication.CurrentActivity.CurrentActionMode != null, 10), "no action bar");
+            _phone.Ui(() =>
+            {
+                var mode = AndroidApplication.CurrentActivity.CurrentActionMode;
+                var items = Enumerable.Range(0, mode.Menu.Size()).Select(mode.Menu.GetItem);
+                mode.Click(items.First(i => i.ToString() == action));
+            });
+        }
+
+        /// <summary>
+        /// Ends an action bar, closes the modal pages, lets the probe go and comes back to the live view (disconnected).
+        /// </summary>
+        private void ToLiveView()
+        {
+            _phone.PassDisclosure();
+            _phone.Ui(() => AndroidApplication.CurrentActivity.CurrentActionMode?.Finish());
+            while (_phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Count) > 0)
+            {
+                var count = _phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Count);
+                _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
+                Assert.True(_phone.WaitFor(() => Application.Current.MainPage.Navigation.ModalStack.Count < count, 10), "a modal page stays open");
+            }
+
+            var connection = _phone.Ui(() => Get<ConnectionInfoBase>());
+            if (_phone.Ui(() => connection.FipHandleIsValid()))
+            {
+                _phone.Ui(() => Get<DisconnectCommand>().Execute(null));
+                Assert.True(_phone.WaitFor(() => !connection.FipHandleIsValid(), 30), "the probe does not disconnect");
+            }
+
+            if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
+            {
+                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            }
+
+            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
+        }
+    }
+}
