@@ -27,29 +27,29 @@ namespace FipMobile.Tests
             _phone = phone;
         }
 
-        private static ApplicationStatesSubject States => Get<ApplicationStatesSubject>();
+        private static ApplicationStatesSubject States => Phone.Get<ApplicationStatesSubject>();
 
-        private static ConnectionInfoBase Connection => Get<ConnectionInfoBase>();
+        private static ConnectionInfoBase Connection => Phone.Get<ConnectionInfoBase>();
 
         [Fact]
         public void PausingTheActivityLetsTheProbeGoAndSleepsAndResumingItDetectsTheProbeAgain()
         {
-            ConnectAndCapture();
+            _phone.ConnectAndCapture();
             var activity = _phone.Ui(() => Android.App.Application.CurrentActivity);
-            var detection = _phone.Ui(() => Get<DetectionThreadLoop>());
+            var detection = _phone.Ui(() => Phone.Get<DetectionThreadLoop>());
 
             // The user leaves the app: the activity pauses and stops, the application sleeps.
             _phone.Ui(() => { activity.PerformPause(); activity.PerformStop(); });
             Assert.True(_phone.WaitFor(() => States.ApplicationSecondaryState == ApplicationSecondaryState.Sleeping && !Connection.FipHandleIsValid(), 30), "the program does not sleep");
-            _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            _phone.Ui(() => Phone.Get<GoToLiveVideoCommand>().Execute(null));
             Assert.Equal(ApplicationState.Disconnected, _phone.Ui(() => States.ApplicationState));
             Assert.False(_phone.Ui(() => detection.Running));
 
             // Back to the app: the application resumes and the probe is detected again.
             _phone.Ui(() => { activity.PerformStart(); activity.PerformResume(); });
             Assert.True(_phone.WaitFor(() => States.ApplicationSecondaryState == ApplicationSecondaryState.None && detection.Running, 10), "the program does not wake");
-            var updates = _phone.Ui(() => Get<DisconnectedViewModel>().RefreshListCount);
-            Assert.True(_phone.WaitFor(() => Get<DisconnectedViewModel>().RefreshListCount > updates && Get<ConnectCommand>().SelectedFip?.SerialNumber == "WifiSimulator", 30), "the probe is not detected again");
+            var updates = _phone.Ui(() => Phone.Get<DisconnectedViewModel>().RefreshListCount);
+            Assert.True(_phone.WaitFor(() => Phone.Get<DisconnectedViewModel>().RefreshListCount > updates && Phone.Get<ConnectCommand>().SelectedFip?.SerialNumber == "WifiSimulator", 30), "the probe is not detected again");
             Assert.Contains("Start live video", _phone.Ui(() => StartTests.Texts(Application.Current.VisiblePage)));
         }
 
@@ -57,14 +57,14 @@ namespace FipMobile.Tests
         public void ThePhonesPositionIsTaggedOnTheNextSavedMeasure()
         {
             _phone.PassDisclosure();
-            var testInfo = _phone.Ui(() => Get<NewTestInfo>());
+            var testInfo = _phone.Ui(() => Phone.Get<NewTestInfo>());
             try
             {
                 // The phone gets a GPS fix; the program's location service reads it within its 20 s refresh.
                 Geolocation.CurrentLocation = new Location(45.5017, -73.5673);
                 Assert.True(_phone.WaitFor(() => testInfo.Geolocation != null && testInfo.Geolocation.Latitude == 45.5017, 45), "the position is not read");
 
-                ConnectAndCapture();
+                _phone.ConnectAndCapture();
                 var saved = Directory.GetFiles(_phone.Root, "*.cmax2", SearchOption.AllDirectories);
                 _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Save").Activate());
                 Assert.True(_phone.WaitFor(() => Directory.GetFiles(_phone.Root, "*.cmax2", SearchOption.AllDirectories).Length > saved.Length, 30), "no .cmax2 saved");
@@ -81,27 +81,8 @@ namespace FipMobile.Tests
                 Geolocation.CurrentLocation = null;
             }
 
-            _phone.Ui(() => Get<DisconnectCommand>().Execute(null));
+            _phone.Ui(() => Phone.Get<DisconnectCommand>().Execute(null));
             Assert.True(_phone.WaitFor(() => !Connection.FipHandleIsValid(), 30), "the probe does not disconnect");
-        }
-
-        private static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
-
-        /// <summary>
-        /// From the disconnected view, Start live video connects the simulated probe (an older firmware is not updated),
-        /// which captures by itself.
-        /// </summary>
-        private void ConnectAndCapture()
-        {
-            _phone.PassDisclosure();
-            if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
-            {
-                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
-            }
-
-            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
-            _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
         }
     }
 }

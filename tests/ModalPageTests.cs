@@ -29,7 +29,7 @@ namespace FipMobile.Tests
             _phone = phone;
         }
 
-        private static ApplicationStatesSubject States => Get<ApplicationStatesSubject>();
+        private static ApplicationStatesSubject States => Phone.Get<ApplicationStatesSubject>();
 
         [Theory]
         [InlineData(ModalState.Identification, false, typeof(IdentificationHubPage), typeof(IdentificationFieldViewModel))]
@@ -42,10 +42,10 @@ namespace FipMobile.Tests
         public void EachModalStateOpensItsPageBoundToItsViewModelAndBackClosesIt(ModalState state, bool captured, Type page, Type viewModel)
         {
             _phone.PassDisclosure();
-            ToDisconnectedView();
+            _phone.ToDisconnectedView();
             if (captured)
             {
-                ConnectAndCapture();
+                _phone.ConnectAndCapture();
             }
 
             var mainPage = _phone.Ui(() => Application.Current.VisiblePage);
@@ -55,25 +55,25 @@ namespace FipMobile.Tests
 
             _phone.Ui(() => Android.App.Application.CurrentActivity.OnBackPressed());
             Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage == mainPage && States.ModalState == ModalState.None, 10), page.Name + " does not close");
-            ToDisconnectedView();
+            _phone.ToDisconnectedView();
         }
 
         [Fact]
         public void TheTestConfigurationPageListsTheFactoryConfigurationsAndTheOneSelectedThereGoesToTheProbe()
         {
             _phone.PassDisclosure();
-            ToDisconnectedView();
-            var repository = _phone.Ui(() => Get<ITestConfigRepository>());
+            _phone.ToDisconnectedView();
+            var repository = _phone.Ui(() => Phone.Get<ITestConfigRepository>());
             var original = _phone.Ui(() => repository.SelectedTestConfig.Name);
             Assert.Equal("SF SM PC", original);
 
             SelectThroughThePage(original, "Single-mode APC", "SF SM APC");
             Assert.Equal("SF SM APC", _phone.Ui(() => repository.SelectedTestConfig.Name));
-            ConnectAndCapture();
-            var connection = _phone.Ui(() => Get<ConnectionInfoBase>());
+            _phone.ConnectAndCapture();
+            var connection = _phone.Ui(() => Phone.Get<ConnectionInfoBase>());
             Assert.Equal("SF SM APC", _phone.Ui(() => connection.FipHandle.TestConfig.Name));
 
-            ToDisconnectedView();
+            _phone.ToDisconnectedView();
             SelectThroughThePage("SF SM APC", "Single-mode", original);
             Assert.Equal(original, _phone.Ui(() => repository.SelectedTestConfig.Name));
         }
@@ -84,7 +84,7 @@ namespace FipMobile.Tests
         /// </summary>
         private void SelectThroughThePage(string shown, string fiberType, string testConfig)
         {
-            var factory = _phone.Ui(() => Get<ITestConfigRepository>().TestConfigs.Where(c => !c.UserImported).Select(c => c.Name).ToList());
+            var factory = _phone.Ui(() => Phone.Get<ITestConfigRepository>().TestConfigs.Where(c => !c.UserImported).Select(c => c.Name).ToList());
             var mainPage = _phone.Ui(() => Application.Current.VisiblePage);
             _phone.Ui(() => TapLabel(shown));
             Assert.True(_phone.WaitFor(() => Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() is TestConfigurationsPage, 10), "the test configuration page does not open");
@@ -103,43 +103,6 @@ namespace FipMobile.Tests
             _phone.Ui(() => TapRow(testConfig));
             _phone.Ui(() => Android.App.Application.CurrentActivity.OnBackPressed());
             Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage == mainPage && StartTests.Texts(mainPage).Contains(testConfig), 10), "the main page does not show " + testConfig);
-        }
-
-        private static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
-
-        /// <summary>
-        /// Lets the probe go, and a capture or measure on screen goes back to the probe's view (the disconnected one).
-        /// </summary>
-        private void ToDisconnectedView()
-        {
-            var connection = _phone.Ui(() => Get<ConnectionInfoBase>());
-            if (_phone.Ui(() => connection.FipHandleIsValid()))
-            {
-                _phone.Ui(() => Get<DisconnectCommand>().Execute(null));
-                Assert.True(_phone.WaitFor(() => !connection.FipHandleIsValid(), 30), "the probe does not disconnect");
-            }
-
-            if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
-            {
-                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
-            }
-
-            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
-        }
-
-        /// <summary>
-        /// Start live video connects the simulated probe (its older firmware is not updated), which captures by itself.
-        /// </summary>
-        private void ConnectAndCapture()
-        {
-            _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
-        }
-
-        private static bool AnswerFirmwareQuestion()
-        {
-            Page.PendingAlerts.FirstOrDefault(a => a.Choices.Contains("Cancel"))?.Answer("Cancel");
-            return false;
         }
 
         internal static List<string> ListedNames()

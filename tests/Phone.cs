@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Threading;
+using FipApp.States;
+using Ralsanex.Fip.Models.Fip;
+using Ralsanex.Fip.ViewModels.Commands;
 using Xamarin.Forms;
 using Xunit;
 
@@ -65,6 +68,41 @@ namespace FipMobile.Tests
             }
 
             Assert.True(WaitFor(() => !(Application.Current.VisiblePage is FipMobile.UiNew.PermissionDisclosurePage), 10), "the disclosure stays open");
+        }
+
+        internal static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
+
+        /// <summary>
+        /// Lets the probe go, and a capture or measure on screen gives way to the disconnected view, whose Start live
+        /// video takes a tap once the probe is detected again.
+        /// </summary>
+        public void ToDisconnectedView()
+        {
+            PassDisclosure();
+            var connection = Ui(() => Get<ConnectionInfoBase>());
+            if (Ui(() => connection.FipHandleIsValid()))
+            {
+                Ui(() => Get<DisconnectCommand>().Execute(null));
+                Assert.True(WaitFor(() => !connection.FipHandleIsValid(), 30), "the probe does not disconnect");
+            }
+
+            if (Ui(() => Get<ApplicationStatesSubject>().ApplicationState != ApplicationState.Disconnected))
+            {
+                Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            }
+
+            Assert.True(WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
+        }
+
+        /// <summary>
+        /// From the disconnected view, Start live video connects the simulated probe (an older firmware is not updated),
+        /// which captures by itself.
+        /// </summary>
+        public void ConnectAndCapture()
+        {
+            ToDisconnectedView();
+            Ui(() => StartTests.TapButton("Start live video"));
+            Assert.True(WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || Get<ApplicationStatesSubject>().ApplicationState == ApplicationState.Capture, 60), "no capture");
         }
 
         /// <summary>

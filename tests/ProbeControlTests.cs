@@ -25,17 +25,17 @@ namespace FipMobile.Tests
             _phone = phone;
         }
 
-        private static ApplicationStatesSubject States => Get<ApplicationStatesSubject>();
+        private static ApplicationStatesSubject States => Phone.Get<ApplicationStatesSubject>();
 
-        private static ConnectionInfoBase Connection => Get<ConnectionInfoBase>();
+        private static ConnectionInfoBase Connection => Phone.Get<ConnectionInfoBase>();
 
         [Fact]
         public void AutoFocusOffStopsTheProbesFocusingAndOnRunsItAgainAsItsSamplesShow()
         {
-            ConnectAndCapture();
-            var autoCapture = _phone.Ui(() => Get<FipAutoCaptureCommand>());
-            var autoFocus = _phone.Ui(() => Get<FipAutoFocusCommand>());
-            _phone.Ui(() => { Get<GoToLiveVideoCommand>().Execute(null); autoCapture.Value = false; });
+            _phone.ConnectAndCapture();
+            var autoCapture = _phone.Ui(() => Phone.Get<FipAutoCaptureCommand>());
+            var autoFocus = _phone.Ui(() => Phone.Get<FipAutoFocusCommand>());
+            _phone.Ui(() => { Phone.Get<GoToLiveVideoCommand>().Execute(null); autoCapture.Value = false; });
 
             _phone.Ui(() => autoFocus.Value = false);
             Assert.False(_phone.Ui(() => Connection.FipHandle.Controls.AutoFocus));
@@ -59,7 +59,7 @@ namespace FipMobile.Tests
         {
             var probe = SimulationEnvironment.SimulationConfig.Fips.Single(f => f.SerialNumber == "WifiSimulator");
             Assert.Null(probe.UpdatedFirmwareVersion);
-            ToDisconnectedView();
+            _phone.ToDisconnectedView();
             _phone.Ui(() => StartTests.TapButton("Start live video"));
             Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(a => a.Title.Contains("Firmware") && a.Choices.Contains("OK")), 30), "no firmware update question");
             _phone.Ui(() => Page.PendingAlerts.First().Answer("OK"));
@@ -70,7 +70,7 @@ namespace FipMobile.Tests
             Assert.Equal(WiFiFirmwareValidatorBase.MaxFirmwareVersionSupported.ToString(), probe.UpdatedFirmwareVersion);
             Assert.False(_phone.Ui(() => Connection.FipHandleIsValid()));
 
-            ConnectAndCapture();
+            _phone.ConnectAndCapture();
             Assert.Equal(WiFiFirmwareValidatorBase.MaxFirmwareVersionSupported, _phone.Ui(() => Connection.FipHandle.Descriptor.FirmwareVersion));
             Assert.Empty(Page.PendingAlerts);
             Disconnect();
@@ -80,8 +80,8 @@ namespace FipMobile.Tests
         public void TheAutonomousProbeButtonSetsTheProbeAutonomousAndLetsItGo()
         {
             var probe = SimulationEnvironment.SimulationConfig.Fips.Single(f => f.SerialNumber == "WifiSimulator");
-            ConnectAndCapture();
-            _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            _phone.ConnectAndCapture();
+            _phone.Ui(() => Phone.Get<GoToLiveVideoCommand>().Execute(null));
             try
             {
                 Assert.False(probe.RunAutonomously);
@@ -101,12 +101,12 @@ namespace FipMobile.Tests
         [Fact]
         public void CreatingTheDumpFileOfACaptureWritesItsImageAndContextInTheDumpsFolder()
         {
-            ConnectAndCapture();
-            var folder = Path.Combine(_phone.Ui(() => Get<IFilesInfo>().DefaultDataFolder), "Dumps");
+            _phone.ConnectAndCapture();
+            var folder = Path.Combine(_phone.Ui(() => Phone.Get<IFilesInfo>().DefaultDataFolder), "Dumps");
             var before = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
 
             // As the answer "Report error" does: off the UI thread.
-            Get<CreateDumpFileCommand>().Execute(null);
+            Phone.Get<CreateDumpFileCommand>().Execute(null);
             var dump = Directory.GetFiles(folder, "Dump_*.zip").Except(before).Single();
             using (var zip = ZipFile.OpenRead(dump))
             {
@@ -120,45 +120,13 @@ namespace FipMobile.Tests
             Disconnect();
         }
 
-        private static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
-
-        /// <summary>
-        /// From the disconnected view, Start live video connects the simulated probe (an older firmware is not updated),
-        /// which captures by itself.
-        /// </summary>
-        private void ConnectAndCapture()
-        {
-            ToDisconnectedView();
-            _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
-        }
-
-        /// <summary>
-        /// The probe let go and the disconnected view shown, as the other tests expect.
-        /// </summary>
-        private void ToDisconnectedView()
-        {
-            _phone.PassDisclosure();
-            if (_phone.Ui(() => Connection.FipHandleIsValid()))
-            {
-                Disconnect();
-            }
-
-            if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
-            {
-                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
-            }
-
-            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
-        }
-
         private void Disconnect()
         {
-            _phone.Ui(() => Get<DisconnectCommand>().Execute(null));
+            _phone.Ui(() => Phone.Get<DisconnectCommand>().Execute(null));
             Assert.True(_phone.WaitFor(() => !Connection.FipHandleIsValid(), 30), "the probe does not disconnect");
             if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
             {
-                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+                _phone.Ui(() => Phone.Get<GoToLiveVideoCommand>().Execute(null));
             }
 
             Assert.True(_phone.WaitFor(() => States.ApplicationState == ApplicationState.Disconnected, 10), "the live view does not come back");
