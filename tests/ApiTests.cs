@@ -27,7 +27,7 @@ namespace FipMobile.Tests
         [Fact]
         public void TheSimulatedProbeIsFoundConnectsGivesLiveImagesAndAnMpoCaptureAlternatesPassAndFail()
         {
-            _phone.PassDisclosure();
+            _phone.ToDisconnectedView(); // the program lets the probe go first
             var api = CmaxApi.Current.Fip;
             var repository = CmaxApi.Current.Container.Get<ITestConfigRepository>();
             var fip = api.GetFips(FipFilter.FullScan).Single(f => f.SerialNumber == "WifiSimulator");

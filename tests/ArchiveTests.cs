@@ -29,16 +29,10 @@ namespace FipMobile.Tests
         [Fact]
         public void ASavedCaptureOpensFromItsArchiveRowWithTheSameFibersVerdictsAndIdentification()
         {
-            _phone.PassDisclosure();
+            _phone.ConnectAndCapture();
             var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
             var states = _phone.Ui(() => container.Get<ApplicationStatesSubject>());
             var tests = _phone.Ui(() => container.Get<TestsSubject>());
-
-            // A measure another test left on screen gives way to the live view (the Live video segment).
-            _phone.Ui(() => container.Get<FipApp.ViewModels.FipTabViewModel>().GoToLiveVideo());
-            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
-            _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no analysed capture");
             var captured = _phone.Ui(() => tests.MeasureTest.Measure);
             _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Save").Activate());
             Assert.True(_phone.WaitFor(() => System.IO.File.Exists(captured.FilePath), 30), "no .cmax2 saved");

@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using FipApp.States;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.ViewModels.Commands;
+using Ralsanex.Fip.ViewModels.Models;
 using Xamarin.Forms;
 using Xunit;
 
@@ -96,13 +98,14 @@ namespace FipMobile.Tests
 
         /// <summary>
         /// From the disconnected view, Start live video connects the simulated probe (an older firmware is not updated),
-        /// which captures by itself.
+        /// which captures by itself; its first fiber is graded Pass.
         /// </summary>
         public void ConnectAndCapture()
         {
             ToDisconnectedView();
             Ui(() => StartTests.TapButton("Start live video"));
             Assert.True(WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || Get<ApplicationStatesSubject>().ApplicationState == ApplicationState.Capture, 60), "no capture");
+            Assert.Equal(InspectionResult.Pass, Ui(() => Get<TestsSubject>().MeasureTest.Measure.MeasureConnector.Fibers.First().InspectionResult));
         }
 
         /// <summary>

@@ -34,16 +34,11 @@ namespace FipMobile.Tests
         [Fact]
         public void StartLiveVideoConnectsCapturesWithTheVerdictSavesReportsAndDisconnects()
         {
-            _phone.PassDisclosure();
-            var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
-            var states = _phone.Ui(() => container.Get<ApplicationStatesSubject>());
-            _phone.Ui(() => container.Get<FipApp.ViewModels.FipTabViewModel>().GoToLiveVideo());
-            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
-
             // The simulated probe captures by itself (auto-capture of the selected configuration) once connected;
             // its SimulationResults "PF" grade the first fiber Pass.
-            _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no analysed capture");
+            _phone.ConnectAndCapture();
+            var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
+            var states = _phone.Ui(() => container.Get<ApplicationStatesSubject>());
             Assert.True(_phone.WaitFor(() => StartTests.Texts(Application.Current.VisiblePage).Contains("PASS"), 10), "the verdict is not shown");
 
             // Saved is the state the Report item reads (a report of an unsaved measure names the report file).
