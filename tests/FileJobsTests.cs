@@ -7,10 +7,8 @@ using FipApp.States;
 using FipMobile.Ui.Pages;
 using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Models;
-using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Models.Tests;
-using Ralsanex.Fip.ViewModels.Commands;
 using Ralsanex.Fip.ViewModels.Models;
 using Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations;
 using Xamarin.Forms;
@@ -195,9 +193,8 @@ namespace FipMobile.Tests
         private string SaveACapture()
         {
             ToLiveView();
+            _phone.ConnectAndCapture();
             var tests = _phone.Ui(() => Get<TestsSubject>());
-            _phone.Ui(() => StartTests.TapButton("Start live video"));
-            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "no capture");
             var captured = _phone.Ui(() => tests.MeasureTest);
             _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Save").Activate());
             Assert.True(_phone.WaitFor(() => captured.IsStateSet(FipTestState.Saved) && System.IO.File.Exists(captured.Measure.FilePath), 30), "no .cmax2 saved");
@@ -235,19 +232,7 @@ namespace FipMobile.Tests
                 Assert.True(_phone.WaitFor(() => Application.Current.MainPage.Navigation.ModalStack.Count < count, 10), "a modal page stays open");
             }
 
-            var connection = _phone.Ui(() => Get<ConnectionInfoBase>());
-            if (_phone.Ui(() => connection.FipHandleIsValid()))
-            {
-                _phone.Ui(() => Get<DisconnectCommand>().Execute(null));
-                Assert.True(_phone.WaitFor(() => !connection.FipHandleIsValid(), 30), "the probe does not disconnect");
-            }
-
-            if (_phone.Ui(() => States.ApplicationState != ApplicationState.Disconnected))
-            {
-                _phone.Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
-            }
-
-            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
+            _phone.ToDisconnectedView();
         }
     }
 }

@@ -105,7 +105,9 @@ namespace FipMobile.Tests
             ToDisconnectedView();
             Ui(() => StartTests.TapButton("Start live video"));
             Assert.True(WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || Get<ApplicationStatesSubject>().ApplicationState == ApplicationState.Capture, 60), "no capture");
-            Assert.Equal(InspectionResult.Pass, Ui(() => Get<TestsSubject>().MeasureTest.Measure.MeasureConnector.Fibers.First().InspectionResult));
+            var graded = Ui(() => Get<TestsSubject>().MeasureTest.Measure.MeasureConnector.Fibers.First().InspectionResult);
+            var info = Ui(() => Get<ConnectionInfoBase>().FipHandle.MeasureInfo);
+            Assert.True(graded == InspectionResult.Pass, "the first fiber is graded " + graded + " (" + info.CaptureState + ", focus " + info.Connector.GetSelectedFiber().FocusQuality + ")");
         }
 
         /// <summary>
