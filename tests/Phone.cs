@@ -6,6 +6,7 @@ using FipApp.States;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.ViewModels.Commands;
 using Ralsanex.Fip.ViewModels.Models;
+using Ralsanex.Fip.ViewModels.ViewModels.LiveVideo;
 using Xamarin.Forms;
 using Xunit;
 
@@ -87,6 +88,9 @@ namespace FipMobile.Tests
                 Ui(() => Get<DisconnectCommand>().Execute(null));
                 Assert.True(WaitFor(() => !connection.FipHandleIsValid(), 30), "the probe does not disconnect");
             }
+
+            // Sampling that outlives the probe lets the next connection go as well (its loop disconnects once more).
+            Assert.True(WaitFor(() => !Get<SampleSubject>().SamplingRunning, 10), "sampling goes on");
 
             if (Ui(() => Get<ApplicationStatesSubject>().ApplicationState != ApplicationState.Disconnected))
             {

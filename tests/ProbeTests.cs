@@ -123,7 +123,7 @@ namespace FipMobile.Tests
         /// </summary>
         internal static bool AnswerFirmwareQuestion()
         {
-            var alert = Page.PendingAlerts.FirstOrDefault(a => a.Choices.Contains("Cancel"));
+            var alert = Page.PendingAlerts.FirstOrDefault(a => a.Title.Contains("Firmware") && a.Choices.Contains("Cancel"));
             alert?.Answer("Cancel");
             return false;
         }

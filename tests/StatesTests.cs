@@ -52,7 +52,10 @@ namespace FipMobile.Tests
             Assert.False(_phone.Ui(() => connection.FipHandle.Controls.AutoCapture));
             Assert.Equal(ApplicationState.LiveVideo, states.ApplicationState);
             var shown = _phone.Ui(() => tests.MeasureTest.Measure);
-            _phone.Ui(() => container.Get<FipCaptureButtonCommand>().Execute(null));
+            // The button takes a tap once a sample enables it, and an out-of-focus capture is not analysed.
+            var captureButton = _phone.Ui(() => container.Get<FipCaptureButtonCommand>());
+            Assert.True(_phone.WaitFor(() => captureButton.CanExecute(null) && !connection.FipHandle.Sample.AutoFocusInProgress && connection.FipHandle.Sample.FocusQuality != Ralsanex.Fip.Models.FocusLikeliness.OutOfFocus, 20), "the capture button is not enabled on a focused probe");
+            _phone.Ui(() => captureButton.Execute(null));
             Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Capture, 30), "the capture button does not capture");
             Assert.NotSame(shown, _phone.Ui(() => tests.MeasureTest.Measure));
             Assert.Equal(Verdict.Pass, _phone.Ui(() => tests.MeasureTest.Measure.Result));
