@@ -38,7 +38,7 @@ namespace FipMobile.Tests
         [Fact]
         public void ATestConfigurationFileImportedFromTheTestConfigurationPageIsListedAndKept()
         {
-            ToLiveView();
+            _phone.ToDisconnectedView();
             var repository = _phone.Ui(() => Get<ITestConfigRepository>());
             var selected = _phone.Ui(() => repository.SelectedTestConfig.Name);
             var name = "Imported " + Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -71,13 +71,13 @@ namespace FipMobile.Tests
             _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
             Assert.True(_phone.WaitFor(() => !System.IO.File.ReadAllText(imported).Contains(name), 10), name + " is not removed");
             Assert.Equal(selected, _phone.Ui(() => repository.SelectedTestConfig.Name));
-            ToLiveView();
+            _phone.ToDisconnectedView();
         }
 
         [Fact]
         public void AFipKeyThatDoesNotVerifyIsRefusedAndNotStored()
         {
-            ToLiveView();
+            _phone.ToDisconnectedView();
             var selected = _phone.Ui(() => Get<ITestConfigRepository>().SelectedTestConfig.Name);
             var key = Downloaded("made-up-" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".mkey");
             System.IO.File.WriteAllText(key, "<FipKey><Key SerialNumber=\"WifiSimulator\"><Operation Name=\"Autonomous\" Operation=\"add\"/></Key>"
@@ -89,7 +89,7 @@ namespace FipMobile.Tests
             Assert.Equal("FIP key import failed", AnswerAlert());
             Assert.False(System.IO.File.Exists(stored), "the key is stored");
             _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
-            ToLiveView();
+            _phone.ToDisconnectedView();
         }
 
         [Fact]
@@ -98,13 +98,13 @@ namespace FipMobile.Tests
             var saved = SaveACapture();
             var sent = Downloaded(Path.GetFileNameWithoutExtension(saved) + "-sent.cmax2");
             System.IO.File.Copy(saved, sent);
-            ToLiveView();
+            _phone.ToDisconnectedView();
             var tests = _phone.Ui(() => Get<TestsSubject>());
 
             _phone.Ui(() => AndroidApplication.CurrentActivity.DeliverNewIntent(new Intent(Intent.ActionView, Uri.FromFile(new Java.IO.File(sent)))));
             Assert.True(_phone.WaitFor(() => tests.MeasureTest.Measure?.FilePath == sent && States.ApplicationState == ApplicationState.Measure, 30), "the sent measure does not open");
             Assert.Contains("PASS", _phone.Ui(() => StartTests.Texts(Application.Current.VisiblePage)));
-            ToLiveView();
+            _phone.ToDisconnectedView();
         }
 
         [Fact]
@@ -124,7 +124,7 @@ namespace FipMobile.Tests
             var send = AndroidApplication.OutsideIntents.Skip(before).First(i => i.Intent.Action == Intent.ActionSend).Intent;
             var stream = (Uri)send.GetParcelableExtra(Intent.ExtraStream);
             Assert.Equal(saved, AndroidX.Core.Content.FileProvider.GetFileForUri(stream).Path);
-            ToLiveView();
+            _phone.ToDisconnectedView();
         }
 
         [Fact]
@@ -136,7 +136,7 @@ namespace FipMobile.Tests
             Assert.Equal("Delete the selected files?", AnswerAlert("OK"));
             Assert.True(_phone.WaitFor(() => !System.IO.File.Exists(saved), 10), "the file is not deleted");
             Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage is CMaxArchivePage && ArchiveTests.Row(Path.GetFileName(saved)) == null, 10), "the row stays");
-            ToLiveView();
+            _phone.ToDisconnectedView();
         }
 
         private static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
@@ -192,7 +192,6 @@ namespace FipMobile.Tests
         /// </summary>
         private string SaveACapture()
         {
-            ToLiveView();
             _phone.ConnectAndCapture();
             var tests = _phone.Ui(() => Get<TestsSubject>());
             var captured = _phone.Ui(() => tests.MeasureTest);
@@ -216,23 +215,6 @@ namespace FipMobile.Tests
                 var items = Enumerable.Range(0, mode.Menu.Size()).Select(mode.Menu.GetItem);
                 mode.Click(items.First(i => i.ToString() == action));
             });
-        }
-
-        /// <summary>
-        /// Ends an action bar, closes the modal pages, lets the probe go and comes back to the live view (disconnected).
-        /// </summary>
-        private void ToLiveView()
-        {
-            _phone.PassDisclosure();
-            _phone.Ui(() => AndroidApplication.CurrentActivity.CurrentActionMode?.Finish());
-            while (_phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Count) > 0)
-            {
-                var count = _phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Count);
-                _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
-                Assert.True(_phone.WaitFor(() => Application.Current.MainPage.Navigation.ModalStack.Count < count, 10), "a modal page stays open");
-            }
-
-            _phone.ToDisconnectedView();
         }
     }
 }

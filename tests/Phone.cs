@@ -76,12 +76,20 @@ namespace FipMobile.Tests
         internal static T Get<T>() => FipMobile.Droid.FipApplicationAndroid.Current.Container.Get<T>();
 
         /// <summary>
-        /// Lets the probe go, and a capture or measure on screen gives way to the disconnected view, whose Start live
-        /// video takes a tap once the probe is detected again.
+        /// Ends an action bar, closes the modal pages, lets the probe go, and a capture or measure on screen gives way to
+        /// the disconnected view, whose Start live video takes a tap once the probe is detected again.
         /// </summary>
         public void ToDisconnectedView()
         {
             PassDisclosure();
+            Ui(() => Android.App.Application.CurrentActivity.CurrentActionMode?.Finish());
+            while (Ui(() => Application.Current.MainPage.Navigation.ModalStack.Count) > 0)
+            {
+                var count = Ui(() => Application.Current.MainPage.Navigation.ModalStack.Count);
+                Ui(() => Android.App.Application.CurrentActivity.OnBackPressed());
+                Assert.True(WaitFor(() => Application.Current.MainPage.Navigation.ModalStack.Count < count, 10), "a modal page stays open");
+            }
+
             var connection = Ui(() => Get<ConnectionInfoBase>());
             if (Ui(() => connection.FipHandleIsValid()))
             {
