@@ -28,8 +28,6 @@ namespace Ralsanex.Fip.Images
         /// </summary>
         public DrawingImage Working => new DrawingImage(_working.Copy());
 
-        protected SKBitmap WorkingSkBitmap => _working;
-
         public static DrawingContextBase Create(Size size)
         {
             return Create(size, true);

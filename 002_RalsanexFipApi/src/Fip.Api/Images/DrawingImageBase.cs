@@ -6,7 +6,7 @@ using SkiaSharp;
 namespace Ralsanex.Fip.Images
 {
     /// <summary>
-    /// An image held as pixels (SkiaSharp bitmap), written out as PNG or JPEG.
+    /// An image held as pixels (SkiaSharp bitmap), written out as PNG.
     /// </summary>
     public abstract class DrawingImageBase : IDisposable
     {
@@ -54,32 +54,16 @@ namespace Ralsanex.Fip.Images
         /// </summary>
         public byte[] GetPngBytes()
         {
-            return GetBytes(SKEncodedImageFormat.Png, 100);
-        }
-
-        /// <summary>
-        /// The image encoded in the given format (PNG or JPEG).
-        /// </summary>
-        public byte[] GetBytes(SKEncodedImageFormat format, int quality)
-        {
             if (Bitmap == null)
             {
                 return new byte[0];
             }
 
             using (var image = SKImage.FromBitmap(Bitmap))
-            using (var data = image.Encode(format, quality))
+            using (var data = image.Encode(SKEncodedImageFormat.Png, 100))
             {
                 return data.ToArray();
             }
-        }
-
-        /// <summary>
-        /// The image as JPEG.
-        /// </summary>
-        public byte[] GetJpegBytes(int quality = 90)
-        {
-            return GetBytes(SKEncodedImageFormat.Jpeg, quality);
         }
 
         /// <summary>

@@ -27,7 +27,6 @@ namespace Ralsanex.Fip.Models.Fip
         NeedsReconnection = 22,
         DatabaseConnectionError = 23,
         DistantDatabaseConnectionError = 24,
-        Polarity = 25,
         Connecting = AttemptingConnection,
         Ok = Connected,
         Ready = Connected,
