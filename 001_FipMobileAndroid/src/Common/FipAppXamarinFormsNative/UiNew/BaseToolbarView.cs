@@ -71,7 +71,7 @@ namespace FipMobile.UiNew
     }
     protected void AddCommand(Page page, ITextCommand command, ToolbarItemOrder order, Commands commandType)
     {
-      var item = CreateItem(command as ICommand, order, commandType);
+      var item = CreateItem(command, order, commandType);
       if (item == null)
       {
         return;

@@ -35,6 +35,7 @@ namespace FipApp
         {
             var permissions = new[]
             {
+                ApplicationPermission.Location,
                 ApplicationPermission.GeoLocation
             };
             TaskRunner.Current.RunNotOnUiThread(() =>
@@ -55,7 +56,7 @@ namespace FipApp
         {
             var permissions = new[]
             {
-                ApplicationPermission.ExternalStorage
+                ApplicationPermission.ExternalDeviceStorageWrite
             };
             TaskRunner.Current.RunNotOnUiThread(async () =>
             {
