@@ -1,18 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Ralsanex.Kernos;
+using Ralsanex.Mvvm;
+
 namespace Ralsanex.Fip.Serialization
 {
-  using System;
-  using System.Collections;
-  using System.Collections.Generic;
-  using System.Globalization;
-  using System.IO;
-  using System.Linq;
-  using System.Reflection;
-  using System.Runtime.Serialization;
-  using System.Text.Json;
-  using System.Text.Json.Nodes;
-  using Ralsanex.Kernos;
-  using Ralsanex.Mvvm;
-
   /// <summary>
   /// Base of the configuration files (test configurations, identification, probes): loads and saves one
   /// configuration object to a file, as JSON.
@@ -76,9 +76,7 @@ namespace Ralsanex.Fip.Serialization
             Directory.CreateDirectory(folder);
           }
 
-          var tempPath = filePath + ".tmp";
-          File.WriteAllText(tempPath, text);
-          File.Move(tempPath, filePath, true);
+          File.WriteAllText(filePath, text);
         }
       }
       catch (Exception exception)
