@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -55,9 +56,18 @@ namespace FipMobile.Tests
                 context.StartActivity(new Android.Content.Intent(context, typeof(FipMobile.Droid.MainActivity)));
             });
             Assert.True(WaitFor(() => Application.Current?.MainPage != null, 30), "the application shows no page");
+            if (WaitFor(() => Application.Current.VisiblePage is FipMobile.UiNew.PermissionDisclosurePage, 10))
+            {
+                DisclosureTexts = Ui(() => StartTests.Texts(Application.Current.VisiblePage));
+            }
         }
 
         public string Root { get; }
+
+        /// <summary>
+        /// The texts of the first-launch disclosure as the program showed it at the start; null when it did not show.
+        /// </summary>
+        public List<string> DisclosureTexts { get; }
 
         /// <summary>
         /// Closes the first-launch disclosure (two pages, Next) if it is open.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using FipApp.States;
-using FipMobile.UiNew;
 using Xamarin.Forms;
 using Xunit;
 
@@ -23,11 +22,8 @@ namespace FipMobile.Tests
         [Fact]
         public void FirstLaunchShowsTheDisclosureThenTheDisconnectedViewWithTheSimulatedProbe()
         {
-            if (_phone.Ui(() => Application.Current.VisiblePage is PermissionDisclosurePage))
-            {
-                Assert.Contains(_phone.Ui(() => Texts(Application.Current.VisiblePage)), t => t.Contains("location"));
-            }
-
+            Assert.True(_phone.DisclosureTexts != null, "the first launch shows no disclosure");
+            Assert.Contains(_phone.DisclosureTexts, t => t.Contains("location"));
             _phone.PassDisclosure();
             Assert.True(_phone.WaitFor(() => Texts(Application.Current.VisiblePage).Any(t => t.Contains("WifiSimulator")), 20), "the simulated probe is not shown");
             var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;

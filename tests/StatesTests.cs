@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using FipApp.Controllers;
 using FipApp.States;
 using Ralsanex.Fip.Models.Measures;
 using Ralsanex.Fip.ViewModels.Commands;
 using Ralsanex.Fip.ViewModels.Models;
-using Ralsanex.Fip.ViewModels.ViewModels.Connection;
 using Xunit;
 
 namespace FipMobile.Tests
@@ -26,22 +24,16 @@ namespace FipMobile.Tests
         [Fact]
         public void DetectionConnectCaptureAndDisconnectMoveTheApplicationStates()
         {
-            _phone.PassDisclosure();
+            _phone.ToDisconnectedView();
             var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
             var states = _phone.Ui(() => container.Get<ApplicationStatesSubject>());
             var tests = _phone.Ui(() => container.Get<TestsSubject>());
             var goToLiveVideo = _phone.Ui(() => container.Get<FipApp.ViewModels.FipTabViewModel>());
-            _phone.Ui(() => goToLiveVideo.GoToLiveVideo());
-            Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Disconnected, 10));
             var seen = new StatesRecorder();
             _phone.Ui(() => states.RegisterObserver(seen));
 
-            // The detection controller offers the simulated probe to the connect command.
-            Assert.IsType<DetectionController>(_phone.Ui(() => container.Get<DisconnectedViewModel>()));
-            var connect = _phone.Ui(() => container.Get<ConnectCommand>());
-            Assert.True(_phone.WaitFor(() => connect.SelectedFip?.SerialNumber == "WifiSimulator", 30), "the probe is not detected");
-            _phone.Ui(() => connect.Execute(null));
-            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || states.ApplicationState == ApplicationState.Capture, 60), "no capture");
+            // Start live video connects the detected probe, which captures by itself.
+            _phone.ConnectAndCapture();
             Assert.Equal(new[] { ApplicationState.Disconnected, ApplicationState.ConnectionInProgress, ApplicationState.LiveVideo }, seen.States.GetRange(0, 3));
             Assert.Equal(ApplicationState.Capture, seen.States[seen.States.Count - 1]);
 
@@ -52,7 +44,7 @@ namespace FipMobile.Tests
             Assert.False(_phone.Ui(() => connection.FipHandle.Controls.AutoCapture));
             Assert.Equal(ApplicationState.LiveVideo, states.ApplicationState);
             var shown = _phone.Ui(() => tests.MeasureTest.Measure);
-            // The button takes a tap once a sample enables it, and an out-of-focus capture is not analysed.
+            // The button takes a tap once a sample enables it on a focused probe.
             var captureButton = _phone.Ui(() => container.Get<FipCaptureButtonCommand>());
             Assert.True(_phone.WaitFor(() => captureButton.CanExecute(null) && !connection.FipHandle.Sample.AutoFocusInProgress && connection.FipHandle.Sample.FocusQuality != Ralsanex.Fip.Models.FocusLikeliness.OutOfFocus, 20), "the capture button is not enabled on a focused probe");
             _phone.Ui(() => captureButton.Execute(null));
