@@ -44,7 +44,7 @@ namespace FipMobile.Ui.Views
                             IsToggled = (bool)userPreferencesFieldViewModel.GetValue(UserPreferencesFieldViewModel<bool>.ValueProperty)
                         };
 
-                        switchy.PropertyChanged += (sender, eventArgs) =>
+                        userPreferencesFieldViewModel.PropertyChanged += (sender, eventArgs) =>
                         {
                             if (eventArgs.PropertyName.Equals(UserPreferencesFieldViewModel<bool>.ValueProperty.PropertyName))
                             {
@@ -69,6 +69,8 @@ namespace FipMobile.Ui.Views
                         {
                             HorizontalOptions = LayoutOptions.End
                         };
+                        ((List<string>)userPreferencesFieldViewModel.Data).ForEach(picker.Items.Add);
+                        picker.SelectedIndex = (int)userPreferencesFieldViewModel.GetValue(UserPreferencesFieldViewModel<int>.ValueProperty);
 
                         picker.SelectedIndexChanged += (sender, eventArgs) =>
                         {
@@ -106,6 +108,17 @@ namespace FipMobile.Ui.Views
                         };
 
                         view = picker;
+                    }
+                    else if (!(userPreferencesFieldViewModel is UserPreferencesFieldViewModel<string>))
+                    {
+                        Label secondLabel = new Label
+                        {
+                            HorizontalOptions = LayoutOptions.EndAndExpand,
+                            VerticalTextAlignment = TextAlignment.Center
+                        };
+
+                        secondLabel.SetBinding(Label.TextProperty, new Binding(nameof(UserPreferencesFieldViewModel.SecondText), source: userPreferencesFieldViewModel));
+                        view = secondLabel;
                     }
                     else
                     {
@@ -159,7 +172,7 @@ namespace FipMobile.Ui.Views
                             IsToggled = (bool)userPreferencesFieldViewModel.GetValue(UserPreferencesFieldViewModel<bool>.ValueProperty)
                         };
 
-                        switchy.PropertyChanged += (sender, eventArgs) =>
+                        userPreferencesFieldViewModel.PropertyChanged += (sender, eventArgs) =>
                         {
                             if (eventArgs.PropertyName.Equals(UserPreferencesFieldViewModel<bool>.ValueProperty.PropertyName))
                             {
@@ -183,6 +196,8 @@ namespace FipMobile.Ui.Views
                         {
                             HorizontalOptions = LayoutOptions.End
                         };
+                        ((List<string>)userPreferencesFieldViewModel.Data).ForEach(picker.Items.Add);
+                        picker.SelectedIndex = (int)userPreferencesFieldViewModel.GetValue(UserPreferencesFieldViewModel<int>.ValueProperty);
 
                         picker.SelectedIndexChanged += (sender, eventArgs) =>
                         {
@@ -228,6 +243,17 @@ namespace FipMobile.Ui.Views
                         };
 
                         view = picker;
+                    }
+                    else if (!(userPreferencesFieldViewModel is UserPreferencesFieldViewModel<string>))
+                    {
+                        Label secondLabel = new Label
+                        {
+                            HorizontalOptions = LayoutOptions.EndAndExpand,
+                            VerticalTextAlignment = TextAlignment.Center
+                        };
+
+                        secondLabel.SetBinding(Label.TextProperty, new Binding(nameof(UserPreferencesFieldViewModel.SecondText), source: userPreferencesFieldViewModel));
+                        view = secondLabel;
                     }
                     else
                     {

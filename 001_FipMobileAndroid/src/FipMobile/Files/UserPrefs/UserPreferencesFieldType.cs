@@ -13,9 +13,9 @@ namespace FipMobile.Files.UserPrefs
         Uri = 8,
         Command = 9,
         Button = 10,
-        Switch = 11,
-        SwitchButton = 12,
+        Switch = Button,
+        SwitchButton = Button,
         Picker = 13,
-        PickerWithNote = 14
+        PickerWithNote = Picker
     }
 }
