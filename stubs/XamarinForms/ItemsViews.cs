@@ -597,7 +597,7 @@ namespace Xamarin.Forms
         }
     }
 
-    /// <summary>Sections of cells; every cell is a logical child of the table and takes its binding context.</summary>
+    /// <summary>Sections of cells; every cell is a logical child of the table, in the sections' order, and takes its binding context.</summary>
     [ContentProperty("Root")]
     public class TableView : View
     {
@@ -690,9 +690,12 @@ namespace Xamarin.Forms
                     RemoveLogicalChild(old);
                 }
             }
-            foreach (Cell cell in cells)
+            for (int i = 0; i < cells.Count; i++)
             {
-                AddLogicalChild(cell);
+                if (!LogicalChildren.Contains(cells[i]))
+                {
+                    InsertLogicalChild(i, cells[i]);
+                }
             }
         }
     }
