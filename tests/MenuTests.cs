@@ -39,6 +39,39 @@ namespace FipMobile.Tests
             Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage == mainPage, 10), item + " does not close");
         }
 
+        /// <summary>
+        /// Settings changed on the settings page are kept in the phone's preferences (J19); Restore default settings,
+        /// once confirmed, gives them their factory values back on the page and in the preferences.
+        /// </summary>
+        [Fact]
+        public void SettingsChangedOnThePageAreKeptUntilRestored()
+        {
+            _phone.ToDisconnectedView();
+            _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Application settings").Activate());
+            Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage.Title == "Application settings", 10), "the settings do not open");
+            var preferences = _phone.Ui(() => Android.App.Application.Context.GetSharedPreferences(Android.App.Application.Context.PackageName, Android.Content.FileCreationMode.Private));
+
+            _phone.Ui(() => Control<Picker>("Autosave").SetValueFromRenderer(Picker.SelectedIndexProperty, 0));
+            _phone.Ui(() => Control<Switch>("Generate a report on save").SetValueFromRenderer(Switch.IsToggledProperty, true));
+            Assert.True(preferences.GetBoolean("AutoSave", false) && preferences.GetBoolean("AutoCreateReport", false), "the settings are not kept");
+
+            _phone.Ui(() => Control<Switch>("Restore default settings").SetValueFromRenderer(Switch.IsToggledProperty, true));
+            Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(a => a.Choices.Contains("Yes")), 10), "no question before restoring");
+            _phone.Ui(() => Page.PendingAlerts.First().Answer("Yes"));
+            Assert.True(_phone.WaitFor(() => (string)Control<Picker>("Autosave").SelectedItem == "Never" && !Control<Switch>("Generate a report on save").IsToggled, 10), "the page keeps the changed settings");
+            Assert.False(preferences.GetBoolean("AutoSave", true) || preferences.GetBoolean("AutoCreateReport", true), "the preferences keep the changed settings");
+            _phone.ToDisconnectedView();
+        }
+
+        /// <summary>
+        /// The switch or picker of the settings page's row named by the label.
+        /// </summary>
+        private static T Control<T>(string label) where T : View
+        {
+            return ModalPageTests.Elements(Application.Current.VisiblePage).OfType<Label>().Where(l => l.Text == label)
+                .SelectMany(l => l.Parent.LogicalChildren).OfType<T>().First();
+        }
+
         private static string Cells(Page page)
         {
             return string.Join("|", page.LogicalChildren.OfType<TableView>().SelectMany(t => t.Root).SelectMany(s => s).Select(c => c.ToString()))
