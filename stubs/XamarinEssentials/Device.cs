@@ -1,15 +1,14 @@
-// Stand-in for Xamarin.Essentials (Launcher, DeviceDisplay, Connectivity), written from the program's callers. The screen and the phone's network are the host's.
+// Stand-in for Xamarin.Essentials (Launcher, DeviceDisplay, Connectivity), written from the program's callers. The screen and the phone's network are the host's;
+// the addresses opened go to another app as VIEW intents (Android.App.Application.OutsideIntents).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    /// <summary>Opens addresses in another app: the host sees them in OpenedUris.</summary>
+    /// <summary>Opens addresses in another app: a VIEW intent of the address, started from the application's context.</summary>
     public static class Launcher
     {
-        public static List<Uri> OpenedUris { get; } = new List<Uri>();
-
         public static Task<bool> CanOpenAsync(Uri uri)
         {
             return Task.FromResult(uri != null);
@@ -22,10 +21,8 @@ namespace Xamarin.Essentials
 
         public static Task OpenAsync(Uri uri)
         {
-            lock (OpenedUris)
-            {
-                OpenedUris.Add(uri);
-            }
+            var intent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(uri.OriginalString));
+            Android.App.Application.Context.StartActivity(intent.AddFlags(Android.Content.ActivityFlags.NewTask));
             return Task.CompletedTask;
         }
     }

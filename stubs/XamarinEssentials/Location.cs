@@ -1,6 +1,11 @@
-// Stand-in for Xamarin.Essentials (Location, Geolocation, Geocoding, Map), written from the program's callers. The phone's GPS is the host's: it sets Geolocation.CurrentLocation.
+// Stand-in for Xamarin.Essentials (Location, Geolocation, Geocoding, Map), written from the program's callers. The phone's GPS is the
+// FIPMOBILE_PHONE_POSITION setting ("latitude,longitude" in degrees), unless a host or test sets Geolocation.CurrentLocation; addresses are
+// found among the places of Placemarks.tsv (embedded); the map opens in another app as a VIEW intent of a geo: address.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -109,14 +114,32 @@ namespace Xamarin.Essentials
         public GeolocationAccuracy DesiredAccuracy { get; set; }
     }
 
-    /// <summary>The phone's position: what the host last set, or null when there is no fix.</summary>
+    /// <summary>The phone's position: what the host last set, else the FIPMOBILE_PHONE_POSITION setting, or null when there is no fix.
+    /// Without the location permission there is none: PermissionException.</summary>
     public static class Geolocation
     {
         public static Location CurrentLocation { get; set; }
 
         public static Task<Location> GetLastKnownLocationAsync()
         {
-            return Task.FromResult(CurrentLocation == null ? null : new Location(CurrentLocation));
+            var context = Android.App.Application.Context;
+            if (context.CheckSelfPermission(Android.Manifest.Permission.AccessFineLocation) != Android.Content.PM.Permission.Granted
+                && context.CheckSelfPermission(Android.Manifest.Permission.AccessCoarseLocation) != Android.Content.PM.Permission.Granted)
+            {
+                throw new PermissionException("LocationWhenInUse permission was not granted: Denied");
+            }
+
+            var location = CurrentLocation ?? FromSetting(Environment.GetEnvironmentVariable("FIPMOBILE_PHONE_POSITION"));
+            return Task.FromResult(location == null ? null : new Location(location));
+        }
+
+        private static Location FromSetting(string setting)
+        {
+            var parts = (setting ?? string.Empty).Split(',');
+            return parts.Length == 2 && double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude)
+                && double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude)
+                ? new Location(latitude, longitude)
+                : null;
         }
 
         public static Task<Location> GetLocationAsync()
@@ -147,10 +170,28 @@ namespace Xamarin.Essentials
         public string AdminArea { get; set; }
     }
 
-    /// <summary>Address lookup: the host may give placemarks; with none known there is no address (no network geocoder here).</summary>
+    /// <summary>Address lookup among known places (no network geocoder here): those of Placemarks.tsv, a place within 100 m answers.</summary>
     public static class Geocoding
     {
-        public static List<Placemark> KnownPlacemarks { get; } = new List<Placemark>();
+        public static List<Placemark> KnownPlacemarks { get; } = Load();
+
+        /// <summary>The places of Placemarks.tsv: latitude, longitude, number, street, city, region, postal code, country, tab separated ('#' starts a comment line).</summary>
+        private static List<Placemark> Load()
+        {
+            using (var reader = new StreamReader(typeof(Geocoding).Assembly.GetManifestResourceStream("Xamarin.Essentials.Placemarks.tsv")))
+            {
+                return reader.ReadToEnd().Split('\n').Where(x => !x.StartsWith("#")).Select(x => x.TrimEnd('\r').Split('\t')).Where(x => x.Length == 8).Select(x => new Placemark
+                {
+                    Location = new Location(double.Parse(x[0], CultureInfo.InvariantCulture), double.Parse(x[1], CultureInfo.InvariantCulture)),
+                    FeatureName = x[2],
+                    Thoroughfare = x[3],
+                    Locality = x[4],
+                    AdminArea = x[5],
+                    PostalCode = x[6],
+                    CountryName = x[7]
+                }).ToList();
+            }
+        }
 
         public static Task<IEnumerable<Placemark>> GetPlacemarksAsync(Location location)
         {
@@ -187,11 +228,9 @@ namespace Xamarin.Essentials
         public NavigationMode NavigationMode { get; set; }
     }
 
-    /// <summary>Opens the maps app: the host sees the places asked for in OpenedLocations.</summary>
+    /// <summary>Opens the maps app: a VIEW intent of the place's geo: address, started from the application's context.</summary>
     public static class Map
     {
-        public static List<Location> OpenedLocations { get; } = new List<Location>();
-
         public static Task OpenAsync(Location location)
         {
             return OpenAsync(location, new MapLaunchOptions());
@@ -199,7 +238,10 @@ namespace Xamarin.Essentials
 
         public static Task OpenAsync(Location location, MapLaunchOptions options)
         {
-            OpenedLocations.Add(location);
+            var place = location.Latitude.ToString(CultureInfo.InvariantCulture) + "," + location.Longitude.ToString(CultureInfo.InvariantCulture);
+            var name = string.IsNullOrEmpty(options?.Name) ? string.Empty : "(" + Uri.EscapeDataString(options.Name) + ")";
+            var intent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse("geo:" + place + "?q=" + place + name));
+            Android.App.Application.Context.StartActivity(intent.AddFlags(Android.Content.ActivityFlags.NewTask));
             return Task.CompletedTask;
         }
 
