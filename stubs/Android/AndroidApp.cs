@@ -4,7 +4,9 @@
 //   Application.SetDataRoot(path)        the folder under which files/, cache/, shared_prefs/, sdcard/ live
 //                                        (else the FIPMOBILE_DATA_ROOT environment variable, else a temp folder)
 //   Application.SetAssetsRoot(path)      the folder of the app's assets (default DATAROOT/assets)
-//   Application.PermissionAnswer         decides each runtime permission request (default: grant)
+//   Application.PermissionAnswer         decides each runtime permission request (default: grant); when null, requests wait in
+//                                        Application.PermissionRequests for the user's Answer. Grants are kept in DATAROOT/permissions
+//   Application.ToBackground/ToForeground  the user leaves the app (home key, screen off) and comes back: the top activity's life cycle
 //   Application.Activities / CurrentActivity / ActivityChanged   the activity stack
 //   Application.OutsideIntents / OutsideIntentStarted            intents meant for other apps; Answer(...) returns a result
 //   AlertDialog.Showing, Toast.Shown (Android.Widget), Android.OS.Looper.MainLooper (the UI queue)
@@ -51,8 +53,39 @@ namespace Android.App
         }
     }
 
+    /// <summary>A runtime permission request the user has not answered yet (the system's dialog). Answer grants or denies all its permissions.</summary>
+    public class PermissionRequest
+    {
+        internal PermissionRequest(Activity activity, string[] permissions, int requestCode)
+        {
+            Activity = activity;
+            Permissions = permissions;
+            RequestCode = requestCode;
+        }
+
+        public Activity Activity { get; }
+
+        public string[] Permissions { get; }
+
+        public int RequestCode { get; }
+
+        public void Answer(bool granted)
+        {
+            lock (Application.Requests)
+            {
+                if (!Application.Requests.Remove(this))
+                {
+                    return;
+                }
+            }
+
+            Activity.AnswerPermissions(Permissions, RequestCode, Permissions.Select(x => granted).ToArray());
+        }
+    }
+
     public class Application : Context
     {
+        internal static readonly List<PermissionRequest> Requests = new List<PermissionRequest>();
         private static readonly object StackLock = new object();
         private static readonly List<Activity> Stack = new List<Activity>();
         private static readonly List<OutsideIntent> Outside = new List<OutsideIntent>();
@@ -127,20 +160,63 @@ namespace Android.App
             }
         }
 
+        public static IReadOnlyList<PermissionRequest> PermissionRequests
+        {
+            get
+            {
+                lock (Requests)
+                {
+                    return Requests.ToList();
+                }
+            }
+        }
+
         public static void GrantPermission(string permission)
         {
             lock (Granted)
             {
-                Granted.Add(permission);
+                if (!IsGranted(permission) && Granted.Add(permission))
+                {
+                    File.WriteAllLines(Path.Combine(DataRoot, "permissions"), Granted);
+                }
             }
         }
 
+        /// <summary>Whether the permission is granted: the grants are kept on the phone from one run to the next.</summary>
         internal static bool IsGranted(string permission)
         {
             lock (Granted)
             {
+                var saved = Path.Combine(DataRoot, "permissions");
+                if (Granted.Count == 0 && File.Exists(saved))
+                {
+                    Granted.UnionWith(File.ReadAllLines(saved));
+                }
+
                 return Granted.Contains(permission);
             }
+        }
+
+        /// <summary>Host hook: the user leaves the app (home key, screen off): the top activity pauses and stops.</summary>
+        public static void ToBackground()
+        {
+            var top = CurrentActivity;
+            RunOnUi(() =>
+            {
+                top?.PerformPause();
+                top?.PerformStop();
+            });
+        }
+
+        /// <summary>Host hook: the user comes back to the app: the top activity restarts, starts and resumes.</summary>
+        public static void ToForeground()
+        {
+            var top = CurrentActivity;
+            RunOnUi(() =>
+            {
+                top?.PerformStart();
+                top?.PerformResume();
+            });
         }
 
         /// <summary>Runs the action on the UI queue (at once when no UI thread is set or this is it).</summary>
@@ -486,19 +562,34 @@ namespace Android.App
             Application.RunOnUi(action);
         }
 
-        /// <summary>Asks Application.PermissionAnswer for each permission; the answer comes to OnRequestPermissionsResult on the UI queue.</summary>
+        /// <summary>Asks Application.PermissionAnswer for each permission not granted yet, or, when it is null, leaves the request in
+        /// Application.PermissionRequests for the user; the answer comes to OnRequestPermissionsResult on the UI queue.</summary>
         public void RequestPermissions(string[] permissions, int requestCode)
         {
-            var results = permissions.Select(x => Application.PermissionAnswer == null || Application.PermissionAnswer(x) ? Permission.Granted : Permission.Denied).ToArray();
+            if (Application.PermissionAnswer == null && !permissions.All(Application.IsGranted))
+            {
+                lock (Application.Requests)
+                {
+                    Application.Requests.Add(new PermissionRequest(this, permissions, requestCode));
+                }
+
+                return;
+            }
+
+            AnswerPermissions(permissions, requestCode, permissions.Select(x => Application.IsGranted(x) || Application.PermissionAnswer(x)).ToArray());
+        }
+
+        internal void AnswerPermissions(string[] permissions, int requestCode, bool[] granted)
+        {
             for (var i = 0; i < permissions.Length; i++)
             {
-                if (results[i] == Permission.Granted)
+                if (granted[i])
                 {
                     Application.GrantPermission(permissions[i]);
                 }
             }
 
-            Application.PostToUi(() => OnRequestPermissionsResult(requestCode, permissions, results));
+            Application.PostToUi(() => OnRequestPermissionsResult(requestCode, permissions, granted.Select(x => x ? Permission.Granted : Permission.Denied).ToArray()));
         }
 
         public bool ShouldShowRequestPermissionRationale(string permission)

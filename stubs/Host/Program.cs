@@ -19,12 +19,13 @@ namespace FipMobile.Host
 {
     internal static class Program
     {
-        private const string Commands = "commands: tap <text> | type <entry> = <text> | switch <text> | back | answer <choice> [= <text>] | file <path> | wait <seconds> | show | quit";
+        private const string Commands = "commands: tap <text> | type <entry> = <text> | switch <text> | back | answer <choice> [= <text>] | file <path> | sleep | resume | wait <seconds> | show | quit";
         private static readonly BlockingCollection<string> Input = new BlockingCollection<string>();
         private static readonly HashSet<ToastConfig> ToastsSeen = new HashSet<ToastConfig>();
         private static int _androidToastsSeen;
         private static int _outsideIntentsSeen;
         private static readonly HashSet<Android.App.OutsideIntent> Picked = new HashSet<Android.App.OutsideIntent>();
+        private static readonly Dictionary<string, string> Apps = new Dictionary<string, string>();
 
         private static int Main(string[] args)
         {
@@ -41,7 +42,10 @@ namespace FipMobile.Host
             }
 
             AndroidApplication.SetDataRoot(root);
-            AndroidApplication.PermissionAnswer = permission => true;
+            AndroidApplication.PermissionAnswer = null;
+            AddApp("com.example.mail", "Mail", Intent.ActionSend, Intent.ActionSendMultiple, Intent.ActionSendto);
+            AddApp("com.example.files", "Files", Intent.ActionSend, Intent.ActionSendMultiple);
+            SetDefault("FIPMOBILE_PHONE_POSITION", "45.50874,-73.55402");
             SetDefault("FIPMOBILE_SIMULATION", "1");
             SetDefault("FIPMOBILE_PROBE_ADDRESS", "127.0.0.1");
             var address = Environment.GetEnvironmentVariable("FIPMOBILE_PROBE_ADDRESS");
@@ -62,7 +66,8 @@ namespace FipMobile.Host
                 return 1;
             }
 
-            Console.Error.WriteLine("phone data: " + root + "   simulation: " + Environment.GetEnvironmentVariable("FIPMOBILE_SIMULATION"));
+            Console.Error.WriteLine("phone data: " + root + "   simulation: " + Environment.GetEnvironmentVariable("FIPMOBILE_SIMULATION")
+                + "   position: " + Environment.GetEnvironmentVariable("FIPMOBILE_PHONE_POSITION"));
             Console.Error.WriteLine(Commands);
             Act(() => AndroidApplication.Context.StartActivity(new Intent(AndroidApplication.Context, splash) { Action = Intent.ActionMain }));
             var end = DateTime.UtcNow.AddSeconds(20);
@@ -125,6 +130,13 @@ namespace FipMobile.Host
             }
         }
 
+        /// <summary>An app of the phone that takes the intents of the given actions (its activity is named after its package).</summary>
+        private static void AddApp(string package, string label, params string[] actions)
+        {
+            Apps[package] = label;
+            Android.Content.PM.PackageManager.AddOutsideActivity(package, package + ".Receive", label, actions);
+        }
+
         /// <summary>Carries out one typed line.</summary>
         private static void Run(string line)
         {
@@ -155,6 +167,12 @@ namespace FipMobile.Host
                     break;
                 case "file":
                     HandFile(rest);
+                    break;
+                case "sleep":
+                    AndroidApplication.ToBackground();
+                    break;
+                case "resume":
+                    AndroidApplication.ToForeground();
                     break;
                 case "wait":
                     double seconds;
@@ -188,15 +206,20 @@ namespace FipMobile.Host
 
         private static Page CurrentPage()
         {
-            return AndroidApplication.CurrentActivity is FormsAppCompatActivity ? FormsApplication.Current?.VisiblePage : null;
+            return AndroidApplication.CurrentActivity is FormsAppCompatActivity activity && activity.IsResumed ? FormsApplication.Current?.VisiblePage : null;
         }
 
-        /// <summary>The back key: closes the open alert or dialog, else goes to the activity.</summary>
+        /// <summary>The back key: denies the permission asked, closes the open alert or dialog, else goes to the activity.</summary>
         private static void Back()
         {
+            var request = AndroidApplication.PermissionRequests.FirstOrDefault();
             var alert = Page.PendingAlerts.LastOrDefault();
             var dialog = AndroidDialog.Showing.LastOrDefault();
-            if (alert != null)
+            if (request != null)
+            {
+                request.Answer(false);
+            }
+            else if (alert != null)
             {
                 alert.Answer(null);
             }
@@ -261,14 +284,26 @@ namespace FipMobile.Host
             AndroidApplication.Context.StartActivity(new Intent(AndroidApplication.Context, main) { Action = Intent.ActionView, Data = uri });
         }
 
-        /// <summary>The popups open now: Android dialogs, progress dialogs, then the page alerts.</summary>
+        /// <summary>The popups open now: Android dialogs (their rows, then their buttons), progress dialogs, the page alerts, then the
+        /// system's permission request (the first one asked).</summary>
         private static List<(string Text, List<string> Choices, Action<string, string> Press)> Popups()
         {
             var popups = new List<(string Text, List<string> Choices, Action<string, string> Press)>();
             foreach (var dialog in AndroidDialog.Showing)
             {
                 var buttons = dialog.Buttons;
-                popups.Add(Popup("dialog: " + dialog.Title + " — " + dialog.Message, buttons.Values, (choice, typed) => dialog.ClickButton(buttons.First(x => x.Value == choice).Key)));
+                var rows = Enumerable.Range(0, dialog.Adapter?.Count ?? 0).Select(i => string.Join(" ", Texts(dialog.Adapter.GetView(i, null, null)))).ToList();
+                popups.Add(Popup("dialog: " + dialog.Title + " — " + dialog.Message, rows.Concat(buttons.Values), (choice, typed) =>
+                {
+                    if (rows.Contains(choice))
+                    {
+                        dialog.ClickItem(rows.IndexOf(choice));
+                    }
+                    else
+                    {
+                        dialog.ClickButton(buttons.First(x => x.Value == choice).Key);
+                    }
+                }));
             }
 
             foreach (var progress in UserDialogs.OpenDialogs)
@@ -284,7 +319,60 @@ namespace FipMobile.Host
                 popups.Add(Popup("alert: " + alert.Title + " — " + alert.Message + prompt, alert.Choices.ToList(), (choice, typed) => alert.Answer(choice, typed)));
             }
 
+            foreach (var request in AndroidApplication.PermissionRequests.Take(1))
+            {
+                var app = request.Activity.GetType().GetCustomAttributes(typeof(Android.App.ActivityAttribute), true).OfType<Android.App.ActivityAttribute>().FirstOrDefault()?.Label ?? "the app";
+                var names = string.Join(", ", request.Permissions.Select(x => x.Substring(x.LastIndexOf('.') + 1)));
+                popups.Add(Popup("permission: Allow " + app + " to " + PermissionText(names) + "? (" + names + ")", new[] { "Allow", "Deny" }, (choice, typed) => request.Answer(choice == "Allow")));
+            }
+
             return popups;
+        }
+
+        /// <summary>What the system's permission dialog says the app wants to do.</summary>
+        private static string PermissionText(string names)
+        {
+            return names.Contains("LOCATION") ? "access this device's location"
+                : names.Contains("STORAGE") ? "access photos, media, and files on your device"
+                : names.Contains("CAMERA") ? "take pictures and record video"
+                : "have " + names;
+        }
+
+        /// <summary>The texts of the text views in an Android view, in order.</summary>
+        private static IEnumerable<string> Texts(Android.Views.View view)
+        {
+            if (view is Android.Widget.TextView text && !string.IsNullOrEmpty(text.Text))
+            {
+                yield return text.Text;
+            }
+
+            var group = view as Android.Views.ViewGroup;
+            for (var i = 0; i < (group?.ChildCount ?? 0); i++)
+            {
+                foreach (var child in Texts(group.GetChildAt(i)))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        /// <summary>An intent that leaves the app: its action, data or type, and the subject and files it carries.</summary>
+        private static string Describe(Intent intent)
+        {
+            var line = intent.Action + " " + (intent.Data?.ToString() ?? intent.Type);
+            var subject = intent.GetStringExtra(Intent.ExtraSubject);
+            if (subject != null)
+            {
+                line += "   subject: " + subject;
+            }
+
+            var streams = intent.GetParcelableArrayListExtra(Intent.ExtraStream) ?? new[] { intent.GetParcelableExtra(Intent.ExtraStream) }.Where(x => x != null).ToList();
+            if (streams.Count > 0)
+            {
+                line += "   files: " + string.Join(", ", streams.OfType<Android.Net.Uri>().Select(x => AndroidX.Core.Content.FileProvider.GetFileForUri(x)?.Path ?? x.ToString()));
+            }
+
+            return line;
         }
 
         private static (string Text, List<string> Choices, Action<string, string> Press) Popup(string text, IEnumerable<string> choices, Action<string, string> press)
@@ -303,7 +391,7 @@ namespace FipMobile.Host
             }
             else if (page == null)
             {
-                Console.WriteLine("== (" + activity.GetType().Name + ") ==");
+                Console.WriteLine("== (" + activity.GetType().Name + (activity.IsResumed ? string.Empty : " in the background") + ") ==");
             }
             else
             {
@@ -333,7 +421,8 @@ namespace FipMobile.Host
             var outside = AndroidApplication.OutsideIntents;
             foreach (var intent in outside.Skip(_outsideIntentsSeen))
             {
-                Console.WriteLine("-> to another app: " + intent.Intent.Action + " " + (intent.Intent.Data?.ToString() ?? intent.Intent.Type));
+                var app = intent.Intent.Component == null ? null : Apps.GetValueOrDefault(intent.Intent.Component.PackageName);
+                Console.WriteLine("-> to " + (app ?? "another app") + ": " + Describe(intent.Intent));
             }
 
             _outsideIntentsSeen = outside.Count;
