@@ -356,10 +356,10 @@ namespace FipMobile.Host
             }
         }
 
-        /// <summary>An intent that leaves the app: its action, data or type, and the subject and files it carries.</summary>
+        /// <summary>An intent that leaves the app: its action, data and type, and the subject and files it carries.</summary>
         private static string Describe(Intent intent)
         {
-            var line = intent.Action + " " + (intent.Data?.ToString() ?? intent.Type);
+            var line = string.Join(" ", new[] { intent.Action, intent.Data?.ToString(), intent.Type }.Where(x => x != null));
             var subject = intent.GetStringExtra(Intent.ExtraSubject);
             if (subject != null)
             {
