@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using FipApp.States;
 using Ralsanex.Fip.Models;
+using Ralsanex.Fip.Models.Identifications;
 using Ralsanex.Fip.Models.Fip;
 using Ralsanex.Fip.Models.Tests;
 using Ralsanex.Fip.Serialization;
@@ -15,7 +16,7 @@ namespace FipMobile.Tests
 {
     /// <summary>
     /// The application's life on the phone: the activity paused and resumed puts the program to sleep and wakes it (J28),
-    /// and the phone's position tags the measures (J11).
+    /// the phone's position tags the measures (J11) and gives a capture's identification its civic address and map (J10).
     /// </summary>
     [Collection("phone")]
     public class LifeCycleTests
@@ -83,6 +84,40 @@ namespace FipMobile.Tests
 
             _phone.Ui(() => Phone.Get<DisconnectCommand>().Execute(null));
             Assert.True(_phone.WaitFor(() => !Connection.FipHandleIsValid(), 30), "the probe does not disconnect");
+        }
+
+        [Fact]
+        public void ACapturesIdentificationFindsTheCivicAddressOfItsPositionAndOpensItInTheMapsApp()
+        {
+            _phone.PassDisclosure();
+            var testInfo = _phone.Ui(() => Phone.Get<NewTestInfo>());
+            try
+            {
+                // The phone stands at Montreal's city hall, a place whose address the phone's geocoder knows.
+                Geolocation.CurrentLocation = new Location(45.50874, -73.55402);
+                Assert.True(_phone.WaitFor(() => testInfo.Geolocation != null && testInfo.Geolocation.Latitude == 45.50874, 45), "the position is not read");
+                _phone.ConnectAndCapture();
+                _phone.Ui(() => States.SetModalState(ModalState.Identification));
+                Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage.ToolbarItems.Any(t => t.Text == "Get civic address"), 10), "no civic address is offered");
+                Assert.StartsWith("275 Rue Notre-Dame Est", _phone.Ui(() => Phone.Get<IdentificationProxy>().MeasureIdentification.GeolocationField.Geolocation.Address));
+
+                // Tapping the position opens it in the maps app.
+                var before = Android.App.Application.OutsideIntents.Count;
+                _phone.Ui(() =>
+                {
+                    var position = ModalPageTests.Elements(Application.Current.VisiblePage).OfType<View>()
+                        .Last(v => v.GestureRecognizers.Any() && StartTests.Texts(v).Contains("45.508740 N, 73.554020 W"));
+                    position.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(position);
+                });
+                Assert.True(_phone.WaitFor(() => Android.App.Application.OutsideIntents.Skip(before)
+                    .Any(i => i.Intent.Action == Android.Content.Intent.ActionView && i.Intent.Data.ToString().StartsWith("geo:45.50874,-73.55402")), 10), "the map does not open");
+            }
+            finally
+            {
+                Geolocation.CurrentLocation = null;
+            }
+
+            _phone.ToDisconnectedView();
         }
     }
 }
