@@ -19,7 +19,7 @@ namespace FipMobile.Host
 {
     internal static class Program
     {
-        private const string Commands = "commands: tap <text> | type <entry> = <text> | switch <text> | back | answer <choice> [= <text>] | file <path> | wait <seconds> | show | quit";
+        private const string Commands = "commands: tap <text> | hold <row> | type <entry or slider> = <text> | switch <text> | back | answer <choice> [= <text>] | file <path> | wait <seconds> | show | quit";
         private static readonly BlockingCollection<string> Input = new BlockingCollection<string>();
         private static readonly HashSet<ToastConfig> ToastsSeen = new HashSet<ToastConfig>();
         private static int _androidToastsSeen;
@@ -137,6 +137,10 @@ namespace FipMobile.Host
                 case "tap":
                     var tapped = Screen.Find(items, rest, x => x.Tap != null && x.Kind != "switch");
                     Do(tapped, "nothing to tap with \"" + rest + "\"", () => tapped.Tap());
+                    break;
+                case "hold":
+                    var held = Screen.Find(items, rest, x => x.Hold != null);
+                    Do(held, "no row to hold with \"" + rest + "\"", () => held.Hold());
                     break;
                 case "type":
                     var (name, text) = Split(rest);
@@ -374,10 +378,10 @@ namespace FipMobile.Host
             while (DateTime.UtcNow < end);
         }
 
-        /// <summary>Pumps until the queues stay empty for a moment (at most 3 s); longer work needs "wait".</summary>
+        /// <summary>Pumps until the queues stay empty for a moment (at most half a second, as live video keeps them busy and a user acts while it runs); longer work needs "wait".</summary>
         private static void Settle()
         {
-            var end = DateTime.UtcNow.AddSeconds(3);
+            var end = DateTime.UtcNow.AddSeconds(0.5);
             var idleSince = DateTime.UtcNow;
             while (DateTime.UtcNow < end && DateTime.UtcNow - idleSince < TimeSpan.FromMilliseconds(250))
             {

@@ -1,10 +1,18 @@
 // Android host stand-in (plays the phone): the current page as text, and the elements a typed line acts on.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using Android.Graphics.Drawables;
+using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using AndroidApplication = Android.App.Application;
+using Image = Xamarin.Forms.Image;
+using ListView = Xamarin.Forms.ListView;
+using Switch = Xamarin.Forms.Switch;
+using Button = Xamarin.Forms.Button;
 
 namespace FipMobile.Host
 {
@@ -20,6 +28,9 @@ namespace FipMobile.Host
         public Element Element { get; set; }
 
         public Action Tap { get; set; }
+
+        /// <summary>What a long press does (a list row), else null.</summary>
+        public Action Hold { get; set; }
 
         public Action<string> Type { get; set; }
     }
@@ -37,6 +48,26 @@ namespace FipMobile.Host
 
             var title = string.IsNullOrEmpty(page.Title) ? "(" + page.GetType().Name + ")" : page.Title;
             items.Add(new ScreenItem { Kind = "title", Text = title, Line = "== " + title + " ==" });
+            // The contextual action bar a long press opened stands over the tool bar: its items, and Done that ends it.
+            var mode = AndroidApplication.CurrentActivity?.CurrentActionMode;
+            if (mode != null)
+            {
+                foreach (var menuItem in Enumerable.Range(0, mode.Menu.Size()).Select(mode.Menu.GetItem).Where(x => x.IsVisible).Append(null))
+                {
+                    var actionText = menuItem == null ? "Done" : string.IsNullOrEmpty(menuItem.TitleFormatted) ? AndroidApplication.Context.Resources.GetResourceEntryName(menuItem.IconResourceId) : menuItem.TitleFormatted;
+                    items.Add(new ScreenItem { Kind = "toolbar", Text = actionText, Line = "[action bar] " + actionText, Tap = menuItem == null ? (Action)mode.Finish : () => mode.Click(menuItem) });
+                }
+            }
+
+            // A tabbed page shows its tabs above the page of the selected one.
+            if (page.Parent is TabbedPage tabbed)
+            {
+                foreach (var tab in tabbed.Children.ToList())
+                {
+                    items.Add(new ScreenItem { Kind = "button", Text = tab.Title, Line = "[tab] " + tab.Title + (tab == tabbed.CurrentPage ? " (selected)" : string.Empty), Element = tab, Tap = () => tabbed.CurrentPage = tab });
+                }
+            }
+
             Walk(page, items, 0, null, false);
             // The tool bar shows the page's items and those of the pages holding it (a navigation page's own items).
             for (var holder = page; holder != null; holder = holder.Parent as Page)
@@ -94,6 +125,30 @@ namespace FipMobile.Host
                         Tap = () => toggle.SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled)
                     });
                     return;
+                case Slider slider:
+                    var sliderName = slider.Parent?.LogicalChildren.OfType<Image>().Select(x => ImageName(x.Source)).FirstOrDefault() ?? NeighbourLabel(slider) ?? "slider";
+                    items.Add(new ScreenItem
+                    {
+                        Kind = "entry", Text = sliderName, Line = indent + "[slider " + sliderName + "] = " + slider.Value + " (" + slider.Minimum + " to " + slider.Maximum + ")" + (slider.IsEnabled ? string.Empty : " (disabled)"), Element = slider,
+                        Type = text =>
+                        {
+                            double value;
+                            if (slider.IsEnabled && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                            {
+                                slider.SetValueFromRenderer(Slider.ValueProperty, value);
+                            }
+                        }
+                    });
+                    return;
+                case View segmented when Native(segmented) is RadioGroup group:
+                    // Segments its renderer draws as radio buttons: a tap checks one, as a finger does.
+                    foreach (var radio in Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).OfType<RadioButton>())
+                    {
+                        var state = (radio.Checked ? " (selected)" : string.Empty) + (radio.Enabled ? string.Empty : " (disabled)");
+                        items.Add(new ScreenItem { Kind = "button", Text = radio.Text, Line = indent + "[segment] " + radio.Text + state, Element = segmented, Tap = () => { if (radio.Enabled) radio.PerformClick(); } });
+                    }
+
+                    return;
                 case Picker picker:
                     var pickerName = picker.Title ?? NeighbourLabel(picker) ?? string.Empty;
                     items.Add(new ScreenItem
@@ -102,11 +157,24 @@ namespace FipMobile.Host
                         Type = text => picker.SetValueFromRenderer(Picker.SelectedIndexProperty, IndexOf(picker.Items, text))
                     });
                     return;
-                case ListView list when (Platform.GetRenderer(list)?.View as Android.Views.ViewGroup)?.GetChildAt(0) is RecyclerView recycler:
+                case ListView list when Native(list) is RecyclerView recycler:
                     // A list its renderer draws as a RecyclerView: the rows are the cells bound in its view holders, a tap clicks the row.
-                    foreach (var row in recycler.ViewHolders.Select(x => x.ItemView as Android.Views.ViewGroup).SelectMany(x => Enumerable.Range(0, x.ChildCount).Select(x.GetChildAt)).OfType<BaseCellView>())
+                    foreach (var holder in recycler.ViewHolders.Select(x => x.ItemView as Android.Views.ViewGroup))
                     {
-                        AddRow(row.Cell, items, depth, () => row.PerformClick());
+                        foreach (var row in Enumerable.Range(0, holder.ChildCount).Select(holder.GetChildAt).OfType<BaseCellView>())
+                        {
+                            AddRow(row.Cell, items, depth, () => row.PerformClick(), () => row.PerformLongClick(), Highlighted(holder));
+                        }
+                    }
+
+                    return;
+                case ListView list when Native(list) is Android.Widget.ListView native && native.Adapter != null:
+                    // A list its renderer draws as an Android list: the rows are its adapter's views, tapped and held through the list.
+                    for (var i = 0; i < native.Adapter.Count; i++)
+                    {
+                        var (position, view) = (i, native.Adapter.GetView(i, null, native));
+                        AddRow((view as BaseCellView)?.Cell ?? list.Rows[i], items, depth, () => native.PerformItemClick(view, position, native.Adapter.GetItemId(position)),
+                            () => native.PerformItemLongClick(view, position, native.Adapter.GetItemId(position)), Highlighted(view));
                     }
 
                     return;
@@ -145,12 +213,14 @@ namespace FipMobile.Host
             }
         }
 
-        private static void AddRow(Cell cell, List<ScreenItem> items, int depth, Action tap)
+        private static void AddRow(Cell cell, List<ScreenItem> items, int depth, Action tap, Action hold = null, bool selected = false)
         {
             var text = cell is TextCell textCell
                 ? string.Join(" | ", new[] { textCell.Text, textCell.Detail }.Where(x => !string.IsNullOrEmpty(x)))
                 : string.Join(" | ", Labels(cell).Select(x => x.Text));
-            items.Add(new ScreenItem { Kind = "row", Text = text, Line = new string(' ', depth * 2) + "- " + text, Element = cell, Tap = tap });
+            // A row whose view has a tap gesture takes the tap there, as a finger on it does.
+            var line = new string(' ', depth * 2) + "- " + text + (selected ? "  (selected)" : string.Empty);
+            items.Add(new ScreenItem { Kind = "row", Text = text, Line = line, Element = cell, Tap = TapOf((cell as ViewCell)?.View) ?? tap, Hold = hold });
             foreach (var child in cell.LogicalChildren.ToList())
             {
                 Walk(child, items, depth + 1, null, true);
@@ -207,6 +277,20 @@ namespace FipMobile.Host
             }
 
             return null;
+        }
+
+        /// <summary>The native view the element's renderer holds (null when it has no renderer or none).</summary>
+        private static Android.Views.View Native(VisualElement element)
+        {
+            var view = Platform.GetRenderer(element)?.View as Android.Views.ViewGroup;
+            return view != null && view.ChildCount > 0 ? view.GetChildAt(0) : null;
+        }
+
+        /// <summary>Whether a row's view or one of its parts is coloured, as a list marks the rows selected in its action bar.</summary>
+        private static bool Highlighted(Android.Views.View row)
+        {
+            var parts = row is Android.Views.ViewGroup group ? Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt).Prepend(row) : new[] { row };
+            return parts.Any(x => (x?.Background as ColorDrawable)?.Color.A > 0);
         }
 
         private static string ImageName(ImageSource source)

@@ -82,9 +82,15 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        /// <summary>The back key: the shown page handles it, else the top modal page is closed, else the activity goes.</summary>
+        /// <summary>The back key: it ends an open action bar, else the shown page handles it, else the top modal page is closed, else the activity goes.</summary>
         public override void OnBackPressed()
         {
+            if (CurrentActionMode != null)
+            {
+                CurrentActionMode.Finish();
+                return;
+            }
+
             Page root = _application?.VisibleRoot;
             if (root != null && root.SendBackButtonPressed())
             {
