@@ -105,7 +105,8 @@ namespace FipMobile.Host
                     items.Add(new ScreenItem { Kind = "button", Text = buttonText, Line = indent + "[button] " + buttonText + (button.IsEnabled ? string.Empty : " (disabled)"), Element = button, Tap = button.SendClicked });
                     return;
                 case InputView input:
-                    var entryName = input.Placeholder ?? NeighbourLabel(input) ?? string.Empty;
+                    // An entry without a label is named by the picker beside it (an identification field and the identifier it holds).
+                    var entryName = input.Placeholder ?? NeighbourLabel(input) ?? input.Parent?.LogicalChildren.OfType<Picker>().Select(x => x.SelectedItem?.ToString()).FirstOrDefault() ?? string.Empty;
                     items.Add(new ScreenItem
                     {
                         Kind = "entry", Text = entryName, Line = indent + "[entry " + entryName + "] = " + input.Text, Element = input,
