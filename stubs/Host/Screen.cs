@@ -54,7 +54,9 @@ namespace FipMobile.Host
             {
                 foreach (var menuItem in Enumerable.Range(0, mode.Menu.Size()).Select(mode.Menu.GetItem).Where(x => x.IsVisible).Append(null))
                 {
-                    var actionText = menuItem == null ? "Done" : string.IsNullOrEmpty(menuItem.TitleFormatted) ? AndroidApplication.Context.Resources.GetResourceEntryName(menuItem.IconResourceId) : menuItem.TitleFormatted;
+                    // An item without a title shows its icon.
+                    var actionText = menuItem == null ? "Done" : !string.IsNullOrEmpty(menuItem.TitleFormatted) ? menuItem.TitleFormatted
+                        : menuItem.IconResourceId != 0 ? AndroidApplication.Context.Resources.GetResourceEntryName(menuItem.IconResourceId) : "item";
                     items.Add(new ScreenItem { Kind = "toolbar", Text = actionText, Line = "[action bar] " + actionText, Tap = menuItem == null ? (Action)mode.Finish : () => mode.Click(menuItem) });
                 }
             }
@@ -69,8 +71,8 @@ namespace FipMobile.Host
             }
 
             Walk(page, items, 0, null, false);
-            // The tool bar shows the page's items and those of the pages holding it (a navigation page's own items).
-            for (var holder = page; holder != null; holder = holder.Parent as Page)
+            // The tool bar (hidden under an action bar) shows the page's items and those of the pages holding it (a navigation page's own items).
+            for (var holder = mode == null ? page : null; holder != null; holder = holder.Parent as Page)
             {
                 foreach (var toolbarItem in holder.ToolbarItems)
                 {
@@ -173,7 +175,8 @@ namespace FipMobile.Host
                     // A list its renderer draws as an Android list: the rows are its adapter's views, tapped and held through the list.
                     for (var i = 0; i < native.Adapter.Count; i++)
                     {
-                        var (position, view) = (i, native.Adapter.GetView(i, null, native));
+                        var position = i;
+                        var view = native.Adapter.GetView(i, null, native);
                         AddRow((view as BaseCellView)?.Cell ?? list.Rows[i], items, depth, () => native.PerformItemClick(view, position, native.Adapter.GetItemId(position)),
                             () => native.PerformItemLongClick(view, position, native.Adapter.GetItemId(position)), Highlighted(view));
                     }

@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android (Forms.Init, Forms.Context, FormsAppCompatActivity), written from the program's callers.
 // Host hooks: start the Forms activity like any activity (Context.StartActivity); its LoadApplication sets Application.Current,
 // shows the application's pages through the Platform (renderers of the shown elements) and sends the application's start,
-// sleep and resume from the activity's OnStart, OnPause and OnResume. OnBackPressed goes to the shown page first.
+// sleep and resume from the activity's OnStart, OnPause and OnResume. OnBackPressed ends an open action bar, else goes to the shown page first.
 using Android.Content;
 using Android.OS;
 using FormsApplication = Xamarin.Forms.Application;
