@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Forms (animations), written from the program's callers. Nothing is drawn, so every animation ends at once at its final value.
+// Stand-in for Xamarin.Forms (animations), written from the program's callers. Nothing is drawn: a view animation ends at once at its
+// final value; an Animate sets its final value and reports the end after its length, on the main loop.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -46,7 +47,7 @@ namespace Xamarin.Forms
         {
             T value = transform(1);
             callback(value);
-            finished?.Invoke(value, false);
+            Task.Delay((int)length).ContinueWith(t => MainLoop.Post(() => finished?.Invoke(value, false)));
         }
     }
 

@@ -53,7 +53,7 @@ namespace Ralsanex.Fip.Extensions
         /// </summary>
         public static ConnectorType AsMfOneType(this ConnectorType connector)
         {
-            return connector == ConnectorType.ThreeStepsMultiFiber ? ConnectorType.BasicMultiFiber : connector;
+            return connector == ConnectorType.BasicMultiFiber ? ConnectorType.MTP : connector;
         }
 
         /// <summary>
