@@ -250,8 +250,14 @@ namespace Xamarin.Forms
             _listened.Clear();
         }
 
+        /// <summary>A change of the source seen off the main thread reaches the view on the main loop.</summary>
         private void OnSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (!MainLoop.IsMainThread)
+            {
+                MainLoop.Post(() => OnSourcePropertyChanged(sender, e));
+                return;
+            }
             int index = _listened.IndexOf(sender as INotifyPropertyChanged);
             string part = index >= 0 && index < _parts.Length ? _parts[index] : null;
             string name = part == null ? null : (part.StartsWith("[") ? "Item" : part.Split('[')[0]);
