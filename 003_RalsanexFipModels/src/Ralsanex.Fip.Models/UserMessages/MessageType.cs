@@ -30,7 +30,7 @@ namespace Ralsanex.Fip.Models.UserMessages
         YesNoCancel = Yes | No | Cancel,
 
         AbortRetryIgnore = Abort | Retry | Ignore,
-        ReportError = 256,
+        ReportError = Yes,
         Aux1 = 512,
         Empty = None,
         Unknown = None,

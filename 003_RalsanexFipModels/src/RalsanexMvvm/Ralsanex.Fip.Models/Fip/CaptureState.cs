@@ -49,7 +49,7 @@ namespace Ralsanex.Fip.Models.Fip
         MpoReady = CaptureComplete,
         Stopped = CaptureComplete,
         CaptureFailed = CaptureError,
-        Failed = CaptureError,
+        Failed = DetectionError,
         Cancel = Cancelled,
         CaptureAbort = Cancelled,
         PolarityContinuityCaptureAbort = Cancelled,
