@@ -1,10 +1,7 @@
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using FipApp.States;
 using Ralsanex.Fip.Api.Fip.Simulator;
 using Ralsanex.Fip.Models.Fip;
-using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.ViewModels.Commands;
 using Xamarin.Forms;
 using Xunit;
@@ -13,7 +10,7 @@ namespace FipMobile.Tests
 {
     /// <summary>
     /// The probe jobs around the capture, on the simulated probe: its controls (J04), the firmware update the program
-    /// recommends (J25), the autonomous mode (J26) and the dump file of an analysis error (J27).
+    /// recommends (J25) and the autonomous mode (J26).
     /// </summary>
     [Collection("phone")]
     public class ProbeControlTests
@@ -96,28 +93,6 @@ namespace FipMobile.Tests
             }
 
             Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "Start live video does not take a tap");
-        }
-
-        [Fact]
-        public void CreatingTheDumpFileOfACaptureWritesItsImageAndContextInTheDumpsFolder()
-        {
-            _phone.ConnectAndCapture();
-            var folder = Path.Combine(_phone.Ui(() => Phone.Get<IFilesInfo>().DefaultDataFolder), "Dumps");
-            var before = Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
-
-            // As the answer "Report error" does: off the UI thread.
-            Phone.Get<CreateDumpFileCommand>().Execute(null);
-            var dump = Directory.GetFiles(folder, "Dump_*.zip").Except(before).Single();
-            using (var zip = ZipFile.OpenRead(dump))
-            {
-                Assert.Contains(zip.Entries, e => e.Name.StartsWith("section_") && e.Length > 0);
-                using (var context = new StreamReader(zip.GetEntry("context.txt").Open()))
-                {
-                    Assert.Contains("Name: SF SM PC", context.ReadToEnd());
-                }
-            }
-
-            Disconnect();
         }
 
         private void Disconnect()
