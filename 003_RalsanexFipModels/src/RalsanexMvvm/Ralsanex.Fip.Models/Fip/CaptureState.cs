@@ -8,7 +8,7 @@ namespace Ralsanex.Fip.Models.Fip
         AnalysisComplete = 3,
         CaptureComplete = 4,
         CaptureError = 5,
-        AnalysisError = 6,
+        AnalysisError = DetectionError,
         DioError = 7,
         DetectionError = 8,
         Timeout = 9,
