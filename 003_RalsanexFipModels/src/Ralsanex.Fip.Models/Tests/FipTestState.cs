@@ -12,7 +12,6 @@ namespace Ralsanex.Fip.Models.Tests
         SaveError = 0x08,
         Validate = 0x10,
         CustomName = 0x20,
-        Refused = 0x40,
         Dirty = 0x80,
         NotAvailable = 0x100,
         TestFlow = 0x200,
@@ -21,6 +20,7 @@ namespace Ralsanex.Fip.Models.Tests
         Analyzed = HaveResult,
         Completed = Saved,
         IsCmaxSaved = Saved,
+        Refused = Saved, // its file is written (a new name moves it)
         Load = Saved,
         Loaded = HaveResult | Saved,
         ReloadedFromDb = HaveResult | Saved,
