@@ -131,7 +131,10 @@ namespace FipApp.Commands
             {
                 current.ReportFilePath = string.Empty;
                 validMeasure.Identification.ApplyIdentification(currentIdentification);
-                _fileService.SaveMeasure(validMeasure, true);
+                if (current.IsStateSet(FipTestState.Saved))
+                {
+                    _fileService.SaveMeasure(validMeasure, true);
+                }
                 validMeasure.Identification.CommitChanges();
                 currentIdentification.CommitChanges();
             }
