@@ -76,8 +76,9 @@ namespace FipApp.Commands
             }
 
             DoFinalValidation();
-            
-            base.Execute(parameter);
+
+            // The save's own progress message must not keep the page open (base.Execute checks CanExecute again).
+            ApplicationStates.SetModalState(ModalState.None);
         }
 
         private bool IsIdentificationModelValid()
