@@ -182,6 +182,7 @@ namespace FipMobile.File.Import
                 }
 
                 _testConfigurations.AddRange(newTestConfigs);
+                _testConfigurations.Save();
 
                 if (importFileModel.InvalidImportModels.Count > 0)
                 {
@@ -251,6 +252,7 @@ namespace FipMobile.File.Import
                 var newTestConfig = CmaxApi.Current.Analyzer.CreaTestConfigFromAnalysisSetup(analysisSetup);
                 newTestConfig.UserImported = true;
                 _testConfigurations.Add(newTestConfig);
+                _testConfigurations.Save();
             }
         }
 
