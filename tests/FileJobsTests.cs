@@ -20,8 +20,8 @@ using Uri = Android.Net.Uri;
 namespace FipMobile.Tests
 {
     /// <summary>
-    /// The file jobs: import from inside the app (J13), a FIP key that does not verify (J24), a file another app
-    /// hands over (J29), and sharing (J16) and deleting (J17) from the archive.
+    /// The file jobs: import from inside the app (J13), a FIP key that does not verify (J24), files another app
+    /// hands over (J29), renaming a saved measure (J09), and sharing (J16) and deleting (J17) from the archive.
     /// </summary>
     [Collection("phone")]
     public class FileJobsTests
@@ -42,14 +42,7 @@ namespace FipMobile.Tests
             var repository = _phone.Ui(() => Get<ITestConfigRepository>());
             var selected = _phone.Ui(() => repository.SelectedTestConfig.Name);
             var name = "Imported " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            var file = Downloaded(name + ".cmax2cfg");
-            _phone.Ui(() =>
-            {
-                var setup = (AnalysisSetup)repository.SelectedTestConfig.GetAnalysisSetup().Clone();
-                setup.Key = Guid.NewGuid().ToString();
-                setup.Name = name;
-                new TestConfigExportFile(new[] { setup }.ToList()).Save(file);
-            });
+            var file = ExportedSelection(name);
 
             OpenTestConfigurations(selected);
             ImportThroughTheChooser(file);
@@ -59,18 +52,46 @@ namespace FipMobile.Tests
             _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
             Assert.True(_phone.WaitFor(() => System.IO.File.Exists(imported) && System.IO.File.ReadAllText(imported).Contains(name), 10), name + " is not kept");
 
-            // The imported configuration is removed again (as the list's delete does) and the selection is unchanged.
-            OpenTestConfigurations(selected);
-            _phone.Ui(() =>
-            {
-                var list = ModalPageTests.Elements(Application.Current.VisiblePage).Select(e => e.BindingContext)
-                    .OfType<TestConfigurationsAndAnalysisConfigurationEditionViewModel>().First().TestConfigurationList;
-                list.HideOrRemove(list.TestConfigurationsList.Single(c => c.Name == name));
-            });
-            AnswerAlert();
-            _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
-            Assert.True(_phone.WaitFor(() => !System.IO.File.ReadAllText(imported).Contains(name), 10), name + " is not removed");
-            Assert.Equal(selected, _phone.Ui(() => repository.SelectedTestConfig.Name));
+            RemoveImported(selected, name);
+        }
+
+        [Fact]
+        public void ATestConfigurationFileAnotherAppHandsOverIsKeptWithoutOpeningTheTestConfigurationPage()
+        {
+            _phone.ToDisconnectedView();
+            var selected = _phone.Ui(() => Get<ITestConfigRepository>().SelectedTestConfig.Name);
+            var name = "Handed " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var file = ExportedSelection(name);
+
+            // A save of the configurations still pending from before (it writes a second after) would write the import too.
+            System.Threading.Thread.Sleep(1500);
+
+            _phone.Ui(() => AndroidApplication.CurrentActivity.DeliverNewIntent(new Intent(Intent.ActionView, Uri.FromFile(new Java.IO.File(file)))));
+            Assert.Equal("File imported successfully", AnswerAlert());
+            var imported = _phone.Ui(() => Get<IFilesInfo>().ImportedTestConfigsFilePath);
+            Assert.True(_phone.WaitFor(() => System.IO.File.Exists(imported) && System.IO.File.ReadAllText(imported).Contains(name), 10), name + " is not kept");
+            RemoveImported(selected, name);
+        }
+
+        [Fact]
+        public void ANewNameOnTheNamingPageOfAReopenedMeasureRenamesItsFileAndArchiveRow()
+        {
+            var saved = SaveACapture();
+            var tests = _phone.Ui(() => Get<TestsSubject>());
+            OpenArchive(Path.GetFileName(saved));
+            _phone.Ui(() => ArchiveTests.Row(Path.GetFileName(saved)).PerformClick());
+            Assert.True(_phone.WaitFor(() => tests.MeasureTest.Measure.FilePath == saved && States.ModalState == ModalState.None, 30), "the measure does not open again");
+
+            var name = "Splice Box " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            _phone.Ui(() => ModalPageTests.TapLabel("MEASUREMENT NAME"));
+            Assert.True(_phone.WaitFor(() => States.ModalState == ModalState.Naming, 10), "the naming page does not open");
+            _phone.Ui(() => ModalPageTests.Elements(Application.Current.VisiblePage).OfType<Entry>().Single().Text = name);
+            _phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Last().ToolbarItems.First(t => t.Text == "Done").Activate());
+
+            var renamed = Path.Combine(Path.GetDirectoryName(saved), name + ".cmax2");
+            Assert.True(_phone.WaitFor(() => System.IO.File.Exists(renamed) && !System.IO.File.Exists(saved), 10), "the file is not renamed: " + string.Join(", ", Directory.GetFiles(Path.GetDirectoryName(saved)).Select(Path.GetFileName)) + " / " + _phone.Ui(() => tests.MeasureTest.Measure.FilePath + " " + tests.MeasureTest.State + " " + States.ModalState));
+            Assert.Equal(renamed, _phone.Ui(() => tests.MeasureTest.Measure.FilePath));
+            OpenArchive(name + ".cmax2");
             _phone.ToDisconnectedView();
         }
 
@@ -152,6 +173,42 @@ namespace FipMobile.Tests
         }
 
         /// <summary>
+        /// A test configuration file in the download folder: the selected configuration under a new key and name.
+        /// </summary>
+        private string ExportedSelection(string name)
+        {
+            var file = Downloaded(name + ".cmax2cfg");
+            _phone.Ui(() =>
+            {
+                var setup = (AnalysisSetup)Get<ITestConfigRepository>().SelectedTestConfig.GetAnalysisSetup().Clone();
+                setup.Key = Guid.NewGuid().ToString();
+                setup.Name = name;
+                new TestConfigExportFile(new[] { setup }.ToList()).Save(file);
+            });
+            return file;
+        }
+
+        /// <summary>
+        /// Removes the imported configuration again (as the list's delete does); the selection is unchanged.
+        /// </summary>
+        private void RemoveImported(string selected, string name)
+        {
+            var imported = _phone.Ui(() => Get<IFilesInfo>().ImportedTestConfigsFilePath);
+            OpenTestConfigurations(selected);
+            _phone.Ui(() =>
+            {
+                var list = ModalPageTests.Elements(Application.Current.VisiblePage).Select(e => e.BindingContext)
+                    .OfType<TestConfigurationsAndAnalysisConfigurationEditionViewModel>().First().TestConfigurationList;
+                list.HideOrRemove(list.TestConfigurationsList.Single(c => c.Name == name));
+            });
+            AnswerAlert();
+            _phone.Ui(() => AndroidApplication.CurrentActivity.OnBackPressed());
+            Assert.True(_phone.WaitFor(() => !System.IO.File.ReadAllText(imported).Contains(name), 10), name + " is not removed");
+            Assert.Equal(selected, _phone.Ui(() => Get<ITestConfigRepository>().SelectedTestConfig.Name));
+            _phone.ToDisconnectedView();
+        }
+
+        /// <summary>
         /// Opens the test configuration page from the selected configuration on the main page.
         /// </summary>
         private void OpenTestConfigurations(string selected)
@@ -201,12 +258,20 @@ namespace FipMobile.Tests
         }
 
         /// <summary>
+        /// Opens the archive, which lists the measure file.
+        /// </summary>
+        private void OpenArchive(string fileName)
+        {
+            _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => (t.IconImageSource as FileImageSource)?.File == "ic_menu_archives.png").Activate());
+            Assert.True(_phone.WaitFor(() => ArchiveTests.Row(fileName) != null, 30), "no archive row for " + fileName);
+        }
+
+        /// <summary>
         /// Opens the archive, long-presses the measure's row and taps the action bar's item.
         /// </summary>
         private void ActOnArchiveRow(string fileName, string action)
         {
-            _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => (t.IconImageSource as FileImageSource)?.File == "ic_menu_archives.png").Activate());
-            Assert.True(_phone.WaitFor(() => ArchiveTests.Row(fileName) != null, 30), "no archive row for " + fileName);
+            OpenArchive(fileName);
             _phone.Ui(() => ArchiveTests.Row(fileName).PerformLongClick());
             Assert.True(_phone.WaitFor(() => AndroidApplication.CurrentActivity.CurrentActionMode != null, 10), "no action bar");
             _phone.Ui(() =>
