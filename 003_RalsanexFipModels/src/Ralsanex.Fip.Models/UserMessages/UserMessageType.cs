@@ -106,7 +106,7 @@ namespace Ralsanex.Fip.Models.UserMessages
         FileDoesNotContainsTestConfig = ImportTestConfigEmptyFileError,
         configImportXmlWithoutParameter = ImportTestConfigEmptyFileError,
         configImportFailed = ImportTestConfigInvalidFileError,
-        FileLoadFailed = InvalidFile,
+        FileLoadFailed = CorruptedFileDetected,
         FilePairing_ErrorPopup = FipKeyImportFail,
         FilePairing_SuccessPopup = FipKeyImportSucessfully,
         FipChinaLockInstructions = ChineseBitProtection,
