@@ -608,9 +608,11 @@ namespace Android.Webkit
         public virtual bool ShouldOverrideUrlLoading(WebView view, IWebResourceRequest request) => false;
     }
 
-    /// <summary>A web view: keeps its settings, client and the url it shows; links go through its client.</summary>
+    /// <summary>A web view: keeps its settings, client and the url it shows, reads the page of an asset or file url; links go through its client.</summary>
     public class WebView : ViewGroup
     {
+        private const string AssetUrl = "file:///android_asset/";
+
         public WebView(Context context) : base(context)
         {
         }
@@ -621,9 +623,34 @@ namespace Android.Webkit
 
         public string Url { get; private set; }
 
+        /// <summary>The text the loaded page shows, a line a block (null for a url that is not an asset or file).</summary>
+        public string Text { get; private set; }
+
         public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
 
-        public void LoadUrl(string url) => Url = url;
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            Text = null;
+            if (url == null || !url.StartsWith("file://"))
+            {
+                return;
+            }
+
+            try
+            {
+                using (var reader = new System.IO.StreamReader(url.StartsWith(AssetUrl) ? Context.Assets.Open(url.Substring(AssetUrl.Length)) : System.IO.File.OpenRead(new Uri(url).LocalPath)))
+                {
+                    var html = Regex.Replace(reader.ReadToEnd(), "<head.*?</head>", string.Empty, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                    var lines = Regex.Replace(html, "<[^>]*>", "\n").Split('\n').Select(x => System.Net.WebUtility.HtmlDecode(x).Trim());
+                    Text = string.Join("\n", lines.Where(x => x.Length > 0));
+                }
+            }
+            catch (System.IO.IOException)
+            {
+                Text = "Webpage not available";
+            }
+        }
 
         /// <summary>Host hook: the user follows a link in the page.</summary>
         public void FollowLink(string url)

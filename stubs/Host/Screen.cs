@@ -125,6 +125,10 @@ namespace FipMobile.Host
                     }
 
                     return;
+                case WebView web when (Platform.GetRenderer(web) as WebViewRenderer)?.Control?.Text is string page:
+                    // A web view shows the text of the page it loaded.
+                    items.AddRange(page.Split('\n').Select(x => new ScreenItem { Kind = "label", Text = x, Line = indent + x, Element = web }));
+                    return;
                 case CarouselView carousel:
                     var shown = carousel.LogicalChildren.ElementAtOrDefault(carousel.Position);
                     if (shown != null)
