@@ -9,6 +9,7 @@ using Ralsanex.Fip.Api.TestConfigurations;
 using Ralsanex.Fip.Models;
 using Ralsanex.Fip.Models.Services;
 using Ralsanex.Fip.Models.Tests;
+using Ralsanex.Fip.Models.UserMessages;
 using Ralsanex.Fip.ViewModels.Models;
 using Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations;
 using Xamarin.Forms;
@@ -82,6 +83,18 @@ namespace FipMobile.Tests
             _phone.Ui(() => ArchiveTests.Row(Path.GetFileName(saved)).PerformClick());
             Assert.True(_phone.WaitFor(() => tests.MeasureTest.Measure.FilePath == saved && States.ModalState == ModalState.None, 30), "the measure does not open again");
 
+            // The opening's progress message comes and goes (the naming page's Done takes no tap while a message is shown).
+            var quietSince = DateTime.UtcNow;
+            Assert.True(_phone.WaitFor(() =>
+            {
+                if (Get<IUserMessageHandler>().CurrentMessage != null)
+                {
+                    quietSince = DateTime.UtcNow;
+                }
+
+                return DateTime.UtcNow - quietSince > TimeSpan.FromSeconds(1.5);
+            }, 15), "the opening's progress stays");
+
             var name = "Splice Box " + Guid.NewGuid().ToString("N").Substring(0, 6);
             _phone.Ui(() => ModalPageTests.TapLabel("MEASUREMENT NAME"));
             Assert.True(_phone.WaitFor(() => States.ModalState == ModalState.Naming, 10), "the naming page does not open");
@@ -89,7 +102,7 @@ namespace FipMobile.Tests
             _phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Last().ToolbarItems.First(t => t.Text == "Done").Activate());
 
             var renamed = Path.Combine(Path.GetDirectoryName(saved), name + ".cmax2");
-            Assert.True(_phone.WaitFor(() => System.IO.File.Exists(renamed) && !System.IO.File.Exists(saved), 10), "the file is not renamed: " + string.Join(", ", Directory.GetFiles(Path.GetDirectoryName(saved)).Select(Path.GetFileName)) + " / " + _phone.Ui(() => tests.MeasureTest.Measure.FilePath + " " + tests.MeasureTest.State + " " + States.ModalState));
+            Assert.True(_phone.WaitFor(() => System.IO.File.Exists(renamed) && !System.IO.File.Exists(saved), 10), "the file is not renamed");
             Assert.Equal(renamed, _phone.Ui(() => tests.MeasureTest.Measure.FilePath));
             OpenArchive(name + ".cmax2");
             _phone.ToDisconnectedView();
