@@ -61,7 +61,7 @@ namespace Android.App
         private static string _assetsRoot;
         private static Context _context;
 
-        public static string HostPackageName { get; set; } = "com.fipmobile";
+        public static string HostPackageName { get; set; } = Android.Content.PM.PackageManager.ManifestPackage;
 
         public static Context Context => _context ??= new Application();
 

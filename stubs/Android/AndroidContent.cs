@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android (Android.Content, Android.Content.PM, Android.Content.Res, Android.Database, Android.Provider),
 // written from the program's callers. Folders, preferences and content are real files under Android.App.Application.DataRoot.
+// The app's package name and version are read from its AndroidManifest.xml (built in as a resource).
 // Host hooks: PackageManager.AddOutsideActivity (the other apps of the phone), PackageManager.VersionName/VersionCode/LauncherActivity,
 // ContentResolver.RegisterContent (a content:// uri another app hands over), Application.SetAssetsRoot (the app's assets).
 using System;
@@ -883,16 +884,21 @@ namespace Android.Content.PM
         public long LongVersionCode => VersionCode;
     }
 
-    /// <summary>The app's own package (version set by the host) and the outside apps the host says the phone has.</summary>
+    /// <summary>The app's own package (name and version read from its AndroidManifest.xml) and the outside apps the host says the phone has.</summary>
     public class PackageManager : Java.Lang.Object
     {
         private static readonly List<ActivityInfo> Outside = new List<ActivityInfo>();
+        private static readonly XNamespace AndroidNamespace = "http://schemas.android.com/apk/res/android";
+        private static readonly XElement Manifest = XDocument.Load(Res.Resources.Open("AndroidManifest.xml")).Root;
 
         internal static PackageManager Instance { get; } = new PackageManager();
 
-        public static string VersionName { get; set; } = "1.0";
+        /// <summary>The package the app's manifest names.</summary>
+        internal static string ManifestPackage => (string)Manifest.Attribute("package");
 
-        public static int VersionCode { get; set; } = 1;
+        public static string VersionName { get; set; } = (string)Manifest.Attribute(AndroidNamespace + "versionName");
+
+        public static int VersionCode { get; set; } = (int)Manifest.Attribute(AndroidNamespace + "versionCode");
 
         /// <summary>The activity the launcher starts; when unset, the one marked [Activity(MainLauncher = true)].</summary>
         public static Type LauncherActivity { get; set; }
