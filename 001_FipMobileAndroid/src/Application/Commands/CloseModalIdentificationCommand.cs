@@ -145,6 +145,7 @@ namespace FipApp.Commands
             {
                 _autonaming.Refresh(_identificationProxy.MeasureIdentification);
                 fileName = _autonaming.CustomFileName;
+                _testsSubject.CurrentModification.State |= FipTestState.CustomName;
             }
             else if (!_testsSubject.CurrentModification.IsStateSet(FipTestState.CustomName))
             {
