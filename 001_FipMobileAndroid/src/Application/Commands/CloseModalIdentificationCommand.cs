@@ -76,8 +76,9 @@ namespace FipApp.Commands
             }
 
             DoFinalValidation();
-            
-            base.Execute(parameter);
+
+            // The save's own progress message must not keep the page open (base.Execute checks CanExecute again).
+            ApplicationStates.SetModalState(ModalState.None);
         }
 
         private bool IsIdentificationModelValid()
@@ -131,7 +132,10 @@ namespace FipApp.Commands
             {
                 current.ReportFilePath = string.Empty;
                 validMeasure.Identification.ApplyIdentification(currentIdentification);
-                _fileService.SaveMeasure(validMeasure, true);
+                if (current.IsStateSet(FipTestState.Saved))
+                {
+                    _fileService.SaveMeasure(validMeasure, true);
+                }
                 validMeasure.Identification.CommitChanges();
                 currentIdentification.CommitChanges();
             }
@@ -141,6 +145,7 @@ namespace FipApp.Commands
             {
                 _autonaming.Refresh(_identificationProxy.MeasureIdentification);
                 fileName = _autonaming.CustomFileName;
+                _testsSubject.CurrentModification.State |= FipTestState.CustomName;
             }
             else if (!_testsSubject.CurrentModification.IsStateSet(FipTestState.CustomName))
             {
