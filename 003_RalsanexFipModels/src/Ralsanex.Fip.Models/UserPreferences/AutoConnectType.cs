@@ -5,9 +5,9 @@ namespace Ralsanex.Fip.Models.UserPreferences
         Never,
         FirstDetectedUsb,
         LastUsed,
+        All,
         OFF = Never,
         LAST_USED = LastUsed,
-        LAN = FirstDetectedUsb,
-        All = FirstDetectedUsb
+        LAN = FirstDetectedUsb
     }
 }

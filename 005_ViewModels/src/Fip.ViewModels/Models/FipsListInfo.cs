@@ -122,7 +122,7 @@ namespace Ralsanex.Fip.ViewModels.Models
         {
             _userPreferencesModel.LastUsedFipSerialNumber = AutoConnectSerialNumber;
 
-            _preferencesRepository.WritePreference(string.Empty, "LastUsedFipSerialNumber", AutoConnectSerialNumber);
+            _preferencesRepository.WritePreference(RunningDevice.Current.GetAppContext<global::Android.Content.Context>().PackageName, "LastUsedFipSerialNumber", AutoConnectSerialNumber);
             _preferencesRepository.SaveSettings();
         }
 
@@ -155,6 +155,8 @@ namespace Ralsanex.Fip.ViewModels.Models
                         return fipDescriptor.Mode == FipMode.Connected;
                     case AutoConnectType.LAST_USED:
                         return IsLastUsedProbe(fipDescriptor);
+                    case AutoConnectType.All:
+                        return fipDescriptor.Mode == FipMode.Connected || IsLastUsedProbe(fipDescriptor);
                     default:
                         return false;
                 }
