@@ -48,7 +48,7 @@ namespace FipMobile.UiNew.Pages
             }
 
             AddCommand(page, _viewModel.CancelAnalysisCommand, ToolbarItemOrder.Primary, Commands.CancelAnalysisCommand);
-            AddCommand(page, _viewModel.CancelConnectionCommand, ToolbarItemOrder.Primary, Commands.CancelConnectionCommand);
+            AddCommand(page, _viewModel.CancelConnectionCommand as Ralsanex.Fip.ViewModels.Commands.ITextCommand, ToolbarItemOrder.Primary, Commands.CancelConnectionCommand);
             AddCommand(page, _viewModel.CancelMpoCaptureCommand, ToolbarItemOrder.Primary, Commands.CancelMpoCaptureCommand);
 
             AddCommand(page, _viewModel.AppSettingsCommand, ToolbarItemOrder.Secondary, Commands.AppSettingsCommand);
