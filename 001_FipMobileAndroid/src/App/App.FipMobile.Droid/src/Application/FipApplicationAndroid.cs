@@ -15,7 +15,7 @@ namespace FipMobile.Droid
 {
     /// <summary>
     /// The application on Android: the device, thread and permission services, the Android classes bound in the
-    /// container, and the probe simulator when the setting FIPMOBILE_SIMULATION is 1.
+    /// container, the log (rotating files in the log folder), and the probe simulator when the setting FIPMOBILE_SIMULATION is 1.
     /// </summary>
     class FipApplicationAndroid : FipApplicationMobile
     {
@@ -35,6 +35,7 @@ namespace FipMobile.Droid
             Container.BindAsSingleton<FileImportCommand, AndroidFileImportCommand>();
             Container.BindAsSingleton<IReportService, ReportService>((ioc, service) => service.Initialize(MeasureExtensions.GetSaveData), null);
             InitDeviceInfo(Container);
+            Log.Initialize(new FileWriter(System.IO.Path.Combine(Container.Get<IFilesInfo>().LogFolder, "FipMobile.log"), "\t", LogLevel.Info), "FipMobile");
 
             if (Environment.GetEnvironmentVariable(SimulationSetting) == "1")
             {
