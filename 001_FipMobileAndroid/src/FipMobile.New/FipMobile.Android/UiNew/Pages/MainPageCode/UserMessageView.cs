@@ -126,6 +126,13 @@ namespace FipMobile.UiNew.Pages
                         Confirm(MessageType.Yes, MessageType.No, message.Title, message.Message);
                         break;
 
+                    case MessageType.YesNoCancel:
+                        var yesText = GetText(MessageType.Yes);
+                        var noText = GetText(MessageType.No);
+                        var choice = DisplayActionSheet(message.Message, GetText(MessageType.Cancel), new[] { yesText, noText });
+                        _messageConfirmation = new UserMessageConfirmation(choice, answer => answer == yesText ? MessageType.Yes : answer == noText ? MessageType.No : MessageType.Cancel);
+                        break;
+
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
