@@ -35,13 +35,14 @@ namespace FipApp.Commands
             AskToSaveDirtyMeasureAndSaveCommand command = _commandFactory.GetCommand<AskToSaveDirtyMeasureAndSaveCommand>();
             command.OnAnswer = answer =>
             {
-                //If message is abort
-                if (answer == MessageType.Abort)
+                //If the question is cancelled
+                if (answer == MessageType.Cancel)
                 {
                     return;
                 }
 
                 CloseApplication();
+                OnAnswer?.Invoke(answer);
             };
             command.Execute(null);
         }

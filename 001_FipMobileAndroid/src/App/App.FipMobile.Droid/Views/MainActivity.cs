@@ -13,7 +13,8 @@ namespace FipMobile.Droid
 {
     /// <summary>
     /// The Forms activity: starts the application, registers itself in the container, hands the files that other
-    /// apps send to the FileIntentHandler and passes activity and permission results on.
+    /// apps send to the FileIntentHandler, the back key on the main screen to the CloseApplicationCommand, and passes
+    /// activity and permission results on.
     /// </summary>
     [Activity(Label = "FipMobile", LaunchMode = LaunchMode.SingleTask, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
     public class MainActivity : FormsAppCompatActivity
@@ -38,6 +39,24 @@ namespace FipMobile.Droid
         {
             base.OnNewIntent(intent);
             HandleFileIntent(intent);
+        }
+
+        /// <summary>
+        /// Back on a modal or pushed page goes to Forms; on the main screen the application closes through its
+        /// CloseApplicationCommand (which first asks to save an unsaved capture) and the activity goes once it has closed.
+        /// </summary>
+        public override void OnBackPressed()
+        {
+            var navigation = Xamarin.Forms.Application.Current?.MainPage?.Navigation;
+            if (navigation == null || navigation.ModalStack.Count > 0 || navigation.NavigationStack.Count > 1)
+            {
+                base.OnBackPressed();
+                return;
+            }
+
+            var closeCommand = Container.Get<FipApp.Commands.CloseApplicationCommand>();
+            closeCommand.OnAnswer = answer => RunOnUiThread(Finish);
+            closeCommand.Execute(null);
         }
 
         /// <summary>
