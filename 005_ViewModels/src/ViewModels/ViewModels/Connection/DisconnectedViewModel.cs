@@ -98,8 +98,8 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.Connection
             {
                 return;
             }
-            _detectionThreadLoop.Running = true;
             _detectionThreadLoop.PropertyChanged += DetectionThreadLoopOnPropertyChanged;
+            _detectionThreadLoop.Running = true;
 
         }
 
