@@ -30,6 +30,14 @@ namespace FipMobile.Droid
 
             var fipApplication = FipApplicationAndroid.Current ?? new FipApplicationAndroid();
             fipApplication.Container.RebindToInstanceAsSingleton(this);
+
+            // The application closed by back, launched again in the same process, starts again disconnected.
+            var states = fipApplication.Container.Get<FipApp.States.ApplicationStatesSubject>();
+            if (states.ApplicationState == FipApp.States.ApplicationState.Closed)
+            {
+                states.SetApplicationState(FipApp.States.ApplicationState.Disconnected);
+            }
+
             LoadApplication(new FipMobileApp(fipApplication));
 
             HandleFileIntent(Intent);
