@@ -14,7 +14,8 @@ using Xunit;
 namespace FipMobile.Tests
 {
     /// <summary>
-    /// The application's life on the phone: the activity paused and resumed puts the program to sleep and wakes it (J28),
+    /// The application's life on the phone: the activity paused and resumed puts the program to sleep and wakes it, a relaunch connects the last used probe
+    /// (J28, J01), back asks to save an unsaved capture before the app closes (J28, J08),
     /// and the phone's position tags the measures (J11).
     /// </summary>
     [Collection("phone")]
@@ -32,7 +33,7 @@ namespace FipMobile.Tests
         private static ConnectionInfoBase Connection => Phone.Get<ConnectionInfoBase>();
 
         [Fact]
-        public void PausingTheActivityLetsTheProbeGoAndSleepsAndResumingItDetectsTheProbeAgain()
+        public void PausingTheActivityLetsTheProbeGoAndSleepsAndResumingItConnectsTheProbeAgain()
         {
             _phone.ConnectAndCapture();
             var activity = _phone.Ui(() => Android.App.Application.CurrentActivity);
@@ -45,12 +46,51 @@ namespace FipMobile.Tests
             Assert.Equal(ApplicationState.Disconnected, _phone.Ui(() => States.ApplicationState));
             Assert.False(_phone.Ui(() => detection.Running));
 
-            // Back to the app: the application resumes and the probe is detected again.
+            // Back to the app: the application resumes and the probe, detected again, is connected by itself.
             _phone.Ui(() => { activity.PerformStart(); activity.PerformResume(); });
-            Assert.True(_phone.WaitFor(() => States.ApplicationSecondaryState == ApplicationSecondaryState.None && detection.Running, 10), "the program does not wake");
-            var updates = _phone.Ui(() => Phone.Get<DisconnectedViewModel>().RefreshListCount);
-            Assert.True(_phone.WaitFor(() => Phone.Get<DisconnectedViewModel>().RefreshListCount > updates && Phone.Get<ConnectCommand>().SelectedFip?.SerialNumber == "WifiSimulator", 30), "the probe is not detected again");
-            Assert.Contains("Start live video", _phone.Ui(() => StartTests.Texts(Application.Current.VisiblePage)));
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "the probe is not connected again");
+            Assert.Equal(ApplicationSecondaryState.None, _phone.Ui(() => States.ApplicationSecondaryState));
+            Assert.Equal("WifiSimulator", _phone.Ui(() => Connection.FipHandle.Descriptor.SerialNumber));
+            _phone.ToDisconnectedView();
+        }
+
+        [Fact]
+        public void ARelaunchConnectsTheLastUsedProbeByItself()
+        {
+            _phone.ConnectAndCapture();
+
+            _phone.Relaunch();
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "the last used probe is not connected again");
+            Assert.Equal("WifiSimulator", _phone.Ui(() => Connection.FipHandle.Descriptor.SerialNumber));
+
+            // Let go by the user, the probe is not connected again by itself.
+            _phone.ToDisconnectedView();
+            _phone.Relaunch();
+            _phone.PassDisclosure();
+            Assert.True(_phone.WaitFor(() => StartTests.CanTap("Start live video"), 30), "the probe is not detected");
+            Assert.False(_phone.WaitFor(() => States.ApplicationState != ApplicationState.Disconnected, 5), "the probe let go by the user is connected again");
+        }
+
+        [Fact]
+        public void BackAfterAnUnsavedCaptureAsksToSaveItAndYesSavesItBeforeTheAppCloses()
+        {
+            _phone.ConnectAndCapture();
+            var saved = Directory.GetFiles(_phone.Root, "*.cmax2", SearchOption.AllDirectories);
+            var activity = _phone.Ui(() => Android.App.Application.CurrentActivity);
+
+            _phone.Ui(() => activity.OnBackPressed());
+            PendingAlert question = null;
+            Assert.True(_phone.WaitFor(() => (question = Page.PendingAlerts.FirstOrDefault(a => a.Choices.Contains("Yes") && a.Choices.Contains("Cancel"))) != null, 10), "no question on back");
+            Assert.Contains("not been saved", question.Title);
+            Assert.False(_phone.Ui(() => activity.IsFinishing));
+
+            _phone.Ui(() => question.Answer("Yes"));
+            Assert.True(_phone.WaitFor(() => activity.IsDestroyed && Directory.GetFiles(_phone.Root, "*.cmax2", SearchOption.AllDirectories).Length > saved.Length, 30), "the capture is not saved or the app stays");
+
+            // Launched again, the app connects its last probe; the next test finds it let go.
+            _phone.Relaunch();
+            Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || States.ApplicationState == ApplicationState.Capture, 60), "the app does not start again");
+            _phone.ToDisconnectedView();
         }
 
         [Fact]

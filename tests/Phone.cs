@@ -123,6 +123,26 @@ namespace FipMobile.Tests
         }
 
         /// <summary>
+        /// The app launched again: the activity goes if it has not (its application sleeps and lets the probe go), then
+        /// MainActivity starts again and shows the application (in the same process: the container is static).
+        /// </summary>
+        public void Relaunch()
+        {
+            var activity = Ui(() => Android.App.Application.CurrentActivity);
+            Ui(() => activity?.Finish());
+            Assert.True(WaitFor(() => activity == null || activity.IsDestroyed, 30), "the activity does not go");
+
+            // A new process starts on the disconnected view, not on the capture the last one showed.
+            Ui(() => Get<GoToLiveVideoCommand>().Execute(null));
+            Ui(() =>
+            {
+                var context = Android.App.Application.Context;
+                context.StartActivity(new Android.Content.Intent(context, typeof(FipMobile.Droid.MainActivity)));
+            });
+            Assert.True(WaitFor(() => Android.App.Application.CurrentActivity is FipMobile.Droid.MainActivity current && current != activity && Application.Current.MainPage != null, 30), "the application is not shown again");
+        }
+
+        /// <summary>
         /// Runs the action on the UI thread and waits for it.
         /// </summary>
         public void Ui(Action action) => Ui(() => { action(); return 0; });

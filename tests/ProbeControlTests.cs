@@ -65,12 +65,9 @@ namespace FipMobile.Tests
             _phone.Ui(() => Page.PendingAlerts.First().Answer("OK"));
             Assert.True(_phone.WaitFor(() => States.ApplicationState == ApplicationState.FirmwareUpdateInProgress, 10), "no firmware update");
 
-            // The update ends (the program waits for the probe to restart) with the probe let go.
-            Assert.True(_phone.WaitFor(() => States.ApplicationState == ApplicationState.Disconnected, 60), "the update does not end");
+            // The update ends (the program waits for the probe to restart) with the probe let go and connected again by itself.
+            Assert.True(_phone.WaitFor(() => probe.UpdatedFirmwareVersion != null && States.ApplicationState == ApplicationState.Capture, 90), "the updated probe is not connected again");
             Assert.Equal(WiFiFirmwareValidatorBase.MaxFirmwareVersionSupported.ToString(), probe.UpdatedFirmwareVersion);
-            Assert.False(_phone.Ui(() => Connection.FipHandleIsValid()));
-
-            _phone.ConnectAndCapture();
             Assert.Equal(WiFiFirmwareValidatorBase.MaxFirmwareVersionSupported, _phone.Ui(() => Connection.FipHandle.Descriptor.FirmwareVersion));
             Assert.Empty(Page.PendingAlerts);
             Disconnect();
