@@ -196,6 +196,10 @@ namespace FipMobile.Tests
         {
             _stop = true;
             _uiThread.Join(TimeSpan.FromSeconds(5));
+
+            // The program logs into its files folder: its log stops and the last lines are written before the folder goes.
+            Ralsanex.Mvvm.Log.Initialize(new Ralsanex.Mvvm.DebugLogWriter(Ralsanex.Mvvm.LogLevel.Disabled), "tests");
+            Thread.Sleep(500);
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }
 
