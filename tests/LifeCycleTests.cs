@@ -141,6 +141,12 @@ namespace FipMobile.Tests
                 Assert.True(_phone.WaitFor(() => Application.Current.VisiblePage.ToolbarItems.Any(t => t.Text == "Get civic address"), 10), "no civic address is offered");
                 Assert.StartsWith("275 Rue Notre-Dame Est", _phone.Ui(() => Phone.Get<IdentificationProxy>().MeasureIdentification.GeolocationField.Geolocation.Address));
 
+                // Get civic address asks which of the named fields takes the address, and fills the one chosen.
+                _phone.Ui(() => Application.Current.VisiblePage.ToolbarItems.First(t => t.Text == "Get civic address").Activate());
+                Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(a => a.Choices.Contains("Location A")), 10), "no field is offered for the address");
+                _phone.Ui(() => Page.PendingAlerts.First(a => a.Choices.Contains("Location A")).Answer("Location A"));
+                Assert.True(_phone.WaitFor(() => ModalPageTests.Elements(Application.Current.VisiblePage).OfType<Entry>().Any(e => e.Text != null && e.Text.StartsWith("275 Rue Notre-Dame Est")), 10), "the address is not put in the field");
+
                 // Tapping the position opens it in the maps app.
                 var before = Android.App.Application.OutsideIntents.Count;
                 _phone.Ui(() =>

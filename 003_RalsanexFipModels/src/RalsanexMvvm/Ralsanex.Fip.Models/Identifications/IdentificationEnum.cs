@@ -27,11 +27,13 @@ namespace Ralsanex.Fip.Models.Identifications
         PowerMeterSerialNumber = 22,
         HostSerialNumber = 23,
         ConnectorType = 24,
-        Address1 = 25,
-        Address2 = 26,
-        City = 27,
-        ZipCode = 28,
-        Ground = 29,
+        // The fields a civic address may go to: the identification's custom fields, which the user names
+        // (IdentificationViewModel offers their custom identifiers and fills the one chosen).
+        Address1 = CableId,
+        Address2 = FiberId,
+        ZipCode = LocationA,
+        City = LocationB,
+        Ground = ConnectorId,
         Comments = Comment,
         Custom = CustomFileName,
         CustomID = CustomFileName
