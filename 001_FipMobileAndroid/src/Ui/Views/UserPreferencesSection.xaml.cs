@@ -111,14 +111,7 @@ namespace FipMobile.Ui.Views
                     }
                     else if (!(userPreferencesFieldViewModel is UserPreferencesFieldViewModel<string>))
                     {
-                        Label secondLabel = new Label
-                        {
-                            HorizontalOptions = LayoutOptions.EndAndExpand,
-                            VerticalTextAlignment = TextAlignment.Center
-                        };
-
-                        secondLabel.SetBinding(Label.TextProperty, new Binding(nameof(UserPreferencesFieldViewModel.SecondText), source: userPreferencesFieldViewModel));
-                        view = secondLabel;
+                        view = CreateSecondTextLabel(userPreferencesFieldViewModel);
                     }
                     else
                     {
@@ -246,14 +239,7 @@ namespace FipMobile.Ui.Views
                     }
                     else if (!(userPreferencesFieldViewModel is UserPreferencesFieldViewModel<string>))
                     {
-                        Label secondLabel = new Label
-                        {
-                            HorizontalOptions = LayoutOptions.EndAndExpand,
-                            VerticalTextAlignment = TextAlignment.Center
-                        };
-
-                        secondLabel.SetBinding(Label.TextProperty, new Binding(nameof(UserPreferencesFieldViewModel.SecondText), source: userPreferencesFieldViewModel));
-                        view = secondLabel;
+                        view = CreateSecondTextLabel(userPreferencesFieldViewModel);
                     }
                     else
                     {
@@ -279,6 +265,19 @@ namespace FipMobile.Ui.Views
                     _section.Add(tableSection);
                 }
             }
+        }
+
+        /// <summary>The label that shows a row's second text (a version, an address, a number).</summary>
+        private static Label CreateSecondTextLabel(UserPreferencesFieldViewModel userPreferencesFieldViewModel)
+        {
+            Label secondLabel = new Label
+            {
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                VerticalTextAlignment = TextAlignment.Center
+            };
+
+            secondLabel.SetBinding(Label.TextProperty, new Binding(nameof(UserPreferencesFieldViewModel.SecondText), source: userPreferencesFieldViewModel));
+            return secondLabel;
         }
 
         public TableSection GetTableSection() => _section;
