@@ -44,9 +44,22 @@ namespace FipMobile.Tests
             Assert.False(_phone.Ui(() => connection.FipHandle.Controls.AutoCapture));
             Assert.Equal(ApplicationState.LiveVideo, states.ApplicationState);
             var shown = _phone.Ui(() => tests.MeasureTest.Measure);
-            // The button takes a tap once a sample enables it on a focused probe.
+            // Back on the live video the probe refocuses (ResetAutoFocusCommand), while its sample still holds the focus of
+            // the last capture; the capture grades the focus of the probe's latest sample, so the button takes a tap once
+            // three new samples in a row show the probe focused.
             var captureButton = _phone.Ui(() => container.Get<FipCaptureButtonCommand>());
-            Assert.True(_phone.WaitFor(() => captureButton.CanExecute(null) && !connection.FipHandle.Sample.AutoFocusInProgress && connection.FipHandle.Sample.FocusQuality != Ralsanex.Fip.Models.FocusLikeliness.OutOfFocus, 20), "the capture button is not enabled on a focused probe");
+            var sample = _phone.Ui(() => connection.FipHandle.Sample);
+            int lastSample = _phone.Ui(() => sample.UpdateCount), focusedSamples = 0;
+            Assert.True(_phone.WaitFor(() =>
+            {
+                if (sample.UpdateCount != lastSample)
+                {
+                    lastSample = sample.UpdateCount;
+                    focusedSamples = !sample.AutoFocusInProgress && sample.FocusQuality != Ralsanex.Fip.Models.FocusLikeliness.OutOfFocus ? focusedSamples + 1 : 0;
+                }
+
+                return focusedSamples >= 3 && captureButton.CanExecute(null);
+            }, 20), "the capture button is not enabled on a focused probe");
             _phone.Ui(() => captureButton.Execute(null));
             Assert.True(_phone.WaitFor(() => states.ApplicationState == ApplicationState.Capture, 30), "the capture button does not capture");
             Assert.NotSame(shown, _phone.Ui(() => tests.MeasureTest.Measure));
