@@ -119,7 +119,7 @@ namespace Ralsanex.Fip.Models.UserMessages
         IdentificationError = IncrementInvalidStartStopRange,
         IdentificationIncrementOutOfRange = IncrementValueOutOfRange,
         LoadingMessage = MeasureLoadInProgress,
-        WaitingMeasurePreview = MeasureLoadInProgress,
+        WaitingMeasurePreview = MeasureSaveInProgress,
         LowBattery = CriticalBatteryLevel,
         MpoProgress = MpAnalysisInProgress,
         MultipleFilesSharingProgressionMessage = SharingFilesConversion,
