@@ -72,6 +72,11 @@ namespace FipMobile.Tests
                     Assert.Equal(3, zip.Entries.Count(e => e.Name.StartsWith("section_") && e.Length > 0));
                     Assert.NotNull(zip.GetEntry("context.txt"));
                 }
+
+                // The next inspection starts again at the left step and ends in the question again.
+                CaptureThreeSteps(false);
+                Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(a => a.Message.Contains("report this error")), 60), "the next inspection does not end");
+                _phone.Ui(() => Page.PendingAlerts.First().Answer("No"));
             }
             finally
             {
@@ -120,11 +125,12 @@ namespace FipMobile.Tests
         }
 
         /// <summary>
-        /// Connects and takes the left, middle and right captures with the capture button.
+        /// Connects, unless the live video is on, and takes the left, middle and right captures with the capture button.
         /// </summary>
-        private void CaptureThreeSteps()
+        private void CaptureThreeSteps(bool connect = true)
         {
-            _phone.Ui(() => StartTests.TapButton("Start live video"));
+            if (connect)
+                _phone.Ui(() => StartTests.TapButton("Start live video"));
             for (var step = 0; step < 3; step++)
             {
                 Assert.True(_phone.WaitFor(() => ProbeTests.AnswerFirmwareQuestion() || StartTests.CanTap("capture.png"), 60), "no capture button at step " + step);

@@ -319,6 +319,7 @@ namespace Ralsanex.Fip.ViewModels.Controllers
                     this._createDumpFileCommand.Execute(null);
                     this.StartSampling();
                 }
+                this.MeasureInfo.StartNewMeasure();
                 this.StartLiveVideo();
             });
         }
