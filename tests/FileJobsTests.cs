@@ -95,11 +95,23 @@ namespace FipMobile.Tests
                 return DateTime.UtcNow - quietSince > TimeSpan.FromSeconds(1.5);
             }, 15), "the opening's progress stays");
 
+            void Rename(string newName)
+            {
+                _phone.Ui(() => ModalPageTests.TapLabel("MEASUREMENT NAME"));
+                Assert.True(_phone.WaitFor(() => States.ModalState == ModalState.Naming, 10), "the naming page does not open");
+                _phone.Ui(() => ModalPageTests.Elements(Application.Current.VisiblePage).OfType<Entry>().Single().Text = newName);
+                _phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Last().ToolbarItems.First(t => t.Text == "Done").Activate());
+            }
+
+            // An empty name is refused, and the file keeps its name.
+            Rename(string.Empty);
+            Assert.True(_phone.WaitFor(() => Page.PendingAlerts.Any(a => a.Message == "The file name is not valid."), 10), "the empty name is not refused");
+            _phone.Ui(() => Page.PendingAlerts.First().Answer("OK"));
+            Assert.True(_phone.WaitFor(() => States.ModalState == ModalState.None && Get<IUserMessageHandler>().CurrentMessage == null, 10), "the refusal stays");
+            Assert.True(System.IO.File.Exists(saved), "the file loses its name");
+
             var name = "Splice Box " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            _phone.Ui(() => ModalPageTests.TapLabel("MEASUREMENT NAME"));
-            Assert.True(_phone.WaitFor(() => States.ModalState == ModalState.Naming, 10), "the naming page does not open");
-            _phone.Ui(() => ModalPageTests.Elements(Application.Current.VisiblePage).OfType<Entry>().Single().Text = name);
-            _phone.Ui(() => Application.Current.MainPage.Navigation.ModalStack.Last().ToolbarItems.First(t => t.Text == "Done").Activate());
+            Rename(name);
 
             var renamed = Path.Combine(Path.GetDirectoryName(saved), name + ".cmax2");
             Assert.True(_phone.WaitFor(() => System.IO.File.Exists(renamed) && !System.IO.File.Exists(saved), 10), "the file is not renamed");
