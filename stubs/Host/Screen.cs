@@ -114,9 +114,12 @@ namespace FipMobile.Host
                         Kind = "entry", Text = entryName, Line = indent + "[entry " + entryName + "] = " + input.Text, Element = input,
                         Type = text =>
                         {
+                            // As a user's typing: the entry has the focus while it is written, and loses it after.
+                            input.Focus();
                             input.SetValueFromRenderer(InputView.TextProperty, text);
                             (input as Entry)?.SendCompleted();
                             (input as Editor)?.SendCompleted();
+                            input.Unfocus();
                         }
                     });
                     return;
