@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -58,16 +57,16 @@ namespace FipMobile.Tests
             Assert.True(WaitFor(() => Application.Current?.MainPage != null, 30), "the application shows no page");
             if (WaitFor(() => Application.Current.VisiblePage is FipMobile.UiNew.PermissionDisclosurePage, 10))
             {
-                DisclosureTexts = Ui(() => StartTests.Texts(Application.Current.VisiblePage));
+                Disclosure = Ui(() => (FipMobile.UiNew.PermissionDisclosurePage)Application.Current.VisiblePage);
             }
         }
 
         public string Root { get; }
 
         /// <summary>
-        /// The texts of the first-launch disclosure as the program showed it at the start; null when it did not show.
+        /// The first-launch disclosure the program showed at the start; null when it did not show.
         /// </summary>
-        public List<string> DisclosureTexts { get; }
+        public FipMobile.UiNew.PermissionDisclosurePage Disclosure { get; }
 
         /// <summary>
         /// Closes the first-launch disclosure (two pages, Next) if it is open.

@@ -22,8 +22,17 @@ namespace FipMobile.Tests
         [Fact]
         public void FirstLaunchShowsTheDisclosureThenTheDisconnectedViewWithTheSimulatedProbe()
         {
-            Assert.True(_phone.DisclosureTexts != null, "the first launch shows no disclosure");
-            Assert.Contains(_phone.DisclosureTexts, t => t.Contains("location"));
+            var disclosure = _phone.Disclosure;
+            Assert.True(disclosure != null, "the first launch shows no disclosure");
+            Assert.Contains(_phone.Ui(() => Texts(disclosure)), t => t.Contains("location"));
+
+            // Each page's privacy policy link opens the policy in another app.
+            var links = _phone.Ui(() => ModalPageTests.Elements(disclosure).OfType<Label>().Where(l => l.GestureRecognizers.Any()).ToList());
+            Assert.Equal(2, links.Count);
+            var before = Android.App.Application.OutsideIntents.Count;
+            _phone.Ui(() => links[1].GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(links[1]));
+            Assert.True(_phone.WaitFor(() => Android.App.Application.OutsideIntents.Skip(before)
+                .Any(i => i.Intent.Action == Android.Content.Intent.ActionView && i.Intent.Data.ToString() == links[1].Text), 10), "the privacy policy does not open");
             _phone.PassDisclosure();
             Assert.True(_phone.WaitFor(() => Texts(Application.Current.VisiblePage).Any(t => t.Contains("WifiSimulator")), 20), "the simulated probe is not shown");
             var container = FipMobile.Droid.FipApplicationAndroid.Current.Container;
