@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
+using Ralsanex.Fip.Extensions;
 using Ralsanex.Fip.Images;
 using Ralsanex.Fip.Models;
 using Ralsanex.Kernos.Optical;
@@ -262,7 +263,7 @@ namespace Ralsanex.Mxp.Module.Fip
                 configuration.Add(new XElement("Parameter", new XAttribute("name", name), new XAttribute("value", value?.ToString() ?? string.Empty)));
             }
 
-            Add("Connector", setupBase.ConnectorType + " " + setupBase.ConnectorSubType);
+            Add("Connector", setupBase.ConnectorType.AsString() + " " + setupBase.ConnectorSubType);
             Add("Tip", setupBase.Tip);
             Add("Fiber type", setupBase.FiberType);
             Add("Cladding", string.Format(CultureInfo.InvariantCulture, "{0} µm", setupBase.CladdingSize));
