@@ -194,9 +194,18 @@ namespace FipMobile.Host
 
                     return;
                 case TableView table:
-                    foreach (var cell in table.LogicalChildren.OfType<Cell>())
+                    // Each section's title, then its rows.
+                    foreach (var section in table.Root)
                     {
-                        AddRow(cell, items, depth, cell.SendTapped);
+                        if (!string.IsNullOrEmpty(section.Title))
+                        {
+                            items.Add(new ScreenItem { Kind = "label", Text = section.Title, Line = indent + section.Title, Element = table });
+                        }
+
+                        foreach (var cell in section)
+                        {
+                            AddRow(cell, items, depth, cell.SendTapped);
+                        }
                     }
 
                     return;
