@@ -51,8 +51,9 @@ namespace FipMobile.Droid.Ui.Views.MultiselectListView {
 
 		public override void OnBindViewHolder (RecyclerView.ViewHolder holder, int position) {
 
-			if (_cancellationTokensSources.ContainsKey (position)) {
-				return;
+			if (_cancellationTokensSources.TryGetValue (position, out CancellationTokenSource pendingTokenSource)) {
+				pendingTokenSource.Cancel ();
+				_cancellationTokensSources.Remove (position);
 			}
 
 			var cancelationTokenSource = new CancellationTokenSource ();
