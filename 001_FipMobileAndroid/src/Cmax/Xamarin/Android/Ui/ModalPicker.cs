@@ -230,7 +230,7 @@ namespace FipMobile.Ui
         private void SetListViewItemsSource()
         {
             var viewModels = new List<ModalPickerItemViewModel>();
-            foreach (var obj in ItemsSource)
+            foreach (var obj in ItemsSource ?? Enumerable.Empty<object>())
             {
                 viewModels.Add(new ModalPickerItemViewModel { Content = obj });
             }
