@@ -25,6 +25,10 @@ namespace FipMobile.Droid.Ui.Renderers
             if (e.OldElement == null) // Create
             {
                 SetNativeControl(new AndroidBatteryLevelView(RunningDevice.Current.GetAppContext<Context>()));
+                if (e.NewElement != null)
+                {
+                    Control.SetBatteryLevel(e.NewElement.BatteryLevel, e.NewElement.BatteryRecharging);
+                }
             }
         }
 
