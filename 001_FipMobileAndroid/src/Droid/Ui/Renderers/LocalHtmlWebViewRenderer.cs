@@ -42,7 +42,13 @@ namespace FipMobile.Droid.Ui.Renderers
             void LoadUrl(WebView view, Android.Net.Uri url)
             {
                 var intent = new Intent(Intent.ActionView, url);
-                view.Context.StartActivity(intent);
+                try
+                {
+                    view.Context.StartActivity(intent);
+                }
+                catch (ActivityNotFoundException)
+                {
+                }
             }
         }
     }
