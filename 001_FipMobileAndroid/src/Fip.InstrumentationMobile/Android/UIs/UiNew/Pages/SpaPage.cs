@@ -77,13 +77,17 @@ namespace FipMobile.UiNew.Pages
         {
             while (Navigation.ModalStack.Count > 0)
             {
-                IModalPage modal = Navigation.ModalStack[0] as IModalPage;
+                IModalPage modal = Navigation.ModalStack[Navigation.ModalStack.Count - 1] as IModalPage;
                 if(modal != null && modal.CanClose)
                 {
                     modal.Close();
                     _keyboardHelper.HideKeyboard();
                     await Navigation.PopModalAsync();
                     HideModalPage(modal);
+                }
+                else
+                {
+                    break;
                 }
             }
         }
