@@ -14,7 +14,7 @@ namespace FipMobile.Ui.Views.Result
             {
                 if (result.AnalysisError)
                 {
-                    Content = GetMessageView(Resources.AnalysisFailedErrorMessage);
+                    Content = GetMessageView(global::Ralsanex.Fip.Resources.Properties.Fip.Resources.AnalysisFailedErrorMessage);
                 }
                 else
                 {
@@ -23,7 +23,7 @@ namespace FipMobile.Ui.Views.Result
             }
             else
             {
-                Content = GetMessageView(Resources.NoAnalysisResults);
+                Content = GetMessageView(global::Ralsanex.Fip.Resources.Properties.Fip.Resources.NoAnalysisResults);
             }
         }
 
