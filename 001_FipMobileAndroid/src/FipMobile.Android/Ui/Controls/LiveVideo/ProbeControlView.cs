@@ -86,7 +86,8 @@ namespace FipMobile.Ui.Controls.LiveVideo
         _probeCommand = probeCommand;
         SetImageMapping();
 
-        _probeCommand.PropertyChanged += ProbeCommandOnPropertyChanged;
+        if (_probeCommand != null)
+          _probeCommand.PropertyChanged += ProbeCommandOnPropertyChanged;
       }
 
       void ProbeCommandOnPropertyChanged(object sender, PropertyChangedEventArgs e)
