@@ -26,7 +26,11 @@ namespace FipMobile.ViewExtension
                     return childrenType;
 
                 if(child is Layout<View> childLayout)
-                    return childLayout.GetChildrenOfType<TChildrenType>();
+                {
+                    var found = childLayout.GetChildrenOfType<TChildrenType>();
+                    if (found != null)
+                        return found;
+                }
             }
 
             return default(TChildrenType);
