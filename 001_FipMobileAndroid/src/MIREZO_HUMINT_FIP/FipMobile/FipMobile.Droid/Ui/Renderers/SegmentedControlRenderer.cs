@@ -114,6 +114,12 @@ namespace FipMobile.Droid.Ui.Renderers
                 _viewModel.PropertyChanged -= ViewModelOnPropertyChanged;
             }
 
+            foreach (var button in _radioButtons)
+            {
+                button.Cleanup();
+            }
+            _radioButtons.Clear();
+
             base.Dispose(disposing);
         }
 
