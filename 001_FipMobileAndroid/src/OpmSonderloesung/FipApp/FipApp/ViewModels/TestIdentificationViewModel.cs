@@ -92,12 +92,10 @@ namespace FipApp.ViewModels
         protected override void ChainCurrentTestProperties()
         {
             RefreshIdentification();
-            _identificationProxy.CurrentIdentification.PropertyChanged += IdentificationOnPropertyChanged;
         }
 
         protected override void UnchainCurrentTestProperties()
         {
-            _identificationProxy.CurrentIdentification.PropertyChanged -= IdentificationOnPropertyChanged;
         }
     }
 }
