@@ -210,7 +210,7 @@ internal class TestConfigViewModelController : NotifierObject
         //if we are in liveview mode we need to refresh all of the test config, because on a disconnect event the
         //connection is destroyed before setting the application state to disconnected
         DirtyFlags dirtyFlags = DirtyFlags.None;
-        if (_statesBinder.CurrentStates.ApplicationState == ApplicationState.ConnectionInProgress & isInLiveVideo)
+        if (_statesBinder.CurrentStates.ApplicationState == ApplicationState.ConnectionInProgress || isInLiveVideo)
         {
             dirtyFlags = DirtyFlags.All;
         }
