@@ -28,6 +28,8 @@ namespace FipMobile.Files
 
         private const int BackgroundSearchLoopDelay = 2000;
         private bool _isSearchingFilesInBackground;
+        private bool _isBackgroundSearchLoopRunning;
+        private readonly object _backgroundSearchLock = new object();
         private readonly object _openLock;
         private int _currentItemToCacheIndex;
 
@@ -248,22 +250,35 @@ namespace FipMobile.Files
 
         public void SearchInBackgroundCMaxFilesInRepository(bool enable)
         {
-            if (enable && !_isSearchingFilesInBackground)
+            lock (_backgroundSearchLock)
             {
-                _isSearchingFilesInBackground = true;
-                Task.Run(() =>
+                if (enable && !_isSearchingFilesInBackground)
                 {
-                    SearchInBackgroundCMax2FilesInRepository_RecursiveTask(null);
-                });
+                    _isSearchingFilesInBackground = true;
+                    if (!_isBackgroundSearchLoopRunning)
+                    {
+                        _isBackgroundSearchLoopRunning = true;
+                        Task.Run(() =>
+                        {
+                            SearchInBackgroundCMax2FilesInRepository_RecursiveTask(null);
+                        });
+                    }
+                }
+                else if (!enable && _isSearchingFilesInBackground)
+                    _isSearchingFilesInBackground = false;
             }
-            else if (!enable && _isSearchingFilesInBackground)
-                _isSearchingFilesInBackground = false;
         }
 
         private void SearchInBackgroundCMax2FilesInRepository_RecursiveTask(Task task)
         {
-            if (!_isSearchingFilesInBackground) 
-                return;
+            lock (_backgroundSearchLock)
+            {
+                if (!_isSearchingFilesInBackground)
+                {
+                    _isBackgroundSearchLoopRunning = false;
+                    return;
+                }
+            }
             UpdateRepositoryChangesLazy();
             Log.LogInfo(this, "Searching CMax2 files in background");
             Task.Delay(BackgroundSearchLoopDelay).ContinueWith(SearchInBackgroundCMax2FilesInRepository_RecursiveTask);
