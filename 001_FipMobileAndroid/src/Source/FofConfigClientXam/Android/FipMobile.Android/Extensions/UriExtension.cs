@@ -83,9 +83,13 @@ namespace FipMobile.Droid.Extensions
                 else if (IsDownloadsDocument(contentUri))
                 {
                     var id = docId;
-                    var contentUri2 = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"),
-                                                                 long.Parse(id));
-                    return GetDataColumn(contentUri, null, null);
+                    long numericId;
+                    if (long.TryParse(id, out numericId))
+                    {
+                        var contentUri2 = ContentUris.WithAppendedId(Uri.Parse("content://downloads/public_downloads"),
+                                                                     numericId);
+                        return GetDataColumn(contentUri2, null, null);
+                    }
                 }
                 // MediaProvider
                 else if (IsMediaDocument(contentUri))
@@ -118,7 +122,10 @@ namespace FipMobile.Droid.Extensions
                         split[1]
                     };
 
-                    return GetDataColumn(contentUri2, selection, selectionArgs);
+                    if (contentUri2 != null)
+                    {
+                        return GetDataColumn(contentUri2, selection, selectionArgs);
+                    }
                 }
                 else if(IsGoogleDriveUri(contentUri)) 
                 {
@@ -202,7 +209,7 @@ namespace FipMobile.Droid.Extensions
 					int nameIndex = cursor.GetColumnIndex("_display_name");
 					if (nameIndex >= 0)
 					{
-						fileName = cursor.GetString(nameIndex);
+						fileName = System.IO.Path.GetFileName(cursor.GetString(nameIndex));
 					}
 				}
 				else
@@ -268,7 +275,7 @@ namespace FipMobile.Droid.Extensions
             var nameIndex = returnCursor.GetColumnIndex(OpenableColumns.DisplayName);
             var sizeIndex = returnCursor.GetColumnIndex(OpenableColumns.Size);
             returnCursor.MoveToFirst();
-            var name = returnCursor.GetString(nameIndex);
+            var name = System.IO.Path.GetFileName(returnCursor.GetString(nameIndex));
             var size = returnCursor.GetLong(sizeIndex);
             var file = new Java.IO.File(Device.Current.GetAppContext<Context>().CacheDir + "/" + name);
             try
