@@ -175,7 +175,7 @@ namespace FipMobile.Droid.File.Import
                 return string.Empty;
             }
 
-            var filename = cursor.GetString(cursor.GetColumnIndex("_display_name"));
+            var filename = Path.GetFileName(cursor.GetString(cursor.GetColumnIndex("_display_name")));
             var path = Path.Combine(System.IO.Path.GetTempPath(), filename);
 
             if (System.IO.File.Exists(filename))
