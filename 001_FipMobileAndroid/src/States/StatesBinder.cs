@@ -17,7 +17,7 @@ namespace FipApp.States
         public StatesBinder(ApplicationStatesSubject applicationStatesSubject)
         {
             ApplicationStatesSubject = applicationStatesSubject;
-            _oldStates = ApplicationStatesSubject.CurrentModification;
+            _oldStates = ApplicationStatesSubject.CurrentModification?.Copy();
         }
 
         public void Initialize(Binder.DelegateOnPropertyChanged onPropertyChanged, OnSubjectChange onSubjectChange)
