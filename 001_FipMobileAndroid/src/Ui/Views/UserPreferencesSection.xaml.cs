@@ -230,8 +230,9 @@ namespace FipMobile.Ui.Views
 
                             if (tableSection != null)
                             {
+                                int index = _section.IndexOf(tableSection);
                                 _section.Remove(tableSection);
-                                _section.Add(tableSection);
+                                _section.Insert(index, tableSection);
                             }
                         };
 
