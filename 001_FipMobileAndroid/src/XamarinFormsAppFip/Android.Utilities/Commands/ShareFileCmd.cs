@@ -123,6 +123,12 @@ namespace FipMobile.Ui.Utilities
             }
 
             var files = GetShareModelFromDesiredFileFormat(desiredFileFormat, filesToShareByFileFormat);
+
+            if (files.Count == 0)
+            {
+                return false;
+            }
+
             ShareFileModel share = files[0];
 
             if (share == null)
@@ -134,7 +140,14 @@ namespace FipMobile.Ui.Utilities
 
             TaskRunner.Current.RunOnUiThread(() =>
                 {
-                    _shareComponent.Share(share, completionHandler);
+                    if (files.Count > 1)
+                    {
+                        _shareComponent.Share(files.Where(f => f != null).ToList(), completionHandler);
+                    }
+                    else
+                    {
+                        _shareComponent.Share(share, completionHandler);
+                    }
                 }
             );
 
@@ -191,7 +204,7 @@ namespace FipMobile.Ui.Utilities
                     : desiredFileFormat;
 
                 shareFileModels.Add(GetShareModelFromDesiredFileFormat(desiredFileFormatToFilter, filePathToFilter));
-                if (shareFileModels.Last() != null)// if there is a file, save the path so that it can eventually be deleted
+                if (shareFileModels.Last() != null && shareFileModels.Last().FilePath != filePathToFilter.Key)// if there is a file, save the path so that it can eventually be deleted
                 {
                     fileToDeleteIfNotSharable.Add(shareFileModels.Last().FilePath);
                 }
@@ -216,6 +229,8 @@ namespace FipMobile.Ui.Utilities
                     {
                         System.IO.File.Delete(fileToDelete);
                     }
+
+                    return new List<ShareFileModel>();
                 }
                 else // hide progress bar.
                 {
