@@ -32,6 +32,12 @@ namespace FipMobile.UiNew.Pages
             Content = titleLayout;
         }
 
+        public override void Activate()
+        {
+            base.Activate();
+            _probeList.ItemTapped += ProbeListOnItemTapped;
+        }
+
         public override void Deactivate()
         {
             _probeList.ItemTapped -= ProbeListOnItemTapped;
