@@ -63,10 +63,18 @@ namespace Ralsanex.Fip.Api.Measures
                         break;
                     }
 
-                    var pendingAnalysis = this._pendingAnalysis.Dequeue();
-                    CmaxApi.Current.Analyzer.AnalyzeMeasure(pendingAnalysis.ResultMeasure, pendingAnalysis.CaptureParameters);
+                    try
+                    {
+                        var pendingAnalysis = this._pendingAnalysis.Dequeue();
+                        CmaxApi.Current.Analyzer.AnalyzeMeasure(pendingAnalysis.ResultMeasure, pendingAnalysis.CaptureParameters);
 
-                    this._analysisCallBack(pendingAnalysis);
+                        this._analysisCallBack(pendingAnalysis);
+                    }
+                    catch
+                    {
+                        this.StopThread();
+                        throw;
+                    }
                 }
             }
         }
