@@ -35,7 +35,7 @@ namespace Ralsanex.Fip.Images
         /// </summary>
         public static Bitmap CreateBitmap(byte[] bytes, bool mutable)
         {
-            return BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
+            return BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length, new BitmapFactory.Options { InMutable = mutable });
         }
 
         public static Bitmap CreateBitmap(int width, int height, bool mutable)
