@@ -9,7 +9,7 @@ namespace Ralsanex.Fip.Api.Fip
         public static readonly FipSsid Empty = new FipSsid();
         private static readonly Regex ssidRegEx = new Regex(@"^(FIP-4([123])5B?)\:(\d+)$", RegexOptions.Compiled);
 
-        private static readonly ProbeType[] probeTypes = { ProbeType.FIP425B, ProbeType.FIP415B, ProbeType.FIP435B };
+        private static readonly ProbeType[] probeTypes = { ProbeType.FIP415B, ProbeType.FIP425B, ProbeType.FIP435B };
 
         private FipSsid()
         {
