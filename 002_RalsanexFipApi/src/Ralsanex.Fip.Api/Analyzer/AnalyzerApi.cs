@@ -76,8 +76,14 @@ namespace Ralsanex.Fip.Api.Analyzer
                         {
                             TaskRunner.Current.Run(() =>
                             {
-                                polarityImage = CmaxApi.Current.Fip.GetPolarityContinuityImage(handle);
-                                setEvent.Set();
+                                try
+                                {
+                                    polarityImage = CmaxApi.Current.Fip.GetPolarityContinuityImage(handle);
+                                }
+                                finally
+                                {
+                                    setEvent.Set();
+                                }
                             });
 
                             addSectionContext();
