@@ -33,6 +33,7 @@ namespace Ralsanex.Fip.Api.Analyzer
             {
                 case ConnectorType.ST:
                 case ConnectorType.LC:
+                case ConnectorType.SC:
                     return GetSfAnalyzerBase(analysisProvider);
 
                 case ConnectorType.MPO12:
