@@ -56,6 +56,7 @@ namespace Ralsanex.Fip.Api.Analyzer
                         {
                             action();
                         }
+                        actions.Clear();
                     }
                 }
             });
