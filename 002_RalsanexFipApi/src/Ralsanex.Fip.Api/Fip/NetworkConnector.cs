@@ -237,7 +237,7 @@ namespace Ralsanex.Fip.Api.Fip
 
       bool removed = true;
       if (networkConfig != null)
-        removed = _wifiManager.RemoveNetwork(networkConfig.NetworkId);
+        removed = FipDescriptorWiFiBase.IsFipSsid(ssid.Trim('"')) && _wifiManager.RemoveNetwork(networkConfig.NetworkId);
 
 
       var connectedSSID = FipEnumeratorWiFi.DoWifiManagerFunc(x => x.ConnectionInfo.SSID);
