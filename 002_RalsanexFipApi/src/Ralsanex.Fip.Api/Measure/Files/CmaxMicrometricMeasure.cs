@@ -155,6 +155,8 @@ namespace Ralsanex.Fip.Api.Measure
                     }
                 }
             }
+            MeasureConnector.Fibers.ClearFibers();
+            MeasureConnector.UpdateFibers(fibers);
         }
 
         public override void Dispose()
