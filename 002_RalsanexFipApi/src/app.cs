@@ -57,7 +57,7 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
             imgBuffer.Clear(fip.Brightness + 55, NoiseValue);
 
             int typicalLiveVideoWidth = TypicalLiveVideoWidth;
-            int scale = typicalLiveVideoWidth / imgWidth;
+            int scale = Math.Max(1, typicalLiveVideoWidth / imgWidth);
             imgBuffer.DrawAngles(10 / scale, 100 / scale);
 
             int digitWidth = rectangleSize / 4 - rectangleSize / 8;
@@ -131,7 +131,7 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
             imgBuffer.DrawCircle(halfImageWidth, halfImageHeight, radius, (byte)fiberBrightness, 0);
 
             int typicalLiveVideoWidth = TypicalLiveVideoWidth;
-            int scale = typicalLiveVideoWidth / imgWidth;
+            int scale = Math.Max(1, typicalLiveVideoWidth / imgWidth);
             imgBuffer.DrawAngles(10 / scale, 100 / scale);
 
             if (fip.MfOverlay)
