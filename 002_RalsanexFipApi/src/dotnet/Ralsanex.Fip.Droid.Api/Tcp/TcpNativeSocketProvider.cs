@@ -117,9 +117,15 @@ namespace Ralsanex.Fip.WiFi.Tcp
             {
                 try
                 {
-                    socket.Shutdown(SocketShutdown.Both);
-                    socket.Disconnect(true);
-                    socket.Close();
+                    try
+                    {
+                        socket.Shutdown(SocketShutdown.Both);
+                        socket.Disconnect(true);
+                    }
+                    finally
+                    {
+                        socket.Close();
+                    }
                 }
                 finally
                 {
