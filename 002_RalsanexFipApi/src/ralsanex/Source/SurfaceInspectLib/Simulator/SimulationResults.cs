@@ -99,7 +99,8 @@ namespace Ralsanex.Fip.Api.Fip.Simulator
             }
             catch(Exception)
             {
-                File.Copy(filename, filename + ".invalid", true);
+                if (File.Exists(filename))
+                    File.Copy(filename, filename + ".invalid", true);
                 results = BuildExample(filename);
             }
 
