@@ -98,7 +98,7 @@ namespace Ralsanex.Fip.Api.Files
 				{
 					measure.CommitChanges();
 				}
-				return true;
+				return saved;
 			}
 
 			var detail = UserMessageDetail.CreateMessage(UserMessageType.OperationFailed);
