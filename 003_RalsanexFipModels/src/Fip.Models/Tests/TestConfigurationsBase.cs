@@ -118,6 +118,8 @@ namespace Ralsanex.Fip.Models.Tests
 
         private void OnSelectedTestConfigChanged()
         {
+            if (SelectedTestConfig == null)
+                return;
             switch (SelectedTestConfig.Connector)
             {
                 case ConnectorType.SingleFiber:
