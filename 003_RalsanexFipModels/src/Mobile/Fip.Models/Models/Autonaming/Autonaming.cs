@@ -223,12 +223,12 @@ namespace Ralsanex.Fip.Models.Identifications
 
 		public static string ClampFileName(string fileName)
 		{
-			var lenghtNeeded = MaxFilenameLenght;
+			var lenghtNeeded = MaxFilenameLenghtWithoutExtension;
 			if (fileName.EndsWith("cmax2"))
 			{
-				lenghtNeeded = MaxFilenameLenght - "cmax2".Length;
+				fileName = fileName.Substring(0, Math.Max(0, fileName.Length - "cmax2".Length - 1));
 			}
-			return AddExtension(fileName.Substring(0, lenghtNeeded));
+			return AddExtension(fileName.Substring(0, Math.Min(lenghtNeeded, fileName.Length)));
 		}
 
         public string GetFileNameWithoutExtension(string filename)
