@@ -480,7 +480,7 @@ namespace Ralsanex.Fip.Models.Measures
                 }
             }
 
-            return Verdict.Pass;
+            return currentVerdict;
         }
 
         public void SignalUpdate()
