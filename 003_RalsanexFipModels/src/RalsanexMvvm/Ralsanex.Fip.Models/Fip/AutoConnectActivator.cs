@@ -4,7 +4,7 @@ namespace Ralsanex.Fip.Models.Fip
 {
     public class AutoConnectActivator : NotifierObject
     {
-        public static readonly string PropertyCanAutoConnect = "Approved";
+        public static readonly string PropertyCanAutoConnect = "CanAutoConnect";
 
         private bool _canAutoConnect;
 
