@@ -14,7 +14,7 @@ namespace Ralsanex.Fip.Models.Fip
         public void SetTestConfig(ITestConfig testConfig, FipControls controls)
         {
             var currentConnector = testConfig.Connector;
-            ResetAutoFocus = !_previousConnector.HasValue || _previousConnector.Value == currentConnector;
+            ResetAutoFocus = !_previousConnector.HasValue || _previousConnector.Value != currentConnector;
 
             var previousConnector = _previousConnector;
             _previousConnector = currentConnector;
