@@ -41,6 +41,7 @@ namespace Ralsanex.Fip.Api.Reports
             }
 
             DateTime currentDate = DateTime.Now;
+            if (opticalData.Measures != null)
             foreach (Measure measure in opticalData.Measures)
             {
                 CmaxV2Measure cmaxMeasure = measure as CmaxV2Measure;
