@@ -211,7 +211,9 @@ namespace Ralsanex.Fip.ViewModels.Services
                 {
                     if (_connectionCancelled)
                     {
-                        Disconnect(DisconnectReason.RequestByUser);
+                        FipsListInfo.Disconnect(DisconnectReason.RequestByUser, cx.Descriptor);
+                        cx.Descriptor.UserDisconnection = true;
+                        CmaxApi.Current.Fip.Disconnect(cx);
                         return;
                     }
 
