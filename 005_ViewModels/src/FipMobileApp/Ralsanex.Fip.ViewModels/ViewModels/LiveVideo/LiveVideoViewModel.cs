@@ -35,6 +35,15 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.LiveVideo
         public override void Dispose()
         {
             ConnectionInfo.PropertyChanged -= ConnectionInfoOnPropertyChanged;
+            if (_handle != null)
+            {
+                _handle.PropertyChanged -= HandleOnPropertyChanged;
+            }
+
+            lock (_probeController)
+            {
+                _liveVideoRunning = false;
+            }
 
             base.Dispose();
         }
