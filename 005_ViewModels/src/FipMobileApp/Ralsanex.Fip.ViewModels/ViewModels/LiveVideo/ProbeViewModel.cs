@@ -86,6 +86,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.LiveVideo
 
             _testsBinder.Dispose();
             _connectionInfo.PropertyChanged -= ConnectionInfoOnPropertyChanged;
+            _sampleSubject.PropertyChanged -= SampleSubjectOnPropertyChanged;
         }
 
         public bool DisplayProbeControls
