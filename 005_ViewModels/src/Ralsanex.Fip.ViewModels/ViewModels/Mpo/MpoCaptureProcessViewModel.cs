@@ -185,7 +185,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.Mpo
 
         private void RefreshState()
         {
-            var activating = _inLiveVideo && _measureInfo.Connector.TestConfig.Connector.IsThreeCapture();
+            var activating = _inLiveVideo && _measureInfo.Connector.TestConfig != null && _measureInfo.Connector.TestConfig.Connector.IsThreeCapture();
             if (activating == _active)
                 return;
             if (activating)
