@@ -108,7 +108,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.TestConfigurations
                 if (testsSubject.CurrentModification.TestConfigurations.SingleFiberSelectedTestConfig != null
                     && testsSubject.CurrentModification.TestConfigurations.TransceiverSelectedTestConfig != null)
                 {
-                    flags = AnalysisConfigurationViewModel.Flags.CanChangeConnector;
+                    flags = flags | AnalysisConfigurationViewModel.Flags.CanChangeConnector;
                 }
             }
             else
