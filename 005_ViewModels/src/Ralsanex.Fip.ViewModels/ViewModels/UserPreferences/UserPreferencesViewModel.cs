@@ -213,7 +213,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.UserPreferences
         /// <summary>
         /// The property high resolution
         /// </summary>
-        public static readonly string PropertyHighResolution = nameof(PropertyHighResolution);
+        public static readonly string PropertyHighResolution = nameof(HighResolution);
 
         /// <summary>
         /// The property stop on first fail
