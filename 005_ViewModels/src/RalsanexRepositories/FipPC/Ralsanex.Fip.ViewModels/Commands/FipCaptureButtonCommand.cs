@@ -49,6 +49,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
             _autoCenterCommand.PropertyChanged -= AutoCommandOnPropertyChanged;
             _autoFocusCommand.PropertyChanged -= AutoCommandOnPropertyChanged;
             _autoCaptureCommand.PropertyChanged -= AutoCommandOnPropertyChanged;
+            _sampleSubject.PropertyChanged -= SampleSubjectOnPropertyChanged;
         }
 
         bool _captureInProgress;
