@@ -84,7 +84,7 @@ namespace Ralsanex.Fip.ViewModels.Commands
                     }
                     if (fiber.InspectionResult == InspectionResult.Unknown)
                     {
-                        return MpoResultCompletionStatus.Pass;
+                        hasAnalysisInProgress = true;
                     }
                     if (fiber.InspectionResult == InspectionResult.Pass && fiber.InAnalysis)
                     {
