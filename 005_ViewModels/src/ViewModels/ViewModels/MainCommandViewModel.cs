@@ -35,7 +35,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels
 			}
 			private set
 			{
-				ChangeProperty(PropertyText, value, ref _textAbreviated);
+				ChangeProperty("TextAbreviated", value, ref _textAbreviated);
 			}
 		}
 
