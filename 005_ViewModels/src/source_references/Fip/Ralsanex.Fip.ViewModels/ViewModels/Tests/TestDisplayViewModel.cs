@@ -21,7 +21,7 @@ namespace Ralsanex.Fip.ViewModels.ViewModels.Tests
         private ITestConfig _testConfig;
         public static string PropertyPolarityText = "PolarityText";
         private string _polarityText;
-        public static string PropertyPolarityResultVisible = "PolarityVisible";
+        public static string PropertyPolarityResultVisible = "PolarityResultVisible";
         private bool _polarityVisible;
 
         public TestDisplayViewModel(CommandFactory commandFactory, IMeasureInfo measureInfo, TestsBinder testsBinder,
