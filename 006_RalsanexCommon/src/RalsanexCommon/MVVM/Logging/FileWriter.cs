@@ -76,7 +76,13 @@ namespace Ralsanex.Mvvm {
                 callBackIdle = false;
             }
 
-            InitFile();
+            try {
+                InitFile();
+            } catch (IOException) {
+                // the log file could not be created or rotated
+            } catch (UnauthorizedAccessException) {
+                // the log file could not be created or rotated
+            }
 
             while (true) {
                 List<string> messageQueue = _messageQueues[activeQueue];
@@ -94,10 +100,16 @@ namespace Ralsanex.Mvvm {
 
 
                 // handle any messages that were queued to active list, now inactive
-                using (StreamWriter w = File.AppendText(_fileName))
-                    foreach (var message in messageQueue) {
-                        w.WriteLine(message);
-                    }
+                try {
+                    using (StreamWriter w = File.AppendText(_fileName))
+                        foreach (var message in messageQueue) {
+                            w.WriteLine(message);
+                        }
+                } catch (IOException) {
+                    // the log file could not be written; this batch is dropped
+                } catch (UnauthorizedAccessException) {
+                    // the log file could not be written; this batch is dropped
+                }
 
                 messageQueue.Clear();
             }
