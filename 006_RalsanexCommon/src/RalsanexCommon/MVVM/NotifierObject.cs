@@ -32,6 +32,10 @@ namespace Ralsanex.Mvvm {
                 return;
             }
 
+            foreach (var target in _chainInfos.Keys) {
+                target.PropertyChanged -= TargetOnPropertyChanged;
+            }
+
             _chainInfos.Clear();
             _chainInfos = null;
         }
