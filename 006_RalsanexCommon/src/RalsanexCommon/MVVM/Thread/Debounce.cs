@@ -35,7 +35,7 @@ namespace Ralsanex.Mvvm {
 
                 lock (_lock) {
                     if (_debounceAction != null ) {
-                        debounceAction();
+                        (_useDebounceTimeBeforeExecute ? _debounceAction : debounceAction)();
                     }
                 }
             });
