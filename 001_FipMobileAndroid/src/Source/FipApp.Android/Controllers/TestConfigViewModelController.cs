@@ -241,7 +241,7 @@ internal class TestConfigViewModelController : NotifierObject
         {
             RefreshTestConfiguration(DirtyFlags.Connector);
         }
-        else if (e.PropertyName == TestConfigurationsBase.PropertySelectedTestConfig)
+        else if (e.PropertyName == TestConfigurationsBase.PropertySelectedTestConfig && TestConfigurations.SelectedTestConfig != null)
         {
             UpdateSelectedTestConfigKey(TestConfigurations, TestConfigurations.SelectedTestConfig);
             RefreshTestConfiguration(DirtyFlags.All);   
