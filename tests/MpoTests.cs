@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -45,6 +46,10 @@ namespace FipMobile.Tests
                 var texts = _phone.Ui(() => StartTests.Texts(Application.Current.VisiblePage));
                 Assert.Contains("Polarity", texts);
                 Assert.Contains(texts, t => t.StartsWith("FAIL: "));
+
+                // A measure completed with its continuity unknown is not graded Pass.
+                var testConfig = _phone.Ui(() => Phone.Get<TestsSubject>().MeasureTest.Measure.MeasureConnector.TestConfig);
+                Assert.NotEqual(Verdict.Pass, new MeasureConnector(new List<MpoFiber>(), testConfig, MpoResultCompletionStatus.Unknown).GlobalResult);
             }
             finally
             {
