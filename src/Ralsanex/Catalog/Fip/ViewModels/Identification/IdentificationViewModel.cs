@@ -35,7 +35,7 @@ namespace Ralsanex.Catalog.Fip.ViewModels.Identification
                 }, Identification.GeolocationField);
             }
 
-            Ralsanex.Mvvm.TaskRunner.Current.RunNotOnUiThread(Initialize);
+            _ = Initialize();
 
 
         }
