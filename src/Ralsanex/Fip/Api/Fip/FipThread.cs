@@ -70,14 +70,14 @@ namespace Ralsanex.Fip.Api.Fip
 
         private void AddActionToList(FipThreadAction action)
         {
-            if (_disposed)
-            {
-                action.Cancel();
-                return;
-            }
-
             lock (_listLock)
             {
+                if (_disposed)
+                {
+                    action.Cancel();
+                    return;
+                }
+
                 _actionsList.Add(action);
                 _hasToWork.Set();
             }
