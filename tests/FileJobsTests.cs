@@ -116,7 +116,16 @@ namespace FipMobile.Tests
             var renamed = Path.Combine(Path.GetDirectoryName(saved), name + ".cmax2");
             Assert.True(_phone.WaitFor(() => System.IO.File.Exists(renamed) && !System.IO.File.Exists(saved), 10), "the file is not renamed");
             Assert.Equal(renamed, _phone.Ui(() => tests.MeasureTest.Measure.FilePath));
-            OpenArchive(name + ".cmax2");
+
+            // The name of another measure's file: the file moves beside it, and the measure follows its own file.
+            var taken = Path.Combine(Path.GetDirectoryName(saved), "Taken " + Guid.NewGuid().ToString("N").Substring(0, 6) + ".cmax2");
+            System.IO.File.Copy(renamed, taken);
+            Rename(Path.GetFileNameWithoutExtension(taken));
+            Assert.True(_phone.WaitFor(() => !System.IO.File.Exists(renamed), 10), "the file is not renamed");
+            var moved = _phone.Ui(() => tests.MeasureTest.Measure.FilePath);
+            Assert.NotEqual(taken, moved);
+            Assert.True(System.IO.File.Exists(moved), "the measure has no file at " + moved);
+            OpenArchive(Path.GetFileName(moved));
             _phone.ToDisconnectedView();
         }
 

@@ -131,6 +131,7 @@ namespace Ralsanex.Fip.Api.Files
 			if (!string.IsNullOrEmpty(newFileName))
 			{
 				newFilePath = _measureRepository.Move(measure.FilePath, newFilePath + ".cmax2");
+				measure.ChangeFilePath(newFilePath);
 			}
 
 			return true;

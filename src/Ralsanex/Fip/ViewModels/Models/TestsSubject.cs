@@ -298,7 +298,7 @@ namespace Ralsanex.Fip.ViewModels.Models
         {
             if (_fileService.MoveMeasure(MeasureTest.Measure, newFileName))
             {
-                MeasureTest.ChangeTestName(newFileName);
+                MeasureTest.ChangeSaveFilePath(MeasureTest.Measure.FilePath);
             }
         }
 
